@@ -1,0 +1,155 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+
+namespace Gravity.DataBinding
+{
+    /// <summary>
+    /// Bind attaches to a source object, and Unbind releases it; IsBound reports which state holds.
+    /// </summary>
+    public interface IBinding
+    {
+        bool IsBound { get; }
+        void Bind(object source);
+        void Unbind();
+    }
+
+    /// <summary>
+    /// ViewChanged lets listeners react after Filter or Sort produce a new view.
+    /// </summary>
+    public interface ICollectionView
+    {
+        event Action ViewChanged;
+
+
+        /// <summary>
+        /// 集合中的元素的个数
+        /// </summary>
+        int Count { get; }
+
+        /// <summary>
+        /// 控制显示元素的过滤委托
+        /// </summary>
+        Predicate<object> Filter { get; set; }
+
+        /// <summary>
+        /// 对集合中的数据排序的委托
+        /// </summary>
+        Func<object, object, int> Sort { get; set; }
+
+        /// <summary>
+        /// Refresh reapplies Filter and Sort; changing those delegates is expected to be followed
+        /// by this call.
+        /// </summary>
+        void Refresh();
+
+    }
+
+    public interface ICollectionViewItem
+    {
+        /// <summary>
+        /// Index is settable so a view item can be told its position after a sort or filter moves
+        /// it.
+        /// </summary>
+        int Index { get; set; }
+    }
+
+    public interface ICommand
+    {
+        bool CanExecute();
+        void Execute();
+    }
+
+    public interface IDataContext
+    {
+        object Source { get; set; }
+        bool IsBound { get; }
+        //如果没有 Bounding List，GameObject 自身的 Binding
+        //也无法停用，所有的 Binding 都会被启用
+        List<IBinding> BindingList { get; }
+
+        /// <summary>
+        /// Both overloads exist so bindings can be added or removed one at a time or as a batch.
+        /// </summary>
+        void AddBinding(IBinding binding);
+        void AddBinding(IEnumerable<IBinding> bindings);
+
+        void RemoveBinding(IBinding binding);
+        void RemoveBinding(IEnumerable<IBinding> bindings);
+    }
+
+    /// <summary>
+    /// Unlike IViewFactory, this factory also supplies the list of ids to display and can trigger a
+    /// redraw.
+    /// </summary>
+    public interface IDynamicViewFactory
+    {
+        GameObject CreateViewItem();
+        void ReleaseViewItem(GameObject view);
+        List<int> GetDynamicList();
+        void RefreshView();
+    }
+    public enum NotifyCollectionChangedAction
+    {
+        /// <summary>
+        /// An item was added to the collection.
+        /// </summary>
+        Add,
+
+        /// <summary>
+        /// An item was removed from the collection.
+        /// </summary>
+        Remove,
+
+        /// <summary>
+        /// An item. was replaced.
+        /// </summary>
+        Replace,
+
+        /// <summary>
+        /// An item was moved within the collection.
+        /// </summary>
+        Move,
+
+        /// <summary>
+        /// The entire list was cleared.
+        /// </summary>
+        Reset
+    }
+
+    public interface INotifyCollectionChanged
+    {
+        /// <summary>
+        /// The sender is passed as object together with the change details, instead of using the
+        /// standard event-handler pattern.
+        /// </summary>
+        event Action<object, NotifyCollectionChangedEventArgs> CollectionChanged;
+    }
+
+    public interface INotifyPropertyChanged
+    {
+        /// <summary>
+        /// This is a separate interface from System.ComponentModel.INotifyPropertyChanged; the
+        /// event gives only the sender and the property name.
+        /// </summary>
+        event Action<object, string> PropertyChanged;
+    }
+
+    public interface IValueConverter
+    {
+        /// <summary>
+        /// Name gives each converter a string key to look it up by.
+        /// </summary>
+        string Name { get; }
+        object Convert(object value, Type targetType);
+        object ConvertBack(object value, Type targetType);
+    }
+
+    public interface IViewFactory
+    {
+        GameObject CreateViewItem();
+        void ReleaseViewItem(GameObject view);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Gravity.DravoRo
+{
+    /// <summary>
+    /// Holds no data or behaviour.
+    /// </summary>
+    public class Account
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Gravity.DravoRo
+{
+    public enum LadderGroupUpResult
+    {
+        Success,
+        Failed
+    }
+}

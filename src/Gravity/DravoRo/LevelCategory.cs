@@ -1,0 +1,12 @@
+namespace Gravity.DravoRo
+{
+    public enum LevelCategory
+    {
+        /// <summary>
+        /// Zero, so a level with no category set is Normal.
+        /// </summary>
+        Normal,
+        Elite,
+        Boss,
+    }
+}

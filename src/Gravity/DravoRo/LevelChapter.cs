@@ -1,0 +1,15 @@
+using Gravity.ExcelSerializer;
+
+namespace Gravity.DravoRo
+{
+    public enum LevelChapter
+    {
+        /// <summary>
+        /// An empty description, unlike the other entries.
+        /// </summary>
+        [EnumDescription("")]
+        BeastMountain,
+        DragonPool,
+        DragonValley,
+    }
+}

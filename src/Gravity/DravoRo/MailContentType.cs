@@ -1,0 +1,9 @@
+namespace Gravity.DravoRo
+{
+    public enum MailContentType
+    {
+        RichText,
+        Html,
+        URL,
+    }
+}

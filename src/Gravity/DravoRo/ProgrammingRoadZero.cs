@@ -1,0 +1,24 @@
+namespace Gravity.DravoRo
+{
+    /// <summary>
+    /// 未领取，已领取，未达成 ，未解锁，领取失败
+    /// </summary>
+    public enum ResultForMailAndMission
+    {
+        Unfinish,
+        Success,
+        Receive,
+        NotExist,
+        NotBelongToMe,
+    }
+
+    /// <summary>
+    /// Matches the first three values of ResultForMailAndMission: Unfinish 0, Success 1, Receive 2.
+    /// </summary>
+    public enum MissionState
+    {
+        Unfinish,
+        Success,
+        Receive
+    }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[RequireComponent(typeof(Camera))]
+public class SkydomeRenderer : MonoBehaviour
+{
+	private void OnEnable()
+	{
+		this.camera = base.GetComponent<Camera>();
+		bool flag = false;
+		if (this.skydomeMesh == null)
+		{
+			Debug.LogWarning("No mesh", this);
+			flag = true;
+		}
+		if (this.skydomeMaterial == null)
+		{
+			Debug.LogWarning("No material", this);
+			flag = true;
+		}
+		// Disables itself when the mesh or material is missing, so OnPreCull never draws with
+		// nulls.
+		if (flag)
+		{
+			base.enabled = false;
+		}
+	}
+
+	private void OnPreCull()
+	{
+		Vector3 position = base.transform.TransformPoint(this.offset);
+		Matrix4x4 matrix = Matrix4x4.TRS(position, this.rotation, Vector3.one * this.scale);
+		// DrawMesh lasts one frame, so it is queued on every cull, for this camera only, without
+		// casting or receiving shadows.
+		Graphics.DrawMesh(this.skydomeMesh, matrix, this.skydomeMaterial, (int)this.layer, this.camera, 0, null, false, false);
+	}
+
+	public Mesh skydomeMesh;
+
+	public Material skydomeMaterial;
+
+	public Vector3 offset;
+
+	public float scale = 1f;
+
+	[Rotation]
+	public Quaternion rotation;
+
+	public LayerMask layer;
+
+	private Camera camera;
+}
