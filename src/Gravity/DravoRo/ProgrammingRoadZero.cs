@@ -12,13 +12,4 @@ namespace Gravity.DravoRo
         NotBelongToMe,
     }
 
-    /// <summary>
-    /// Matches the first three values of ResultForMailAndMission: Unfinish 0, Success 1, Receive 2.
-    /// </summary>
-    public enum MissionState
-    {
-        Unfinish,
-        Success,
-        Receive
-    }
 }

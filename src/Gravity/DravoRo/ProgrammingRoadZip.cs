@@ -1,10 +1,5 @@
 namespace Gravity.DravoRo
 {
-    public enum ViewAdResult
-    {
-        Success,
-        NotValidCount,
-    }
 
     /// <summary>
     /// Explicit values run from None 0 to BackGame 8. The next free value is 9.

@@ -1,0 +1,21 @@
+// Engine stand-in: Debug writes to the console.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) { Console.WriteLine(message); }
+        public static void Log(object message, Object context) { Console.WriteLine(message); }
+        public static void LogFormat(string format, params object[] args) { Console.WriteLine(format, args); }
+        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+        public static void Break() { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+    }
+}

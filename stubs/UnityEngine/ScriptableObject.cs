@@ -1,0 +1,7 @@
+// Engine stand-in: ScriptableObject, a data asset.
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+    }
+}
