@@ -108,6 +108,8 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject go, Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type))
+                return type.IsInstanceOfType(go.transform) ? go.transform : ReplaceTransform(go, type);
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { r.m_Type0, r.m_Type1 })
                     if (t != null && !go.m_Components.Any(c => c && t.IsInstanceOfType(c))) AddComponent(go, t);
@@ -117,6 +119,28 @@ namespace UnityEngine
             go.m_Components.Add(component);
             if (go.activeInHierarchy) Activate(component);
             return component;
+        }
+
+        // A UI object's Transform becomes a RectTransform (asked for by AddComponent or a RequireComponent),
+        // in the same place of the hierarchy.
+        private static Transform ReplaceTransform(GameObject go, Type type)
+        {
+            var old = go.transform;
+            var t = (Transform)Activator.CreateInstance(type, true);
+            t.localPosition = old.localPosition;
+            t.localRotation = old.localRotation;
+            t.localScale = old.localScale;
+            t.m_Parent = old.m_Parent;
+            if (t.m_Parent != null) t.m_Parent.m_Children[t.m_Parent.m_Children.IndexOf(old)] = t;
+            foreach (var child in old.m_Children)
+            {
+                child.m_Parent = t;
+                t.m_Children.Add(child);
+            }
+            go.m_Components.Remove(old);
+            old.m_Destroyed = true;
+            go.SetTransform(t);
+            return t;
         }
 
         private static void Activate(Component c)
@@ -244,7 +268,7 @@ namespace UnityEngine
             root.transform.localPosition = original.transform.position;
             root.transform.localRotation = original.transform.rotation;
             foreach (var pair in map)
-                if (pair.Key is Component && !(pair.Key is Transform))
+                if (pair.Key is Component && pair.Key.GetType() != typeof(Transform))
                     Serializer.CopyFields(pair.Key, pair.Value, map);
             var all = new List<GameObject>();
             Walk(root, all.Add);
@@ -262,7 +286,7 @@ namespace UnityEngine
             go.m_ActiveSelf = original.m_ActiveSelf;
             go.m_Tag = original.m_Tag;
             go.layer = original.layer;
-            var t = new Transform();
+            var t = (Transform)Activator.CreateInstance(original.transform.GetType(), true);
             go.SetTransform(t);
             t.localPosition = original.transform.localPosition;
             t.localRotation = original.transform.localRotation;

@@ -1,6 +1,7 @@
 // Engine stand-in: what Unity's serializer does to a script's fields: a new component's serialized
 // list, array, string or [Serializable] class starts empty, not null; Instantiate copies the serialized
-// fields and points references into the copied hierarchy at their copies.
+// fields and points references into the copied hierarchy at their copies. The engine's own components
+// (colliders, renderers, UI ...) keep their state in [SerializeField] fields, as Unity's do.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,12 +18,19 @@ namespace UnityEngine
         {
             if (s_Fields.TryGetValue(type, out var list)) return list;
             list = new List<FieldInfo>();
-            for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (var t = type; t != null && !IsCore(t); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly && IsSerializable(f.FieldType))
                         list.Add(f);
             s_Fields[type] = list;
             return list;
+        }
+
+        // The core classes, whose fields are the engine's bookkeeping, not serialized state.
+        private static bool IsCore(Type t)
+        {
+            return t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour)
+                || t == typeof(MonoBehaviour) || t == typeof(Transform) || t == typeof(ScriptableObject);
         }
 
         private static bool IsSerializable(Type t)
