@@ -152,4 +152,113 @@ namespace Gravity.DataBinding
         GameObject CreateViewItem();
         void ReleaseViewItem(GameObject view);
     }
+
+    /// <summary>
+    /// Binding: carries the value at a dotted source path (e.g. "Model.Name") to a property of the target,
+    /// through the converter when one is given, and again each time an object on the path notifies the
+    /// change of the property it holds, or of all its properties (a null or empty name).
+    /// </summary>
+    public class Binding : IBinding
+    {
+        private readonly string sourcePath;
+        private readonly string[] pathNames;
+        private readonly object target;
+        private readonly System.Reflection.PropertyInfo targetProperty;
+        private readonly IValueConverter converter;
+
+        private object source;
+        // observed[i] is the object on the path that holds pathNames[i], when it notifies changes.
+        private readonly INotifyPropertyChanged[] observed;
+
+        public Binding(string sourcePath, object target, string targetProperty, IValueConverter converter = null)
+        {
+            this.sourcePath = sourcePath;
+            this.pathNames = sourcePath.Split('.');
+            this.target = target;
+            this.targetProperty = target.GetType().GetProperty(targetProperty);
+            this.converter = converter;
+            this.observed = new INotifyPropertyChanged[pathNames.Length];
+        }
+
+        public bool IsBound
+        {
+            get { return source != null; }
+        }
+
+        public void Bind(object source)
+        {
+            Unbind();
+            this.source = source;
+            Observe();
+            UpdateTarget();
+        }
+
+        public void Unbind()
+        {
+            for (int i = 0; i < observed.Length; i++)
+            {
+                if (observed[i] != null)
+                {
+                    observed[i].PropertyChanged -= OnSourcePropertyChanged;
+                    observed[i] = null;
+                }
+            }
+            source = null;
+        }
+
+        /// <summary>
+        /// Pushes the target property's value back to the source path once.
+        /// </summary>
+        public void UpdateSource()
+        {
+            if (source == null)
+            {
+                return;
+            }
+            object value = targetProperty.GetValue(target, null);
+            if (converter != null)
+            {
+                value = converter.ConvertBack(value, Utility.FindProperty(source.GetType(), sourcePath).PropertyType);
+            }
+            Utility.SetPropertyValue(source, sourcePath, value);
+        }
+
+        private void Observe()
+        {
+            object current = source;
+            for (int i = 0; i < pathNames.Length && current != null; i++)
+            {
+                observed[i] = current as INotifyPropertyChanged;
+                if (observed[i] != null)
+                {
+                    observed[i].PropertyChanged += OnSourcePropertyChanged;
+                }
+                System.Reflection.PropertyInfo pi = current.GetType().GetProperty(pathNames[i]);
+                current = pi == null ? null : pi.GetValue(current, null);
+            }
+        }
+
+        private void UpdateTarget()
+        {
+            object value = Utility.GetPropertyValue(source, sourcePath);
+            if (converter != null)
+            {
+                value = converter.Convert(value, targetProperty.PropertyType);
+            }
+            targetProperty.SetValue(target, value, null);
+        }
+
+        private void OnSourcePropertyChanged(object sender, string propertyName)
+        {
+            for (int i = 0; i < observed.Length; i++)
+            {
+                if (observed[i] == sender && (string.IsNullOrEmpty(propertyName) || pathNames[i] == propertyName))
+                {
+                    // An object further down the path may have been replaced, so the path is observed anew.
+                    Bind(source);
+                    return;
+                }
+            }
+        }
+    }
 }
