@@ -1,0 +1,7 @@
+// A DataColumn of whole numbers (an upgrade cost ...).
+namespace Gravity.ExcelSerializer
+{
+    public class IntDataColumn : DataColumn<int>
+    {
+    }
+}
