@@ -148,7 +148,7 @@ public class AttackController : MonoBehaviour, IBulletContainer
         targetSensor.TriggerExit += TargetExit;
         if (GameData.Instance.UseExternalData)
         {
-            Gravity.DravoRo.GameDataSourceModel dataSource = GameData.Instance.DataSource;
+            GameDataSourceModel dataSource = GameData.Instance.DataSource;
             attackSpeedScale += dataSource.GetFloatParameter(Gravity.DravoRo.ModifyDataType.AttackSpeed);
         }
 

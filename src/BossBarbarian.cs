@@ -422,6 +422,11 @@ public class BossBarbarian : MonoBehaviour, IEnemy, ISupportCounter, IDamageable
 
     #region IEnemy
 
+    public AttackBox CurrentAttackBox
+    {
+        get { return null; }
+    }
+
     public void Init(InitConfig config)
     {
         ParticleSystemPlayHelper.PlayFx(deadConfig.deadFx, false);
@@ -815,6 +820,14 @@ public class BossBarbarian : MonoBehaviour, IEnemy, ISupportCounter, IDamageable
             }
             isCountered = value;
         }
+    }
+
+    public void OnCounterStart()
+    {
+    }
+
+    public void OnCounterEnd(bool success)
+    {
     }
 
     #endregion

@@ -690,7 +690,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 			// Only Left uses the negative offset; Center and Right both shift to the positive
 			// side.
 			bullet.bigBulletOffset = bulletPosition == BulletPosition.Left ? new Vector3(-1.5f, 0, 0) : new Vector3(1.5f, 0f, 0f);
-			bullet.Init(bulletItem.spline, bulletItem.position, Quaternion.identity);
+			bullet.Init(bulletItem.spline, bulletItem.position, Quaternion.identity, null, null);
 			bullet.damage.damagePoint = owner.damage.damagePoint;
 			bullets.Add(bullet);
 		}

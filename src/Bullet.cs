@@ -250,7 +250,7 @@ public class Bullet : MonoBehaviour, IDynamicGroupElement
 
     #region PublicMethod
 
-    public void InitBullet(GameObject bulletPrefab, float v, IBulletContainer controller, AttackController.BulletIndicator target)
+    public void InitBullet(GameObject bulletPrefab, float v, IBulletContainer controller, AttackController.BulletIndicator target = null)
     {
         var fx = GetComponentInChildren<ParticleSystem>(true);
         ParticleSystemPlayHelper.PlayFx(fx);

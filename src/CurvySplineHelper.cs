@@ -361,9 +361,9 @@ public static class CurvySplineHelper
             //reset topDistance 
             CurvySpline nextSpline = currentSpline;
             // topDistance counts from the position to the end of each spline reached; the target
-            // lies on the first spline whose end passes topDistance + distance.
+            // lies on the first spline whose end passes distance.
             float topDistance = currentSpline.Length - distanceTf;
-            targetDistance = topDistance + distance;
+            targetDistance = distance;
             while (count > 0)
             {
                 count--;
@@ -372,7 +372,7 @@ public static class CurvySplineHelper
                 if (topDistance > targetDistance)
                 {
                     // Example: 5 left on the current spline, distance 12, next length 20:
-                    // topDistance 25, target 17, so 20 - 8 = 12... offset 7 on the next spline.
+                    // topDistance 25, target 12, so 20 - 13 = offset 7 on the next spline.
                     float realDistance = targetSpline.Length - (topDistance - targetDistance);
 
                     var result = targetSpline.InterpolateByDistance(realDistance);

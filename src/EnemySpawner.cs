@@ -197,7 +197,7 @@ public class EnemySpawner : MonoBehaviour
 		if (levelManager == null) return false;
 		
 		var allow = true;
-		return allow && (levelManager.levelType == LevelType.NormalLevel || 
+		return allow && (levelManager.levelType == LevelType.TaskLevel || 
 			levelManager.levelType == LevelType.BossLevel) && GameData.Instance.UseExternalData;
 	}
 

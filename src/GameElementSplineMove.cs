@@ -367,6 +367,46 @@ public class GameElementSplineMove : MonoBehaviour
         };
     }
 
+    /// <summary>
+    /// The energy of a kill flies as a trail to the energy counter, which flashes when it arrives;
+    /// none flies from out of view or beyond the trail limit.
+    /// </summary>
+    public void OnCollectEnergy(Vector3 sourcePosition)
+    {
+        Vector3 viewportPosition = mainCamera.WorldToViewportPoint(sourcePosition);
+        if (viewportPosition.x < 0f || viewportPosition.x > 1f || viewportPosition.y < 0f || viewportPosition.y > 1f)
+        {
+            return;
+        }
+
+        GameObject trail = GetTrailFx();
+        if (trail == null)
+        {
+            return;
+        }
+        trail.SetActive(true);
+        SplineMoveItem spmi = trail.GetComponent<SplineMoveItem>();
+        if (!spmi)
+        {
+            spmi = trail.AddComponent<SplineMoveItem>();
+        }
+        else
+        {
+            spmi.enabled = true;
+        }
+
+        spmi.mainCamera = mainCamera;
+        spmi.xAxisCurve = xAxisCurve[UnityEngine.Random.Range(0, xAxisCurve.Length)];
+        spmi.moveInFxCamera = false;
+        spmi.owner = this;
+        spmi.SetupPosition(sourcePosition, GameGUIInstance.Instance.energyTarget.position);
+        spmi.StartMove();
+        spmi.MoveOver = () => {
+            RecycleTrail(trail);
+            GameGUIInstance.Instance.OnCollectEnergyDone();
+        };
+    }
+
     public void OnKilledFpsEnemy(Vector3 sourcePosition, System.Action moveOver)
     {
         Vector3 viewportPosition = mainCamera.WorldToViewportPoint(sourcePosition);

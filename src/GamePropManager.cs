@@ -247,7 +247,7 @@ public class GamePropManager : BindableMonoBehaviour {
                     IsFreeRevive = false;
                     tutorialMode = false;
                     return "x" + 2;
-                } else if (GameDataManager.GetInstance().statisticData.levelModel == LevelModel.NormalChannel && GameStateManager.Instance.SelectedLevelNode.NodeId <= 3) {
+                } else if (GameDataManager.GetInstance().statisticData.levelModel == GameLevelModeType.StoryMode && GameStateManager.Instance.SelectedLevelNode.NodeId <= 3) {
                     IsFreeRevive = true;
                     tutorialMode = true;
                     EnableViewAdRevive = false;
@@ -695,7 +695,7 @@ public class GamePropManager : BindableMonoBehaviour {
                 continue;
             if (propList[i].NestPowerUpItemData.effectOpportunity != effectOpportunity)
                 continue;
-            if (effectOpportunity == EffectOpportunity.GameStart) {
+            if (effectOpportunity == EffectOpportunity.GameBegin) {
                 powerUpItem.UsePowerUpCommand = new RelayCommand(powerUpItem.SelectPowerUpItem);
             }
             powerUpItem.IsSelected = false;
@@ -964,7 +964,7 @@ public class GamePropManager : BindableMonoBehaviour {
     public void UseProp(GameShopPowerUpItemModel prop) {
         prop.IsSelected = false;
 
-        if (prop.NestPowerUpItemData.effectOpportunity == EffectOpportunity.GameStart) {
+        if (prop.NestPowerUpItemData.effectOpportunity == EffectOpportunity.GameBegin) {
             ItemEffectManager ItemEffectManager = ItemEffectManager.Instance;
             var effect = ItemEffectManager.AddEffect(prop.NestPowerUpItemData.AbilityType, EffectDisplayType.Collected, prop.NestPowerUpItemData.value);
         }
@@ -993,7 +993,7 @@ public class GamePropManager : BindableMonoBehaviour {
     void OverPropEnd() {
         InGameStatistic.InGameStatitic();
         GameDataManager gameDataManager = GameDataManager.GetInstance();
-        if(gameDataManager && gameDataManager.statisticData.levelModel == LevelModel.NormalChannel)
+        if(gameDataManager && gameDataManager.statisticData.levelModel == GameLevelModeType.StoryMode)
             gameDataManager.statisticData.isSuccess = false;
         TaskViewModel.Instance.LoadStatisticLevel();
     }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PathFindGuid;
+using static PathFindGuid;
 
 /// <summary>
 /// 导航组件.

@@ -430,6 +430,10 @@ public class NavagationEnemy : MonoBehaviour, IEnemy, INavagationOwner, ISupport
 		}
 	}
 
+	public void UpdateSliceDeadTask ()
+	{
+	}
+
 	#endregion
 
 	#region ISupportCounter implementation

@@ -530,11 +530,11 @@ public class SkillPreviewController : BindableMonoBehaviour,IBulletContainer
 
         var attackType = currentConfig.attackPattern;
 
-        if (attackType == TargetLockSkill.AttackPattern.ForwardRain || attackType == TargetLockSkill.AttackPattern.ForwardSingleTarget)
+        if (attackType == TargetLockSkill.AttackPattern.DownSingleTarget || attackType == TargetLockSkill.AttackPattern.ForwardSingleTarget)
         {
             Bullet bulletController = bulletInstance.GetComponent<Bullet>();
 
-            if (attackType == TargetLockSkill.AttackPattern.ForwardRain)
+            if (attackType == TargetLockSkill.AttackPattern.DownSingleTarget)
             {
                 var position = currentConfig.currentTarget.position;
                 position.y += currentConfig.bulletShootHeight;
@@ -819,7 +819,7 @@ public class SkillPreviewController : BindableMonoBehaviour,IBulletContainer
         damageEnabled = false;
         State = PreviewState.AttackPreview;
         animatorController.gameObject.SetActive(true);
-        if (cachedWeaponType == WeaponConfig.WeaponType.TwoHand)
+        if (cachedWeaponType == WeaponConfig.WeaponType.DoubleHand)
         {
             animatorController.Play("ATK", 0);
         }
@@ -950,7 +950,7 @@ public class SkillPreviewController : BindableMonoBehaviour,IBulletContainer
         State = PreviewState.AttackPreview;
 
         animatorController.gameObject.SetActive(true);
-        if (cachedWeaponType == WeaponConfig.WeaponType.TwoHand)
+        if (cachedWeaponType == WeaponConfig.WeaponType.DoubleHand)
         {
             animatorController.Play("ATK", 0);
         }

@@ -584,7 +584,7 @@ public class StatisticViewModel : BindableMonoBehaviour {
 
 	private void Instance_ReplyGetLevelLeaderboardEvent(RankResult result, LeaderboardReplyMessage msg) {
 		CloseNetworkMessageBox();
-		if (result == RankResult.Sucess) {
+		if (result == RankResult.Success) {
 			FriendItem tempItem = null;
 			int topFriendCount = 0;
 			topFriendList.Clear();
@@ -643,7 +643,7 @@ public class StatisticViewModel : BindableMonoBehaviour {
 	}
 
 	private void OnReplyEndStoryLevelEvent(LevelResult result, LevelEndReplyMessage msg) {
-		if (result == LevelResult.Sucess) {
+		if (result == LevelResult.Success) {
 			RewardItemModel tempItem = null;
 			foreach (Reward reward in msg.FixedRewards) {
 				tempItem = new RewardItemModel();

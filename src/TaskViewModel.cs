@@ -256,7 +256,7 @@ public class TaskViewModel : BindableMonoBehaviour
             GameDataManager inGameStatistic = GameDataManager.GetInstance();
             // The three goals share one KPI type and differ only in TargetValueA, B and C. They
             // work as three thresholds on the same counter.
-            if (instance != null && instance.SelectedLevelNode != null && inGameStatistic.statisticData.levelModel == GameLevelModeType.NormalMode)
+            if (instance != null && instance.SelectedLevelNode != null && inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
             {
                 int targetValueA = instance.SelectedLevelNode.NestLevelData.TargetValueA;
                 int targetValueB = instance.SelectedLevelNode.NestLevelData.TargetValueB;
@@ -425,7 +425,7 @@ public class TaskViewModel : BindableMonoBehaviour
         InGameStatistic.InGameStatitic();
         GameDataManager inGameStatistic = GameDataManager.GetInstance();
         // A normal-mode level counts as a success once the first target is reached.
-        if ((bool)((UnityEngine.Object)inGameStatistic) && inGameStatistic.statisticData.levelModel == GameLevelModeType.NormalMode)
+        if ((bool)((UnityEngine.Object)inGameStatistic) && inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
             inGameStatistic.statisticData.isSuccess = this.firstTaskModel.IsDone;
         if (!GameData.Instance.tutorialMode)
         {
@@ -446,7 +446,7 @@ public class TaskViewModel : BindableMonoBehaviour
     public void UpdateStatisticData()
     {
         GameDataManager inGameStatistic = GameDataManager.GetInstance();
-        if ((bool)((UnityEngine.Object)inGameStatistic) && inGameStatistic.statisticData.levelModel == GameLevelModeType.NormalMode)
+        if ((bool)((UnityEngine.Object)inGameStatistic) && inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
         {
             // Stars equal the number of goals done, from 0 to 3.
             int num = 0;
@@ -500,7 +500,7 @@ public class TaskViewModel : BindableMonoBehaviour
         // A mode not listed here leaves the current scene in place.
         if (inGameStatistic.statisticData.levelModel == GameLevelModeType.EndlessMode)
             SceneLoaderManager.LoadScene("EndlessStatistic");
-        else if (inGameStatistic.statisticData.levelModel == GameLevelModeType.NormalMode)
+        else if (inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
             SceneLoaderManager.LoadScene("Statistic");
         else if (inGameStatistic.statisticData.levelModel == GameLevelModeType.TutorialModel)
             SceneLoaderManager.LoadScene("MainMenu");

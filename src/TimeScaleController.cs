@@ -63,7 +63,7 @@ public class TimeScaleController : MonoBehaviour
     }
   }
 
-  public void EnableTimeScale(bool flag)
+  public void EnableTimeScale(bool flag = true)
   {
     var timeController = TimeController.GetInstance();
     isEnabled = flag;

@@ -366,7 +366,7 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     private void Instance_ReplyGetLevelTutorialStateEvent(TutorialResult arg1, int arg2)
     {
-        if (arg1 == TutorialResult.OK)
+        if (arg1 == TutorialResult.Success)
         {
             currentLevelTutorialIndex = arg2;
         }
