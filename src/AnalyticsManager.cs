@@ -151,7 +151,7 @@ public class AnalyticsManager : MonoBehaviour
         currentProvider.PurchaseItem(itemName, count, priceInVirtualCurrency);
     }
 
-    public void CurrencyRecord(string currencyName, double changeAmount, double totalAmount, bool isAdd)
+    public void CurrencyRecord(string currencyName, double changeAmount, double totalAmount, bool isAdd = true)
     {
         currentProvider.CurrencyRecord(currencyName, changeAmount, totalAmount, isAdd);
     }

@@ -228,7 +228,7 @@ namespace Gravity.DravoRo
 
             LevelEndReplyMessage replyMessage = new LevelEndReplyMessage();
 
-            if (starNumber == LevelStarNumber.Zero)
+            if (starNumber == LevelStarNumber.None)
             {
                 // 嗝屁了！
                 AnalyticsManager.Instance.MissionFailed(startedStoryLevelID.ToString(), "Defeated");
@@ -515,7 +515,7 @@ namespace Gravity.DravoRo
                     clientService.RaiseReplyUnlockLevelChapterEvent(LevelResult.NotUsePayForUnlock, chapterID);
                     return;
                 }
-                if (lastLevel.BestStarLevel == LevelStarNumber.Zero)
+                if (lastLevel.BestStarLevel == LevelStarNumber.None)
                 {
                     clientService.RaiseReplyUnlockLevelChapterEvent(LevelResult.NotUsePayForUnlock, chapterID);
                     return;
@@ -538,7 +538,7 @@ namespace Gravity.DravoRo
             state.UnlockedLevelChapters += 1;
 
             LevelState levelState = state.LevelStates[lastLevelID];
-            if (state.UnlockedLevels == lastLevelID && levelState.LastStarLevel != LevelStarNumber.Zero)
+            if (state.UnlockedLevels == lastLevelID && levelState.LastStarLevel != LevelStarNumber.None)
             {
                 state.UnlockedLevels += 1;
                 objectiveManager.PostEvent(KPIType.StoryLevelTo, state.UnlockedLevels);
@@ -689,7 +689,7 @@ namespace Gravity.DravoRo
 
         private void UploadDataForEndLadderTournament(EndlessLevelEndMessage message)
         {
-            if (networkMode == NetworkMode.Local)
+            if (networkMode == NetworkMode.Offline)
             {
                 return;
             }
@@ -701,7 +701,7 @@ namespace Gravity.DravoRo
             foreach (var keyValue in message.valueDictionary)
             {
                 config = gameData.GetKPIConfig(keyValue.Key);
-                if (config.Category != KPICategory.LadderTournament)    // Only used by LadderTournament
+                if (config.Category != KPICategory.Level)    // Only used by LadderTournament
                 {
                     continue;
                 }

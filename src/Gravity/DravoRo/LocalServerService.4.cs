@@ -27,7 +27,7 @@ namespace Gravity.DravoRo
             // Costs are indexed from the weapon's initial star level. Index 0 is the cost of the
             // first star above InitStarLevel.
             Payment cost = data.CostColumn[currentStarLevel - itemData.InitStarLevel];
-            CurrencyType currency = (CurrencyType)(isFinalUpgrade ? CurrencyType.Crystal : cost.Currency);
+            CurrencyType currency = (CurrencyType)(isFinalUpgrade ? CurrencyType.Diamond : cost.Currency);
             int price = isFinalUpgrade ? 0 : cost.Price;
 
             if(!isFinalUpgrade)

@@ -340,7 +340,7 @@ namespace Gravity.DravoRo
                 return;
             }
 
-            if (mission.State == MissionState.Ongoing)
+            if (mission.State == MissionState.Uncompleted)
             {
                 clientService.RaiseReplyClaimVipRewardEvent(MissionResult.UncompletedMission);
                 return;
@@ -458,7 +458,7 @@ namespace Gravity.DravoRo
             else if (data.ItemRef.ItemType == ItemType.PowerUpItem)
             {
                 var itemData = gameData.GetPowerUpItemData(data.ItemRef.ItemID);
-                if (itemData.Category == PowerUpCategory.Consumable)
+                if (itemData.Category == PowerUpItemCategory.BoostItem)
                 {
                     objectiveManager.PostEvent(KPIType.BuyBoostPowerUpItemCount, id);
                 }
@@ -585,10 +585,10 @@ namespace Gravity.DravoRo
             bool isTypeBSpecial = false;
             if (player.SignStage == DailyRewardType.DailyReward_B && player.SignDays == 7)
             {
-                GachaboxEntry entry = null;
                 Gachabox gachabox = gameData.dailyRewardGachaBox;
 
                 int r = random.Next(0, gachabox.TotalWeight);
+                GachaboxEntry entry = gachabox.DrawItem(r, false);
                 ItemReferenceData itemRef = new ItemReferenceData(entry.ItemType, entry.ItemID);
                 rewards.Add(new Reward(itemRef, entry.Amount));
 

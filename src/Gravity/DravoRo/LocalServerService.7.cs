@@ -190,7 +190,7 @@ namespace Gravity.DravoRo
             {
                 AddRuble(currencyItemData.Amount);
             }
-            else if (currencyItemData.CurrencyType == CurrencyType.Coin)
+            else if (currencyItemData.CurrencyType == CurrencyType.Gold)
             {
                 AddGold(currencyItemData.Amount);
                 objectiveManager.PostEvent(KPIType.Coin, currencyItemData.Amount);
@@ -213,7 +213,7 @@ namespace Gravity.DravoRo
             {
                 AddRuble(amount);
             }
-            else if (currencyType == CurrencyType.Coin)
+            else if (currencyType == CurrencyType.Gold)
             {
                 AddGold(amount);
                 objectiveManager.PostEvent(KPIType.Coin, amount);
@@ -326,7 +326,7 @@ namespace Gravity.DravoRo
             {
                 objectiveManager.PostEvent(KPIType.GetPetFragmentCount, amount);
             }
-            else if (fragmentData.Type == FragmentType.Character)
+            else if (fragmentData.Type == FragmentType.Weapon)
             {
                 objectiveManager.PostEvent(KPIType.GetRoleUpStarFragment, amount);
             }
@@ -594,7 +594,7 @@ namespace Gravity.DravoRo
             foreach (var item in message.valueDictionary)
             {
                 var config = gameData.GetKPIConfig(item.Key);
-                if (config.Category != KPICategory.StoryLevel)
+                if (config.Category != KPICategory.Level)
                 {
                     continue;
                 }
@@ -610,7 +610,7 @@ namespace Gravity.DravoRo
             foreach (var item in message.valueDictionary)
             {
                 var config = gameData.GetKPIConfig(item.Key);
-                if (config.Category != KPICategory.StoryLevel)
+                if (config.Category != KPICategory.Level)
                 {
                     continue;
                 }

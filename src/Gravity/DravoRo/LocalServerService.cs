@@ -77,7 +77,7 @@ namespace Gravity.DravoRo
         int startedStoryLevelID;
         bool storyLevelStarted = false;
         bool endlessLevelStarted = false;
-        LadderTournamentGroup lastLadderGroup = null;
+        LadderTournamentGroup lastLadderGroup;
 
         DateTime startEndlessLevelTime = DateTime.MinValue;
         #endregion
