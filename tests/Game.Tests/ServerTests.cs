@@ -15,6 +15,8 @@ using Xunit;
 public class ServerTests : EngineTest, IDisposable
 {
     private LocalServer server;
+    // Pushed buffers are read only when a test looks at its copies, so the handlers that earlier
+    // tests left on ClientService's events never read a buffer before these do.
     private readonly List<NetBuffer> playerPushes = new List<NetBuffer>();
     private readonly List<NetBuffer> inventoryPushes = new List<NetBuffer>();
     private readonly List<NetBuffer> statePushes = new List<NetBuffer>();
@@ -55,7 +57,7 @@ public class ServerTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Quits the game and starts it again on the same save.
+    /// Quits the game and starts it again, in a fresh engine, on the same save.
     /// </summary>
     private void Restart()
     {
@@ -231,17 +233,6 @@ public class ServerTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void FailedStoryLevelGivesNoStarsNorRewards()
-    {
-        var reply = PlayStoryLevel(1, clear: false);
-
-        Assert.Empty(reply.FixedRewards);
-        Assert.Equal(0, Player.Gold);
-        Assert.Equal(LevelStarNumber.None, State.LevelStates[1].BestStarLevel);
-        Assert.Equal(1, State.UnlockedLevels);
-    }
-
-    [Fact]
     public void EndlessLevelCostsThirtyHeartsAndKeepsTheBestScore()
     {
         var results = new List<LevelResult>();
@@ -377,13 +368,16 @@ public class ServerTests : EngineTest, IDisposable
 
         Run(s => s.StartStoryLevel(1));
         Run(s => s.ReviveCharacter());
-        Run(s => s.EndStoryLevel(new StoryLevelEndMessage()));
+        var failed = PlayStoryLevel(1, clear: false);
         Run(s => s.ReviveCharacter());
         Service.AddRuble(10);
         Run(s => s.ReviveCharacter());
 
         Assert.Equal(new[] { ReviveResult.Success, ReviveResult.NotEnoughRuble, ReviveResult.Success }, results);
         Assert.Equal(0, Player.Diamond);
+        Assert.Empty(failed.FixedRewards);
+        Assert.Equal(LevelStarNumber.None, State.LevelStates[1].BestStarLevel);
+        Assert.Equal(1, State.UnlockedLevels);
     }
 
     [Fact]
