@@ -10,7 +10,6 @@ namespace Gravity.Extension { }
 namespace Gravity.Core.ActionFx { }
 namespace Gravity.Shared.Setting { }
 namespace Gravity.Analytics.Statistics { }
-namespace Gravity.Octagon { }
 namespace Gravity.DravoRo.Model { }
 namespace Gravity.DravoRo.ToolKit.Platform { }
 namespace Gravity.DravoRo.ToolKit.Statistics { }
@@ -28,5 +27,4 @@ namespace ShopSystem { }
 namespace Tanks.TankLerpToolkit { }
 namespace GameProgress { }
 namespace Gameplay { }
-namespace UI.MessageBox { }
 namespace AssetBundles { }
