@@ -6,7 +6,7 @@ using Gravity.DravoRo;
 /// <summary>
 /// Routes pop-up requests to the bundle view model for each package category.
 /// </summary>
-public class PopManager : MonoBehaviour
+public partial class PopManager : MonoBehaviour
 {
     public GameObject popItemObject;
 
