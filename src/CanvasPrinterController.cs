@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Gravity.DravoRo;
 using Gravity.DataBinding;
-using Test.NodeMetadata;
+using static Test.NodeMetadata;
 using Gravity;
 
 public class CanvasPrinterController : BindableMonoBehaviour
@@ -63,9 +63,9 @@ public class CanvasPrinterController : BindableMonoBehaviour
             return;
         }
         
-        if (m.type == MetadataType.NormalLevel)
+        if (m.type == MetadataType.Level)
         {
-            var ld = m.data as LevelData;
+            var ld = m.data as Test.NodeMetadata.LevelData;
             var idc = args.instance.GetComponent<IDataContext>();
             if (idc != null)
             {

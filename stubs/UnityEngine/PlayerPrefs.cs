@@ -26,6 +26,8 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static string GetString(string key) { return Values.TryGetValue(key, out var v) ? v : ""; }
         public static void SetString(string key, string value) { Values[key] = value; }
+        public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
+        public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
 
         public static void Save()
         {

@@ -209,3 +209,11 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 }
+
+namespace UnityEngine
+{
+    // The manifest of a set of asset bundles; no bundle is read here, so it carries nothing.
+    public class AssetBundleManifest : Object
+    {
+    }
+}
