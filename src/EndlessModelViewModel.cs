@@ -228,8 +228,8 @@ public class EndlessModelViewModel : BindableMonoBehaviour
 
         foreach(GameShopPowerUpItemModel item in nestPropList)
         {
-            // Only items whose effect timing is realtime are offered on this panel.
-            if(item.NestPowerUpItemData.effectOpportunity != NestPowerUpOpportunity.realtime) continue;
+            // Only items that take effect as the run begins are offered on this panel.
+            if(item.NestPowerUpItemData.effectOpportunity != EffectOpportunity.GameBegin) continue;
             ConsumePropList.Add(item);
             // A local copy gives each lambda its own item to capture.
             var tempItem = item;

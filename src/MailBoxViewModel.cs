@@ -265,7 +265,7 @@ public class MailBoxViewModel : BindableMonoBehaviour
     }
 
     /// <summary>
-    /// The info box is opened only for plain-text mail that is found in MailItemDic; other content
+    /// The info box is opened only for text mail that is found in MailItemDic; other content
     /// types open nothing here.
     /// </summary>
     private void ParseMailContent(int mailID)
@@ -273,7 +273,7 @@ public class MailBoxViewModel : BindableMonoBehaviour
         MailItemModel mailItem;
         if (gsm.MailItemDic.TryGetValue(mailID, out mailItem))
         {
-            if (mailItem.NestMailMsg.ContentType == MailContentType.PlainText)
+            if (mailItem.NestMailMsg.ContentType == MailContentType.RichText)
             {
                 MessageBoxManager.MessageBoxArgs mailInfoMsgBoxArgs = new MessageBoxManager.MessageBoxArgs();
                 MessageBoxManager.Instance.Open("MailInfoMessageBox", mailInfoMsgBoxArgs);

@@ -498,7 +498,7 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
         {
             // Keeps weapons made for this character type and weapons marked Common. All other
             // entries are left out.
-            if (weaponItemModel.CharacterItemEnum == this.currentCharacter.CharacterType || weaponItemModel.CharacterItemEnum == CharacterType.Common)
+            if (weaponItemModel.CharacterItemEnum == this.currentCharacter.CharacterType || weaponItemModel.CharacterItemEnum == CharacterEnum.None)
             {
                 this.weaponItemList.Add(weaponItemModel);
             }

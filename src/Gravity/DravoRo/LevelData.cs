@@ -28,6 +28,12 @@ namespace Gravity.DravoRo
         public int adviceAttack;
 
         /// <summary>
+        /// Scales the HP and shields of the level's enemies that take the global HP.
+        /// </summary>
+        [DisplayName("敌人强度系数")]
+        public float attackFactor;
+
+        /// <summary>
         /// One KPI for the three stars; one star at TargetValueA, two at B, three at C.
         /// </summary>
         [DisplayName("星级任务类型")]
