@@ -70,7 +70,7 @@ public class GameStateManager : BindableObject
     public Dictionary<int, StarTreasureItemModel> StarTreasureItemDic { get; private set; }
 
     /// <summary>
-    /// VIP 等级列表, in level order from level 0, so a level is also its index.
+    /// VIP 等级列表, in level order.
     /// </summary>
     public ObservableList<VipItemModel> VipItemModelList { get; private set; }
     public Dictionary<int, VipItemModel> VipItemModelDic { get; private set; }
