@@ -44,9 +44,10 @@ public static class Scenes
         Root<PopManager>(m => m.popItemObject = m.gameObject);
         Root<MessageBoxManager>(m =>
         {
-            foreach (var box in new[] { "GameExitMessagebox", "GeneralTextMessagebox", "MaskMessageBox", "SettingMessageBox",
+            foreach (var box in new[] { "GameExitMessagebox", "GeneralTextMessagebox", "MaskMessageBox",
                 "SignInPanel", "MailBoxMessageBox", "StoryModeBeginMessageBox", "CollectRewardMessageBox" })
                 Child(m, box);
+            Child(m, "SettingMessageBox").AddComponent<GameSettingViewModel>();
         });
         Root<ScreenManagerEx>(m => m.startState = "MainMenuPanel");
         Root<ScreenManagerInitState>();
