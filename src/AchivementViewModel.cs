@@ -271,7 +271,7 @@ public class AchivementViewModel : BindableMonoBehaviour
 	}
 
 	private void OnReplyClaimAllAchievementMissionEvent(MissionResult result, RewardReplyMessage reply) {
-		if (result != MissionResult.Succeeded) {
+		if (result != MissionResult.Success) {
 			InstanceManager instanceManager = InstanceManager.Instance;
 			if (instanceManager) {
 				instanceManager.toast.ShowGeneralText(GameDataSet.Instance.GetMissionResultHintText(result));
@@ -288,7 +288,7 @@ public class AchivementViewModel : BindableMonoBehaviour
     }
 
     private void OnReplyClaimArrestMissionEvent(MissionResult result) {
-        if (result != MissionResult.Succeeded) {
+        if (result != MissionResult.Success) {
             return;
         }
         RefreshAchievementMissionView();

@@ -285,7 +285,7 @@ public class AdvertisementViewModel : BindableMonoBehaviour
 		// lookup in GetAdvertisementItem.
 		AdvertisementItemModel itemModel = gsm.AdItemModelDic[item.ItemID];
 
-		if (itemModel.NestState.ItemState != AdItemState.CountDown) {
+		if (itemModel.NestState.ItemState != AdsItemSate.CountDown) {
 			itemModel.EnableCountDown = false;
 			return;
 		}
@@ -310,7 +310,7 @@ public class AdvertisementViewModel : BindableMonoBehaviour
 			Screen.orientation = ScreenOrientation.Portrait;
 		}
 		
-		if (result != ViewAdResult.Succeeded) {
+		if (result != ViewAdResult.Finished) {
 			return;
 		}
 

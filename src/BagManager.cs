@@ -1632,12 +1632,12 @@ public class BagManager : BindableObject, IDataModifier
             // gained (true).
             if (itemData.Currency == CurrencyType.Diamond)
             {
-                AnalyticsManager.Instance.SetCurrencyReward("BuyShopItem", itemData.Price, "BuyShopItemSuccess", diamondBeforeBuy);
-                AnalyticsManager.Instance.CurrencyRecord("Diamond", itemData.Price, diamondBeforeBuy, false);
+                AnalyticsManager.Instance.SetCurrencyReward("BuyShopItem", (double)itemData.Price, "BuyShopItemSuccess", diamondBeforeBuy);
+                AnalyticsManager.Instance.CurrencyRecord("Diamond", (double)itemData.Price, diamondBeforeBuy, false);
             }
             if (itemData.Currency == CurrencyType.Gold)
             {
-                AnalyticsManager.Instance.CurrencyRecord("Gold", itemData.Price, goldBeforeBuy, false);
+                AnalyticsManager.Instance.CurrencyRecord("Gold", (double)itemData.Price, goldBeforeBuy, false);
             }
         }
     }
@@ -1758,9 +1758,9 @@ public class BagManager : BindableObject, IDataModifier
                 continue;
             }
 
-            // Only gold-priced power-ups get a model; other shop types for the same item are
-            // skipped, so each item ID is added once here as long as one gold entry exists for it.
-            if (temp.Value.Type != ShopType.Gold)
+            // Only normal-shop power-ups get a model; other shop types for the same item are
+            // skipped, so each item ID is added once here as long as one normal-shop entry exists for it.
+            if (temp.Value.Type != ShopType.NormalShop)
                 continue;
 
             // Shop entries whose power-up data is missing are skipped instead of throwing.

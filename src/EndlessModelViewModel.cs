@@ -4,7 +4,7 @@ using Gravity.DravoRo;
 using Gravity.DataBinding;
 
 /// <summary>
-/// Endless-mode panel: picks and buys realtime power-ups, then asks the server to start a run and
+/// Endless-mode panel: picks and buys the power-ups that start with the run, then asks the server to start a run and
 /// loads the level after the fly animation.
 /// </summary>
 public class EndlessModelViewModel : BindableMonoBehaviour
@@ -228,8 +228,8 @@ public class EndlessModelViewModel : BindableMonoBehaviour
 
         foreach(GameShopPowerUpItemModel item in nestPropList)
         {
-            // Only items whose effect timing is realtime are offered on this panel.
-            if(item.NestPowerUpItemData.effectOpportunity != NestPowerUpOpportunity.realtime) continue;
+            // Only items whose effect starts with the run are offered on this panel.
+            if(item.NestPowerUpItemData.effectOpportunity != EffectOpportunity.GameBegin) continue;
             ConsumePropList.Add(item);
             // A local copy gives each lambda its own item to capture.
             var tempItem = item;

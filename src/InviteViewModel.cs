@@ -70,7 +70,7 @@ public class InviteViewModel : BindableMonoBehaviour
 
     private void Client_ReplyInviteFriendEvent(FriendResult result)
     {
-        if (result == FriendResult.OK)
+        if (result == FriendResult.Success)
         {
             // The entered ID is cleared only when the invite succeeded; the screen exits either
             // way.

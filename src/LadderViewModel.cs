@@ -376,7 +376,7 @@ public class LadderViewModel : BindableMonoBehaviour
         foreach (Reward reward in curladderMissionData.Rewards)
         {
             rewardItemModel = new RewardItemModel();
-            rewardItemModel.SetRewardItemInfo((GameItemType)reward.ItemType, reward.ItemID, reward.Amount, false);
+            rewardItemModel.SetRewardItemInfo((ItemType)reward.ItemType, reward.ItemID, reward.Amount, false);
             taskReward.Add(rewardItemModel);
         }
         rewardItemModel = null;
@@ -384,7 +384,7 @@ public class LadderViewModel : BindableMonoBehaviour
         foreach (Reward reward in curladderRewardData.Rewards)
         {
             rewardItemModel = new RewardItemModel();
-            rewardItemModel.SetRewardItemInfo((GameItemType)reward.ItemType, reward.ItemID, reward.Amount, false);
+            rewardItemModel.SetRewardItemInfo((ItemType)reward.ItemType, reward.ItemID, reward.Amount, false);
             ladderRewardList.Add(rewardItemModel);
         }
         if (group != LadderTournamentGroup.Ace)

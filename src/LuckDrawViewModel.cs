@@ -406,8 +406,8 @@ public class LuckDrawViewModel : BindableMonoBehaviour {
             advanceGachabox.UpdateCountDown();
         }
 
-        // againTimer stays null until the first open, so redraw stays blocked until then.
-        if (againTimer != null) {
+        // againTimer has no duration until the first open, so redraw stays blocked until then.
+        if (againTimer.Duration > 0) {
             againTimer.Update();
             if (againTimer.IsEnd) {
                 canAgain = true;

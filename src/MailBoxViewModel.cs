@@ -273,7 +273,7 @@ public class MailBoxViewModel : BindableMonoBehaviour
         MailItemModel mailItem;
         if (gsm.MailItemDic.TryGetValue(mailID, out mailItem))
         {
-            if (mailItem.NestMailMsg.ContentType == MailContentType.PlainText)
+            if (mailItem.NestMailMsg.ContentType == MailContentType.RichText)
             {
                 MessageBoxManager.MessageBoxArgs mailInfoMsgBoxArgs = new MessageBoxManager.MessageBoxArgs();
                 MessageBoxManager.Instance.Open("MailInfoMessageBox", mailInfoMsgBoxArgs);

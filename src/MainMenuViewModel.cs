@@ -70,7 +70,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             LevelState levelState;
             if (state.LevelStates.TryGetValue(state.UnlockedLevels, out levelState))
             {
-                return levelState.BestStarLevel != StarLevelType.None ? Mathf.Max(0, state.UnlockedLevels) : Mathf.Max(0, state.UnlockedLevels - 1);
+                return levelState.BestStarLevel != LevelStarNumber.None ? Mathf.Max(0, state.UnlockedLevels) : Mathf.Max(0, state.UnlockedLevels - 1);
             }
             return Mathf.Max(0, state.UnlockedLevels - 1);
         }

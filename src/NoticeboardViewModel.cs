@@ -111,7 +111,7 @@ public class NoticeboardViewModel : BindableMonoBehaviour
         {
             return;
         }
-        if (msg.contentType == NoticeboardContentType.PlainText)
+        if (msg.contentType == NoticeboardContentType.RichText)
         {
             Title = msg.title;
             Content = msg.content;

@@ -289,7 +289,7 @@ public class PlayerChangeAvaterViewModel : BindableMonoBehaviour
     /// </summary>
     private void Instance_ReplySetUserIconEvent(AccountResult result)
     {
-        if (AccountResult.OK == result)
+        if (AccountResult.Success == result)
         {
             this.SetNewUserIconSuccess();
         }
@@ -308,7 +308,7 @@ public class PlayerChangeAvaterViewModel : BindableMonoBehaviour
         // Resets the edit box to the stored name on every reply. After success this is the new
         // name, after failure the old one.
         this.NewName = PlayerCharacter.Instance.PlayerName;
-        if (AccountResult.OK != result)
+        if (AccountResult.Success != result)
         {
             InstanceManager instance = InstanceManager.Instance;
             if (instance)

@@ -228,7 +228,7 @@ public class PutQuestionViewModel : BindableMonoBehaviour
 
     void OnReplyGetQuestionOtherRewardsEvent(PutQuestionResult result, QuestionRewardReplyMessage replyMsg)
     {
-        if (result != PutQuestionResult.Result_OK)
+        if (result != PutQuestionResult.Success)
         {
             return;
         }
@@ -243,7 +243,7 @@ public class PutQuestionViewModel : BindableMonoBehaviour
     void OnReplyClaimQuestionRewardEvent(PutQuestionResult result, QuestionRewardReplyMessage replyMsg)
     {
         PaymentFormat = string.Empty;
-        if (result == PutQuestionResult.Result_OK)
+        if (result == PutQuestionResult.Success)
         {
             // Both branches set the same next state: ClaimExtra while flips remain, else
             // ClaimSuccess, which starts the fly and reveal sequence.
@@ -287,7 +287,7 @@ public class PutQuestionViewModel : BindableMonoBehaviour
 
     void OnReplyGetQuestionItemEvent(PutQuestionResult result, QuestionRewardReplyMessage replyMsg)
     {
-        if (result != PutQuestionResult.Result_OK)
+        if (result != PutQuestionResult.Success)
         {
             return;
         }

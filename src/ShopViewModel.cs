@@ -164,8 +164,8 @@ public class ShopViewModel : BindableMonoBehaviour
                     break;
                 default:
 
-                    // Owned promo bundles are left out, so a bought offer is not listed again.
-                    if (package.ItemShopType == ShopCategory.PromoOffer && package.IsOwnPackage == false)
+                    // Owned special-offer bundles are left out, so a bought offer is not listed again.
+                    if (package.NestedShopItemData.Category == ShopCategory.SpecialItem && package.IsOwnPackage == false)
                     {
                         shopPackageItemList.Add(package);
                     }
@@ -262,7 +262,7 @@ public class ShopViewModel : BindableMonoBehaviour
 
         foreach (KeyValuePair<int, ShopItemData> pair in shopDataSet)
         {
-            if (pair.Value.Type != ShopType.Items)
+            if (pair.Value.Type != ShopType.NormalShop)
             {
                 continue;
             }
@@ -277,7 +277,7 @@ public class ShopViewModel : BindableMonoBehaviour
                 currentCurrencyItem = GameDataSet.Instance.GetCurrencyItemData(pair.Value.ItemRef.ItemID);
                 // Currency shop entries must point at existing currency data; a missing one would
                 // fail here.
-                if (currentCurrencyItem.CurrencyType == CurrencyType.Coin)
+                if (currentCurrencyItem.CurrencyType == CurrencyType.Gold)
                 {
                     model = new GameShopCurrencyItemModel(pair.Key, pair.Value, currentCurrencyItem);
                     shopCoinItemList.Add(model);

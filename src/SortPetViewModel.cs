@@ -113,7 +113,7 @@ public class SortPetViewModel : BindableMonoBehaviour
             PlayerMessage playerMessage = PlayerCharacter.Instance.PlayerMsg;
             if (!string.IsNullOrEmpty(playerMessage.SelectedPet))
             {
-                return DravoRo.GameDataSet.Instance.GetPetItemData(playerMessage.SelectedPet).IconName;
+                return Gravity.DravoRo.GameDataSet.Instance.GetPetItemData(playerMessage.SelectedPet).IconName;
             }
             return string.Empty;
         }
@@ -126,7 +126,7 @@ public class SortPetViewModel : BindableMonoBehaviour
             PlayerMessage playerMessage = PlayerCharacter.Instance.PlayerMsg;
             if (!string.IsNullOrEmpty(playerMessage.SecondSelectedPet))
             {
-                return DravoRo.GameDataSet.Instance.GetPetItemData(playerMessage.SecondSelectedPet).IconName;
+                return Gravity.DravoRo.GameDataSet.Instance.GetPetItemData(playerMessage.SecondSelectedPet).IconName;
             }
             return string.Empty;
         }

@@ -123,8 +123,8 @@ public class SplashSceneController : BindableMonoBehaviour
 
         foreach (var action in actions)
         {
-            // Only All and Test entries run; filtered entries take no time in the schedule.
-            if (action.platformFilter != PlatformType.All
+            // Only unfiltered (None) and Test entries run; filtered entries take no time in the schedule.
+            if (action.platformFilter != PlatformType.None
                 && action.platformFilter != PlatformType.Test)
                 continue;
 
@@ -197,7 +197,7 @@ public class SplashSceneController : BindableMonoBehaviour
     public class Action
     {
         public float duration;
-        public PlatformType platformFilter = PlatformType.All;
+        public PlatformType platformFilter = PlatformType.None;
 
         public Function function;
         public string stringValue;

@@ -437,7 +437,7 @@ public class TimeGachaboxModel : BindableObject
     }
 
     /// <summary>
-    /// Collect boxes show a red point when held and not counting down; endless boxes whenever not
+    /// Collect boxes show a red point when held and not counting down; free boxes whenever not
     /// counting down; other types only when the reward can be taken.
     /// </summary>
     private void CheckRedPoint()
@@ -453,7 +453,7 @@ public class TimeGachaboxModel : BindableObject
                 RedPointUtility.RemoveItem(BaseNodeType.TimeGachaboxItem, this);
             }
         }
-        else if (nestConfig.type == TimeGachaboxType.EndlessGachabox)
+        else if (nestConfig.type == TimeGachaboxType.FreeGachabox)
         {
             if (IsCountdown)
             {

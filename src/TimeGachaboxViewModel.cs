@@ -259,7 +259,7 @@ public class TimeGachaboxViewModel : BindableMonoBehaviour
 
     void OnReplyClaimTimeGachaboxEvent(GachaboxResult result, TimeGachaboxReplyMessage replyMsg)
     {
-        if (result != GachaboxResult.OK)
+        if (result != GachaboxResult.Success)
         {
             return;
         }
@@ -328,7 +328,7 @@ public class TimeGachaboxViewModel : BindableMonoBehaviour
     /// <param name="replyMsg"></param>
     void OnReplyViewAdEvent(ViewAdResult result, ViewAdReplyMessage replyMsg)
     {
-        if (result != ViewAdResult.OK)
+        if (result != ViewAdResult.Finished)
         {
             return;
         }
@@ -358,7 +358,7 @@ public class TimeGachaboxViewModel : BindableMonoBehaviour
     /// <param name="itemID"></param>
     void OnReplyPayTimeGachaboxEvent(GachaboxResult result, int itemID)
     {
-        if (result != GachaboxResult.OK)
+        if (result != GachaboxResult.Success)
         {
             return;
         }
@@ -377,7 +377,7 @@ public class TimeGachaboxViewModel : BindableMonoBehaviour
 
     void OnReplyStartTimeGachaboxCountdownEvent(GachaboxResult result, int itemID)
     {
-        if (result != GachaboxResult.OK)
+        if (result != GachaboxResult.Success)
         {
             ScreenStates.PopGachaboxResultMessagebox(result);
         }
@@ -457,7 +457,7 @@ public class TimeGachaboxViewModel : BindableMonoBehaviour
 
         // Adds this reward to the running count, so a later entry with the same ID shows a
         // pre-owned value that includes it. Invalid item types are not added.
-        if (gachaboxRewardItem.ItemType != ItemTypes.InvalidInvalidItemType)
+        if (gachaboxRewardItem.ItemType != ItemType.None)
         {
             gachaboxItemsCount[entry.ItemID] += entry.Amount;
         }

@@ -32,7 +32,7 @@ public class ToastItem : MonoBehaviour
     {
         // Starts invisible until the alpha curve is applied.
         canvasGroup.alpha = 0;
-        if (timer != null)
+        if (timer.Duration > 0)
         {
             timer.Reset();
         }

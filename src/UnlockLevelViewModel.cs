@@ -138,7 +138,7 @@ public class UnlockLevelViewModel : BindableMonoBehaviour
         {
             LevelState lastLevelState = null;
             if (!stateMsg.LevelStates.TryGetValue(previousLevel, out lastLevelState)) { return false; }
-            if (lastLevelState.BestStarLevel == LevelStarLevel.StarNone) { return false; }
+            if (lastLevelState.BestStarLevel == LevelStarNumber.None) { return false; }
         }
 
         return true;

@@ -496,9 +496,9 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
         this.weaponItemList.Clear();
         foreach (WeaponItemModel weaponItemModel in this.bgm.WeaponItemList)
         {
-            // Keeps weapons made for this character type and weapons marked Common. All other
+            // Keeps weapons made for this character type and weapons for no character (None). All other
             // entries are left out.
-            if (weaponItemModel.CharacterItemEnum == this.currentCharacter.CharacterType || weaponItemModel.CharacterItemEnum == CharacterType.Common)
+            if (weaponItemModel.CharacterItemEnum == this.currentCharacter.CharacterType || weaponItemModel.CharacterItemEnum == CharacterEnum.None)
             {
                 this.weaponItemList.Add(weaponItemModel);
             }

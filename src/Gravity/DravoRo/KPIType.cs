@@ -375,5 +375,9 @@ namespace Gravity.DravoRo
         /// </summary>
         [EnumDescription("购买指定额度的钻石礼包")]
         BuyPackageCount,
+        /// <summary>
+        /// Not a KPI: the end of the types an endless run reports; EndlessStatisticViewModel stops there.
+        /// </summary>
+        EndlessLevelEndBegin,
     }
 }

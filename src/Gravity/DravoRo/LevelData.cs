@@ -28,6 +28,12 @@ namespace Gravity.DravoRo
         public int adviceAttack;
 
         /// <summary>
+        /// Scales the enemies' HP and shields in this level (1 keeps them as configured).
+        /// </summary>
+        [DisplayName("敌人强度系数")]
+        public float attackFactor;
+
+        /// <summary>
         /// One KPI for the three stars; one star at TargetValueA, two at B, three at C.
         /// </summary>
         [DisplayName("星级任务类型")]
