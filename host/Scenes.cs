@@ -2,6 +2,7 @@
 // objects that scene holds (the game's components on them), created when the game loads the scene.
 using System;
 using System.Collections.Generic;
+using Gravity.DataBinding;
 using UnityEngine;
 
 public static class Scenes
@@ -11,7 +12,14 @@ public static class Scenes
 
     private static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
     {
-        { First, () => { } },
+        { First, () => new GameObject("LocalServerController").AddComponent<LocalServerController>() },
+        { "SceneLoader", () =>
+            {
+                var loader = new GameObject("SceneLoader");
+                loader.AddComponent<BindingManager>();
+                loader.AddComponent<SceneLoader>();
+            }
+        },
     };
 
     public static void Build(string name)

@@ -2,6 +2,7 @@
 // from an empty engine and an empty save folder.
 using System;
 using System.IO;
+using Gravity.DravoRo;
 using UnityEngine;
 using Xunit;
 
@@ -15,7 +16,37 @@ public abstract class EngineTest : IDisposable
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        ResetEngine();
+    }
+
+    /// <summary>
+    /// Empties the engine and leaves the process as a fresh one has it: the client's data holders
+    /// (PlayerCharacter, BagManager, GameStateManager) live as long as the process and stay subscribed
+    /// to ClientService, so they let go first, while the GameDataManager that set them up still stands;
+    /// and NetworkCore holds none of ClientNetworkService's handlers.
+    /// </summary>
+    protected static void ResetEngine()
+    {
+        if (UnityEngine.Object.FindObjectOfType<GameDataManager>())
+        {
+            PlayerCharacter.Instance.ClearInstance();
+            GameStateManager.Instance.CleanInstance();
+        }
         EngineHost.Reset();
+        ForgetNetworkHandlers();
+    }
+
+    /// <summary>
+    /// NetworkCore's handler table lives as long as the process, and holds none of
+    /// ClientNetworkService's handlers until LocalServer.Init adds them.
+    /// </summary>
+    protected static void ForgetNetworkHandlers()
+    {
+        var handlers = NetworkCore.Instance.Handlers;
+        foreach (ClientNetworkServiceMsgType id in Enum.GetValues(typeof(ClientNetworkServiceMsgType)))
+        {
+            if (handlers.GetHandler((ushort)id) != null) handlers.UnregisterHandler((ushort)id);
+        }
     }
 
     protected static void RunFrames(int count)
@@ -25,7 +56,7 @@ public abstract class EngineTest : IDisposable
 
     public void Dispose()
     {
-        EngineHost.Reset();
+        ResetEngine();
         if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
     }
 }

@@ -33,18 +33,13 @@ public class ServerTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Starts the server as a fresh process does: NetworkCore's handler table lives as long as the
-    /// process, and holds none of ClientNetworkService's handlers until Init adds them.
+    /// Starts the server as a fresh process does.
     /// </summary>
     private void Start()
     {
         // The start makes sure the payment manager exists before the server starts.
         new GameObject("ServiceProviderManager").AddComponent<ServiceProviderManager>();
-        var handlers = NetworkCore.Instance.Handlers;
-        foreach (ClientNetworkServiceMsgType id in Enum.GetValues(typeof(ClientNetworkServiceMsgType)))
-        {
-            if (handlers.GetHandler((ushort)id) != null) handlers.UnregisterHandler((ushort)id);
-        }
+        ForgetNetworkHandlers();
         player = new PlayerMessage();
         inventory = new InventoryMessage();
         state = new StateMessage();

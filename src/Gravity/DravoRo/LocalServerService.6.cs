@@ -846,9 +846,11 @@ namespace Gravity.DravoRo
             SaveState();
             SaveInventory();
 
+            // The inventory goes first: the client equips the selected character's weapon from it
+            // when the player's selection arrives.
+            SyncInventory();
             SyncPlayer();
             SyncState();
-            SyncInventory();
         }
 
         public void EndGame()
