@@ -12,7 +12,14 @@ public static class Scenes
 
     private static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
     {
-        { First, () => { } },
+        { First, () => new GameObject("LocalServerController").AddComponent<LocalServerController>() },
+        { "SceneLoader", () =>
+            {
+                var loader = new GameObject("SceneLoader");
+                loader.AddComponent<BindingManager>();
+                loader.AddComponent<SceneLoader>();
+            }
+        },
         { "MainMenu", MainMenu },
     };
 

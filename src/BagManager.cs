@@ -1632,12 +1632,12 @@ public class BagManager : BindableObject, IDataModifier
             // gained (true).
             if (itemData.Currency == CurrencyType.Diamond)
             {
-                AnalyticsManager.Instance.SetCurrencyReward("BuyShopItem", itemData.IntPrice, "BuyShopItemSuccess", diamondBeforeBuy);
-                AnalyticsManager.Instance.CurrencyRecord("Diamond", itemData.IntPrice, diamondBeforeBuy, false);
+                AnalyticsManager.Instance.SetCurrencyReward("BuyShopItem", (double)itemData.Price, "BuyShopItemSuccess", diamondBeforeBuy);
+                AnalyticsManager.Instance.CurrencyRecord("Diamond", (double)itemData.Price, diamondBeforeBuy, false);
             }
             if (itemData.Currency == CurrencyType.Gold)
             {
-                AnalyticsManager.Instance.CurrencyRecord("Gold", itemData.IntPrice, goldBeforeBuy, false);
+                AnalyticsManager.Instance.CurrencyRecord("Gold", (double)itemData.Price, goldBeforeBuy, false);
             }
         }
     }
@@ -1759,7 +1759,7 @@ public class BagManager : BindableObject, IDataModifier
             }
 
             // Only normal-shop power-ups get a model; other shop types for the same item are
-            // skipped, so each item ID is added once here as long as one such entry exists for it.
+            // skipped, so each item ID is added once here as long as one normal-shop entry exists for it.
             if (temp.Value.Type != ShopType.NormalShop)
                 continue;
 

@@ -164,8 +164,8 @@ public class ShopViewModel : BindableMonoBehaviour
                     break;
                 default:
 
-                    // Owned bundles are left out, so a bought offer is not listed again.
-                    if (package.ItemShopType == ShopType.NormalShop && package.IsOwnPackage == false)
+                    // Owned special-offer bundles are left out, so a bought offer is not listed again.
+                    if (package.NestedShopItemData.Category == ShopCategory.SpecialItem && package.IsOwnPackage == false)
                     {
                         shopPackageItemList.Add(package);
                     }

@@ -1,10 +1,11 @@
-// UICondition: the two states of a UI condition that a view switches on, such as whether an item can be
-// equipped.
+/// <summary>
+/// Whether a UI condition is met, as an int index for the views that switch on it.
+/// </summary>
 public static class UICondition
 {
     public enum SatisfyCondition
     {
+        True,
         False,
-        True
     }
 }

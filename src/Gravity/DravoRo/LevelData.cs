@@ -28,7 +28,7 @@ namespace Gravity.DravoRo
         public int adviceAttack;
 
         /// <summary>
-        /// Scales the HP and shields of the level's enemies that take the global HP.
+        /// Scales the enemies' HP and shields in this level (1 keeps them as configured).
         /// </summary>
         [DisplayName("敌人强度系数")]
         public float attackFactor;
