@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Gravity.DataBinding;
+using Gravity.DravoRo;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +12,32 @@ public class ScreenTests : EngineTest
         child.transform.SetParent(parent.transform);
         child.SetActive(false);
         return child;
+    }
+
+    private class Header
+    {
+        public long Gold { get; set; }
+        public string Hearts { get; set; }
+    }
+
+    [Fact]
+    public void AStartEndsOnTheMainMenuPanelShowingThePlayersGoldAndHearts()
+    {
+        Program.Start();
+        RunFrames(10);
+        Assert.Equal("MainMenuPanel", ScreenManagerEx.Instance.GetPeekStateName());
+
+        // A header view bound to the player's data that the main menu registers.
+        var header = new Header();
+        var context = new GameObject("Header").AddComponent<DataContext>();
+        context.sourceName = "PlayerInfo";
+        context.AddBinding(new Binding("Gold", header, "Gold"));
+        context.AddBinding(new Binding("StaminaString", header, "Hearts"));
+        ClientService.Instance.ServerService.ClaimDailyReward();
+        RunFrames(2);
+
+        Assert.Equal(100, header.Gold);
+        Assert.Equal("30/30", header.Hearts);
     }
 
     [Fact]
