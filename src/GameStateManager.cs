@@ -127,6 +127,7 @@ public class GameStateManager : BindableObject
     {
         var dataSet = GameDataSet.Instance;
         stateMsg = new StateMessage();
+        NewUnlockPageNode = null;
 
         LevelNodeList = new ObservableList<LevelNodeInfo>();
         LevelNodeDic = new Dictionary<int, LevelNodeInfo>();
