@@ -14,6 +14,22 @@ namespace UnityEngine
         /// <summary>Builds the root objects of the named scene; set by the host.</summary>
         public static Action<string> SceneBuilder;
 
+        /// <summary>
+        /// Puts a blank placeholder where the game loads a prefab or asset that is not in the repository
+        /// and a job needs it: Resources.Load of that path answers it. A prefab is built inactive, so that
+        /// its scripts do not wake; here it leaves the scene and becomes active, as an asset is, and
+        /// Instantiate wakes its copies.
+        /// </summary>
+        public static void AddResource(string path, Object asset)
+        {
+            if (asset is GameObject prefab)
+            {
+                Walk(prefab, go => s_GameObjects.Remove(go));
+                prefab.m_ActiveSelf = true;
+            }
+            Resources.s_Placed[path] = asset;
+        }
+
         /// <summary>True once the game has called Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -70,6 +86,7 @@ namespace UnityEngine
             s_DestroyQueue.Clear();
             s_PendingScene = null;
             s_PendingOperation = null;
+            Resources.s_Placed.Clear();
             s_ActiveScene = "";
             s_Frame = 0;
             QuitRequested = false;

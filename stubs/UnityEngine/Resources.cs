@@ -1,5 +1,6 @@
 // Engine stand-in: Resources reads text assets from the Resources folder beside the program. No prefab
-// or art ships, so those load as null.
+// or art ships, so those load as null, unless the host has put a blank placeholder at that path
+// (EngineHost.AddResource) because a job needs the object.
 using System;
 using System.IO;
 
@@ -14,8 +15,11 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
+        internal static readonly System.Collections.Generic.Dictionary<string, Object> s_Placed = new System.Collections.Generic.Dictionary<string, Object>();
+
         private static Object Load(string path, Type type)
         {
+            if (s_Placed.TryGetValue(path, out var placed)) return type.IsInstanceOfType(placed) ? placed : null;
             if (type != typeof(TextAsset) && type != typeof(Object)) return null;
             string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             foreach (var ext in TextExtensions)
