@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using Gravity.DataBinding;
+using Gravity.DravoRo;
 using UnityEngine;
 
 public static class Scenes
@@ -30,9 +31,10 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The main menu: its managers, the view models the code reaches through them, and the dialogs it
-    /// opens by name. The screen manager comes after the view models, so theirs are the first starts
-    /// and the start state it enters finds their state events.
+    /// The main menu: its managers, the 3D previews, the view models the code reaches through them, the
+    /// panels of the screen manager's states and the dialogs it opens by name. The screen manager comes
+    /// after the view models, so theirs are the first starts and the start state it enters finds their
+    /// state events.
     /// </summary>
     private static void MainMenu()
     {
@@ -45,19 +47,169 @@ public static class Scenes
         Root<MainMenuEffectManager>();
         Root<GameMainMenuModelManager>();
         Root<CameraEffectManager>(m => m.cameraPivot = Child(m, "CameraPivot", true).transform);
-        var toast = Root<ToastViewModel>();
-        var mainMenu = Root<MainMenuViewModel>();
-        Root<InstanceManager>(m => { m.mainMenu = mainMenu; m.toast = toast; });
-        Root<PopManager>(m => m.popItemObject = m.gameObject);
+        Previews();
+        Root<RedPointManager>();
+        Root<PlayerViewModel>(); Root<FightingViewModel>(); Root<AdvertisementViewModel>(); Root<WeaponEvolveViewModel>();
+        Root<RunesViewModel>(); Root<ChoosePetViewModel>(); Root<LuckDrawViewModel>(); Root<CustomizationViewModel>();
+        Root<ImprintViewModel>(); Root<GrothUpViewModel>(); Root<SkillUnlockViewModel>(); Root<LevelBeginViewModel>();
+        Root<UnlockLevelViewModel>(); Root<EndlessModelViewModel>(); Root<LadderGroupUpViewModel>();
+        Root<TimerDropsViewModel>(); Root<MissionViewModel>(); Root<AchivementViewModel>(); Root<SignInViewModel>();
+        Root<MailBoxViewModel>(); Root<NoticeboardViewModel>(); Root<FriendViewModel>(); Root<InviteViewModel>();
+        Root<PlayerDetailInfoViewModel>(); Root<PlayerChangeAvaterViewModel>(); Root<PutQuestionViewModel>(); Root<VIPViewModel>();
+        Root<QuickPaymentViewModel>(); Root<TextPopUpViewModel>();
+        Root<TimeGachaboxViewModel>(m =>
+        {
+            m.normalController = Child(m, "NormalTimeGachabox").AddComponent<TimeGachaboxController>();
+            m.middleController = Child(m, "MiddleTimeGachabox").AddComponent<TimeGachaboxController>();
+            m.advancecontroller = Child(m, "AdvanceTimeGachabox").AddComponent<TimeGachaboxController>();
+        });
+        Root<InstanceManager>(m =>
+        {
+            m.shopViewModel = Root<ShopViewModel>();
+            m.mainMenu = Root<MainMenuViewModel>();
+            m.roleViewModel = Root<RoleViewModel>();
+            m.weaponViewModel = Root<WeaponViewModel>();
+            m.levelNode = Root<LevelNodeViewModel>();
+            m.starTreasureViewModel = Root<StarTreasureViewModel>();
+            m.collectFragment = Root<CollectFragmentViewModel>();
+            m.collectReward = Root<CollectRewardViewModel>();
+            m.ruleViewModel = Root<RuleViewModel>();
+            m.generalReward = Root<GeneralRewardPopViewModel>();
+            m.itemInfoViewModel = Root<ItemInfoViewModel>();
+            m.toast = Root<ToastViewModel>();
+            m.ladderViewModel = Root<LadderViewModel>();
+            m.relay = Root<CharacterRelayViewModel>();
+            m.sortPet = Root<SortPetViewModel>();
+            m.petSlotA = Root<PetBuilder>(b => b.rootNode = b.transform);
+            m.petSlotB = Root<PetBuilder>(b => b.rootNode = b.transform);
+            m.eventSystem = Child(m, "EventSystem", true);
+        });
+        // The pop-up bundles sit on the pop manager's object, one for each package category the code pops.
+        Root<PopManager>(m =>
+        {
+            m.popItemObject = m.gameObject;
+            Bundle<SmallDiamondBundleViewModel>(m, PackageCategoryFlag.LitteDiamondBundle);
+            Bundle<BigDiamondBundleViewModel>(m, PackageCategoryFlag.BigDiamondBundle);
+            Bundle<HugeDiamondBundleViewModel>(m, PackageCategoryFlag.HugeDiamondBundle);
+            Bundle<CoinBundleViewModel>(m, PackageCategoryFlag.CoinLuckyBundle);
+            Bundle<SXBBundleViewModel>(m, PackageCategoryFlag.SIBCharacterBundle);
+            Bundle<YQHBundleViewModel>(m, PackageCategoryFlag.YQHCharacterBundle);
+            Bundle<ZWJBundleViewModel>(m, PackageCategoryFlag.ZWJCharacterBundle);
+            Bundle<PetBundleViewModel>(m, PackageCategoryFlag.SPetBundle);
+            Bundle<NewPlayerBundleViewModel>(m, PackageCategoryFlag.NewPlayerBundle);
+            Bundle<FragmentBundleViewModel>(m, PackageCategoryFlag.FragmentBundle);
+            Bundle<VIPBundleViewModel>(m, PackageCategoryFlag.VIPBundle);
+        });
         Root<MessageBoxManager>(m =>
         {
-            foreach (var box in new[] { "GameExitMessagebox", "GeneralTextMessagebox", "MaskMessageBox",
-                "SignInPanel", "MailBoxMessageBox", "StoryModeBeginMessageBox", "CollectRewardMessageBox" })
+            foreach (var box in new[] { "GameExitMessagebox", "GeneralTextMessagebox", "MaskMessageBox", "NetworkMessageBox",
+                "OfflineMessagebox", "SignInPanel", "VIPPanel", "MailBoxMessageBox", "MailInfoMessageBox", "FeedbackMessageBox",
+                "StoryModeBeginMessageBox", "StarDropsMessageBox", "CollectRewardMessageBox", "CollectFragmentMessageBox",
+                "CollectionMessageBox", "ItemInfoMessageBox", "RuleMessageBox", "RelayMessageBox", "SortPetMessageBox",
+                "PetGachaboxMessageBox", "TimeGachaBoxMessageBox", "SellItemMessageBox", "WeaponRunesMessageBox",
+                "PlayerInfoMessageBox", "QuestionMessagebox", "CurrencyMessageBox", "LadderToEndlessMessageBox",
+                "LadderUpMessageBox", "RankMessageBox", UI.MessageBox.MessageBoxName.SkillPreviewMessageBox })
                 Child(m, box);
+            foreach (var bundle in PopManager.Instance.popItemObject.GetComponents<BaseBundleViewModel>())
+                Child(m, bundle.messageboxName);
             Child(m, "SettingMessageBox").AddComponent<GameSettingViewModel>();
         });
-        Root<ScreenManagerEx>(m => m.startState = "MainMenuPanel");
+        Root<ScreenManagerEx>(m =>
+        {
+            m.startState = "MainMenuPanel";
+            foreach (var panel in new[] { "MainMenuPanel", "RoleMenuPanel", "WeaponMenuPanel", "WeaponEvolvePanel", "PetPanel",
+                "LuckDrawPanel", "AvatarPanel", "ImprintPanel", "MissionPanel", "AchievementPanel", "GameStoryPanel",
+                "TimerDropsPanel", "EndlessPanel", "RankPanel", "ShopPanel", "VIPPanel" })
+                Child(m, panel);
+        });
         Root<ScreenManagerInitState>();
+    }
+
+    /// <summary>
+    /// The menu's 3D previews: the dressing-room character with its two builders, pet and weapon points,
+    /// and the new-item preview; their model prefabs, which the repository lacks, are blank stand-ins.
+    /// </summary>
+    private static void Previews()
+    {
+        var bag = BagManager.Instance;
+        foreach (var c in bag.CharacterItemList)
+        {
+            Blank("Head/" + c.NestCharacterItemData.HeadAssetName);
+            Blank("Feet/" + c.NestCharacterItemData.ShoesAssetName);
+        }
+        foreach (var a in bag.AccessoryItemDic.Values)
+            Blank(new[] { "Body/", "Hat/", "Bag/", "Feet/" }[(int)a.AccessoryType] + a.AssetName);
+        foreach (var w in bag.WeaponItemList)
+            foreach (var folder in w.IsDoubleHand ? new[] { "WeaponSR/", "WeaponSL/" } : new[] { "WeaponDR/" })
+                Blank(folder + w.AssetName, go => go.AddComponent<WeaponConfig>().centerPoint = go.transform);
+        foreach (var p in bag.PetItemList)
+            Blank("Pet/" + p.AssetName);
+
+        var all = new List<CharacterElementType>((CharacterElementType[])Enum.GetValues(typeof(CharacterElementType)));
+        Root<CharacterCustomManager>(m =>
+        {
+            m.configs = new[]
+            {
+                new CharacterCustomManager.CustomizationConfig { position = CustomizationPosition.Body },
+                new CharacterCustomManager.CustomizationConfig { position = CustomizationPosition.Weapon, prefabPath = "WeaponSR/" },
+            };
+            m.groupConfigs = Array.ConvertAll((CustomizationGroup[])Enum.GetValues(typeof(CustomizationGroup)),
+                group => new CharacterCustomManager.GroupConfig { group = group, positionConfig = all });
+            m.characterBuilder = Builder();
+            m.femaleCharacterBuilder = Builder();
+            m.animatorController = m.gameObject.AddComponent<CharacterAnimatorController>();
+            m.characterModelPoint = Child(Child(m, "Character", true).transform, "ModelPoint", true).transform;
+            m.petModelPoint = Child(m, "PetModelPoint", true).transform;
+            m.leftPetPoint = Child(m, "LeftPetPoint", true);
+            m.rightPetPoint = Child(m, "RightPetPoint", true);
+            m.selectPetPoint = Child(m, "SelectPetPoint");
+            m.weaponOldPoint = Child(m, "WeaponOldPoint").transform;
+            m.weaponNewPoint = Child(m, "WeaponNewPoint").transform;
+            m.weaponMaxPoint = Child(m, "WeaponMaxPoint").transform;
+            m.weaponOldRotatePoint = Child(m, "WeaponOldRotatePoint", true);
+            m.weaponNewRotatePoint = Child(m, "WeaponNewRotatePoint", true);
+            m.weaponMaxRotatePoint = Child(m, "WeaponMaxRotatePoint", true);
+        });
+        Root<PopCharacterController>(m =>
+        {
+            m.characterBuilder = Builder();
+            m.womanCharacterBuilder = Builder();
+            m.accessoryBuilder = Builder();
+            m.accessoryFemaleBuilder = Builder();
+            m.petModelObjs.rootPoint = Child(m, "Pet", true).transform;
+            m.weaponModelObjs.rootPoint = Child(m, "Weapon", true).transform;
+            m.weaponModelObjs.centerPoint = Child(m.weaponModelObjs.rootPoint, "Center", true).transform;
+            m.accessoryModelObjs.rootPoint = Child(m, "Accessory", true).transform;
+        });
+    }
+
+    /// <summary>A character builder whose parts load under its own object.</summary>
+    private static CharacterBuilder Builder()
+    {
+        return Root<CharacterBuilder>(b =>
+        {
+            b.rootNode = b.transform;
+            b.modelNode = Child(b, "Model", true).transform;
+            b.combinedNode = Child(b, "Combined", true).transform;
+            foreach (var node in new[] { "HatNode", "BagNode", "WeaponSR", "WeaponSL", "WeaponDR" })
+                b.nodeConfigs.Add(new CharacterBuilder.NodeConfig { name = node, node = Child(b, node, true).transform });
+        });
+    }
+
+    /// <summary>A blank prefab that Resources.Load answers at that path.</summary>
+    private static void Blank(string path, Action<GameObject> setup = null)
+    {
+        var prefab = new GameObject(path.Substring(path.IndexOf('/') + 1));
+        prefab.SetActive(false);
+        setup?.Invoke(prefab);
+        EngineHost.AddResource(path, prefab);
+    }
+
+    private static void Bundle<T>(PopManager manager, PackageCategoryFlag category) where T : BaseBundleViewModel
+    {
+        var bundle = manager.gameObject.AddComponent<T>();
+        bundle.packageCategory = category;
+        bundle.messageboxName = typeof(T).Name.Replace("ViewModel", "MessageBox");
     }
 
     /// <summary>

@@ -2,6 +2,7 @@
 // from an empty engine and an empty save folder.
 using System;
 using System.IO;
+using System.Reflection;
 using Gravity.DravoRo;
 using UnityEngine;
 using Xunit;
@@ -29,11 +30,29 @@ public abstract class EngineTest : IDisposable
     {
         if (UnityEngine.Object.FindObjectOfType<GameDataManager>())
         {
+            // The scene is left first, as loading another would leave it, so its screens let go of
+            // the holders while they stand.
+            EngineHost.SceneBuilder = null;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("");
+            EngineHost.Frame();
             PlayerCharacter.Instance.ClearInstance();
             GameStateManager.Instance.CleanInstance();
         }
         EngineHost.Reset();
         ForgetNetworkHandlers();
+        ForgetClientHandlers();
+    }
+
+    /// <summary>
+    /// ClientService lives as long as the process: a screen that a test leaves on an entered panel
+    /// stays subscribed to its replies, of which a fresh process's ClientService has none.
+    /// </summary>
+    private static void ForgetClientHandlers()
+    {
+        foreach (var field in typeof(ClientService).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+        {
+            if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(ClientService.Instance, null);
+        }
     }
 
     /// <summary>

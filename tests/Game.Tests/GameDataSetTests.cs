@@ -15,7 +15,7 @@ public class GameDataSetTests : EngineTest
         var levels = data.levelDataDictionary;
         data.Init();
         Assert.Same(levels, data.levelDataDictionary);
-        Assert.Equal(2, levels.Values.Select(x => x.ChapterID).Distinct().Count());
+        Assert.Equal(3, levels.Values.Select(x => x.ChapterID).Distinct().Count());
 
         foreach (var level in levels.Values)
         {
@@ -67,6 +67,7 @@ public class GameDataSetTests : EngineTest
             case ItemType.Currency: return data.GetCurrencyItemData(reward.ItemID) != null;
             case ItemType.Heart: return data.GetHeartItemData(reward.ItemID) != null;
             case ItemType.Fragment: return data.GetFragmentItemData(reward.ItemID).ItemType == ItemType.Fragment;
+            case ItemType.Character: return data.GetCharacterItemData(reward.ItemID) != null;
             case ItemType.Pet: return data.GetPetItemData(reward.ItemID) != null;
             case ItemType.PowerUpItem: return data.GetPowerUpItemData(reward.ItemID) != null;
             case ItemType.SpecialItem: return data.GetSpecialItemData(reward.ItemID) != null;

@@ -1,0 +1,261 @@
+// The menu screens as the program joins them: the game starts on the main menu scene, a screen is
+// reached through the main menu's command (or the view that the screen binds to), a command runs as
+// its button runs it (CanExecute, then Execute), and the screen's bound properties show the server's
+// answer. No screen job may log an exception.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Gravity.DataBinding;
+using Gravity.DravoRo;
+using UnityEngine;
+using Xunit;
+
+public class MenuScreenTests : EngineTest, IDisposable
+{
+    private readonly TextWriter console = Console.Error;
+    private readonly StringWriter errors = new StringWriter();
+
+    public MenuScreenTests()
+    {
+        Console.SetError(errors);
+        Program.Start();
+        RunFrames(10);
+    }
+
+    void IDisposable.Dispose()
+    {
+        // The player closes the game, which shuts the server down.
+        EngineHost.Quit();
+        Console.SetError(console);
+        Dispose();
+        Assert.True(errors.ToString() == "", errors.ToString());
+    }
+
+    private static LocalServerService Server { get { return LocalServerService.Instance; } }
+    private static MainMenuViewModel MainMenu { get { return InstanceManager.Instance.mainMenu; } }
+
+    /// <summary>The view model a view finds under its binding name.</summary>
+    private static T Source<T>(string name)
+    {
+        return (T)BindingManager.Instance.GetSource(name);
+    }
+
+    /// <summary>Runs a command as its button does, then the frames the server and the screen take to answer.</summary>
+    private static void Press(ICommand command)
+    {
+        Assert.True(command.CanExecute());
+        command.Execute();
+        RunFrames(3);
+    }
+
+    private static bool IsOpen(string box)
+    {
+        return MessageBoxManager.Instance.transform.Find(box).gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void BuyingACharacterInTheRoleScreenPutsItInTheBag()
+    {
+        Server.AddGold(5000);
+        Press(MainMenu.RoleCommand);
+        var role = Source<RoleViewModel>("RoleViewModel");
+        var zhang = role.CharacterItemList.Single(x => x.ItemID == "MC_ZWJ");
+        Press(zhang.SelectCommand);
+        Assert.Equal(RoleViewModel.SelectCommandState.Buy, role.CommandState);
+
+        Press(role.BuyCommand);
+
+        Assert.Contains(zhang, BagManager.Instance.OwnedCharacterItemList);
+        Assert.Equal(0, PlayerCharacter.Instance.Gold);
+        Assert.Equal(RoleViewModel.SelectCommandState.Upgrade, role.CommandState);
+        Assert.True(IsOpen("CollectionMessageBox"));
+    }
+
+    [Fact]
+    public void UpgradingTheWeaponRaisesItsLevel()
+    {
+        Server.AddGold(1000);
+        Press(MainMenu.ArmorCommand);
+        var weapon = Source<WeaponViewModel>("WeaponViewModel");
+        Assert.Equal("Weapon_ZGL", weapon.SelectItem.ItemID);
+
+        Press(weapon.UpgradeCommand);
+
+        Assert.Equal(2, weapon.Level);
+        Assert.Equal(800, PlayerCharacter.Instance.Gold);
+    }
+
+    [Fact]
+    public void FeedingThePetItsFoodRaisesItsLevel()
+    {
+        var data = GameDataSet.Instance;
+        Server.AddItem(data.GetPetItemData("Pet_1"));
+        for (int i = 0; i < 5; i++) Server.AddItem(data.GetFragmentItemData("PetFood_Small"));
+        Server.AddGold(1000);
+        Press(MainMenu.PetCommand);
+        var pet = Source<ChoosePetViewModel>("PetViewModel");
+
+        Press(pet.UpgradeCommond);
+        Press(pet.UpgradeCommond);
+
+        Assert.True(pet.Level > 1);
+        Assert.Equal(0, BagManager.Instance.GetFragmentMessage("PetFood_Small").Count);
+    }
+
+    [Fact]
+    public void OpeningTheFreePetGachaboxBringsThePet()
+    {
+        Press(MainMenu.PetCommand);
+        Press(Source<ChoosePetViewModel>("PetViewModel").LuckGrawCommand);
+        var box = Source<PetGachaboxModel>("NormalPetGachabox");
+        Assert.True(box.IsFree);
+
+        Press(box.ClaimCommnad);
+
+        Assert.Contains(BagManager.Instance.OwnedPetItemList, x => x.ItemID == "Pet_1");
+        Assert.False(box.IsFree);
+    }
+
+    [Fact]
+    public void ClaimingAllDailyMissionsPaysTheirRewardsAndActivity()
+    {
+        // A cleared level that meets the run, enemy and coin missions.
+        var end = new StoryLevelEndMessage { isClearLevel = true };
+        end.valueDictionary[KPIType.Distance] = 1000;
+        end.valueDictionary[KPIType.KillEnemy] = 30;
+        end.valueDictionary[KPIType.CollectCoin] = 500;
+        ClientService.Instance.ServerService.StartStoryLevel(1);
+        ClientService.Instance.ServerService.EndStoryLevel(end);
+        RunFrames(2);
+        Press(MainMenu.MissionCommand);
+        var missions = Source<MissionViewModel>("MissionViewModel");
+        long gold = PlayerCharacter.Instance.Gold;
+
+        Press(missions.GetAllAwardCommand);
+
+        Assert.Equal(3, missions.DailyMissionsItemList.Count(x => x.IsGetAward));
+        Assert.Equal(gold + 300, PlayerCharacter.Instance.Gold);
+        Assert.Equal(60, missions.TaskScore);
+    }
+
+    [Fact]
+    public void SigningInPaysTheDaysReward()
+    {
+        Press(MainMenu.SignCommand);
+        Assert.True(IsOpen("SignInPanel"));
+        var signIn = Source<SignInViewModel>("SignInViewModel");
+
+        Press(signIn.SignCommand);
+
+        Assert.Equal(1, signIn.SignDoneCount);
+        Assert.Equal(100, PlayerCharacter.Instance.Gold);
+    }
+
+    [Fact]
+    public void BuyingGoldInTheShopSpendsDiamondsAndShowsTheReward()
+    {
+        Server.AddRuble(10);
+        Press(MainMenu.ShopCommand);
+        var shop = Source<ShopViewModel>("ShopViewModel");
+
+        Press(shop.ShopCoinItemList.Single().BuyCommand);
+
+        Assert.Equal(1000, PlayerCharacter.Instance.Gold);
+        Assert.Equal(0, PlayerCharacter.Instance.Diamond);
+        Assert.True(IsOpen("CollectRewardMessageBox"));
+        Assert.False(IsOpen("MaskMessageBox"));
+    }
+
+    [Fact]
+    public void StartingAStoryLevelFromTheLevelBoxSpendsAHeartAndAsksForTheLevelsScene()
+    {
+        Press(MainMenu.StoryNodeCommand);
+        Press(GameStateManager.Instance.LevelNodeDic[1].ClickLevelNode);
+        Assert.True(IsOpen("StoryModeBeginMessageBox"));
+        var begin = Source<LevelBeginViewModel>("LevelBeginViewModel");
+
+        Press(begin.StartStoryLevelCommand);
+        Assert.Equal(29, PlayerCharacter.Instance.Stamina);
+        // The level is the run's: here its scene is only asked for, through the loading scene.
+        var loads = new List<string>();
+        var build = EngineHost.SceneBuilder;
+        EngineHost.SceneBuilder = name => { loads.Add(name); if (name == "SceneLoader") build(name); };
+        Press(begin.FlyCommand);
+        RunFrames(40);
+
+        Assert.Equal(new[] { "SceneLoader", "ForestScene" }, loads);
+    }
+
+    [Fact]
+    public void ClaimingTheVipRewardPaysTheDailyReward()
+    {
+        Server.AddRuble(60);
+        ClientService.Instance.ServerService.BuyShopItem(8);
+        RunFrames(2);
+        Press(MainMenu.VIPCommand);
+        var vip = Source<VIPViewModel>("VIPViewModel");
+        Assert.Equal(1, vip.CurrentVIPLevel);
+        long gold = PlayerCharacter.Instance.Gold;
+
+        Press(vip.VipATabCommand);
+        Press(vip.ClaimDailyCommand);
+
+        Assert.Equal(gold + 100, PlayerCharacter.Instance.Gold);
+        Assert.True(vip.VipItemModelList[0].IsGetDialyAward);
+        Assert.True(IsOpen("CollectRewardMessageBox"));
+    }
+
+    [Fact]
+    public void AShortPurchaseOffersADiamondBundleWhoseRealMoneyPaymentFailsUnpaid()
+    {
+        Press(MainMenu.ShopCommand);
+        Press(Source<ShopViewModel>("ShopViewModel").ShopCoinItemList.Single().BuyCommand);
+        Assert.True(IsOpen("BigDiamondBundleMessageBox"));
+
+        // The payment plug-in answers unpaid.
+        Press(Source<BigDiamondBundleViewModel>("BigDiamondBundleViewModel").ClaimCommand);
+
+        Assert.Equal(0, PlayerCharacter.Instance.Diamond);
+        Assert.True(IsOpen("BigDiamondBundleMessageBox"));
+        Assert.False(IsOpen("MaskMessageBox"));
+    }
+
+    [Fact]
+    public void TheStoryResultsScreenSendsTheLevelsEndAndShowsItsStarsAndRewards()
+    {
+        // Level 1 started from the level box and played to three stars, as the level leaves it.
+        var node = GameStateManager.Instance.LevelNodeDic[1];
+        GameStateManager.Instance.SelectedLevelNode = node;
+        ClientService.Instance.ServerService.StartStoryLevel(1);
+        RunFrames(2);
+        var game = GameDataManager.GetInstance();
+        game.statisticData.levelModel = GameLevelModeType.StoryMode;
+        game.statisticData.isSuccess = true;
+        game.statisticData.starLevel = 3;
+        var task = new GameTaskModel(node.NestKPIConfig, node.NestLevelData.TargetValueC);
+        task.CurrentDoneProgress = node.NestLevelData.TargetValueC;
+        game.taskModelDataDic = new Dictionary<KPIType, GameTaskModel> { { node.NestKPIConfig.Type, task } };
+
+        // The results scene as this test builds it: its screen manager starting on the results panel,
+        // the dialogs, the star effects and the results view model.
+        EngineHost.SceneBuilder = name =>
+        {
+            var screens = new GameObject("ScreenManagerEx");
+            new GameObject("StatisticPanel").transform.SetParent(screens.transform);
+            screens.AddComponent<ScreenManagerEx>().startState = "StatisticPanel";
+            new GameObject("MainMenuEffectManager").AddComponent<MainMenuEffectManager>();
+            var boxes = new GameObject("MessageBoxManager");
+            new GameObject("NetworkMessageBox").transform.SetParent(boxes.transform);
+            boxes.AddComponent<MessageBoxManager>();
+            new GameObject("StatisticViewModel").AddComponent<StatisticViewModel>();
+        };
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Statistic");
+        RunFrames(60);
+
+        var results = Source<StatisticViewModel>("StatisticViewModel");
+        Assert.Equal(3, results.StarNumber);
+        Assert.Contains(results.FixedRewardItemList, x => x.ItemID == "GoldOne");
+        Assert.Equal(LevelStarNumber.Three, GameStateManager.Instance.StateMsg.LevelStates[1].BestStarLevel);
+    }
+}
