@@ -2,6 +2,7 @@
 // objects that scene holds (the game's components on them), created when the game loads the scene.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Gravity.DataBinding;
 using Gravity.DravoRo;
 using UnityEngine;
@@ -84,7 +85,7 @@ public static class Scenes
             m.petSlotB = Root<PetBuilder>(b => b.rootNode = b.transform);
             m.eventSystem = Child(m, "EventSystem", true);
         });
-        // The pop-up bundles sit on the pop manager's object, one for each package category the code pops.
+        // The pop-up bundles sit on the pop manager's object, one for each package category the menu pops.
         Root<PopManager>(m =>
         {
             m.popItemObject = m.gameObject;
@@ -93,11 +94,7 @@ public static class Scenes
             Bundle<HugeDiamondBundleViewModel>(m, PackageCategoryFlag.HugeDiamondBundle);
             Bundle<CoinBundleViewModel>(m, PackageCategoryFlag.CoinLuckyBundle);
             Bundle<SXBBundleViewModel>(m, PackageCategoryFlag.SIBCharacterBundle);
-            Bundle<YQHBundleViewModel>(m, PackageCategoryFlag.YQHCharacterBundle);
-            Bundle<ZWJBundleViewModel>(m, PackageCategoryFlag.ZWJCharacterBundle);
             Bundle<PetBundleViewModel>(m, PackageCategoryFlag.SPetBundle);
-            Bundle<NewPlayerBundleViewModel>(m, PackageCategoryFlag.NewPlayerBundle);
-            Bundle<FragmentBundleViewModel>(m, PackageCategoryFlag.FragmentBundle);
             Bundle<VIPBundleViewModel>(m, PackageCategoryFlag.VIPBundle);
         });
         Root<MessageBoxManager>(m =>
@@ -139,9 +136,17 @@ public static class Scenes
         }
         foreach (var a in bag.AccessoryItemDic.Values)
             Blank(new[] { "Body/", "Hat/", "Bag/", "Feet/" }[(int)a.AccessoryType] + a.AssetName);
+        // The weapon's bullet is an asset the weapon refers to; placed as one, it stays out of the scene.
+        var bullet = Blank("Bullet", go => { go.AddComponent<SphereCollider>(); go.AddComponent<Bullet>(); });
         foreach (var w in bag.WeaponItemList)
             foreach (var folder in w.IsDoubleHand ? new[] { "WeaponSR/", "WeaponSL/" } : new[] { "WeaponDR/" })
-                Blank(folder + w.AssetName, go => go.AddComponent<WeaponConfig>().centerPoint = go.transform);
+                Blank(folder + w.AssetName, go =>
+                {
+                    var config = go.AddComponent<WeaponConfig>();
+                    config.centerPoint = go.transform;
+                    config.bulletPrefab = bullet;
+                    config.weaponType = w.IsDoubleHand ? WeaponConfig.WeaponType.DoubleHand : WeaponConfig.WeaponType.SingleHand;
+                });
         foreach (var p in bag.PetItemList)
             Blank("Pet/" + p.AssetName);
 
@@ -170,6 +175,24 @@ public static class Scenes
             m.weaponNewRotatePoint = Child(m, "WeaponNewRotatePoint", true);
             m.weaponMaxRotatePoint = Child(m, "WeaponMaxRotatePoint", true);
         });
+        // The skill and attack previews of the growth screens, one preview for each character's skill.
+        var skills = bag.CharacterItemList.Select(c => c.ActiveSkill.ActiveSkillEffectName.ToString()).Distinct().ToArray();
+        foreach (var skill in skills)
+            Blank("SkillPreview/" + skill);
+        Root<SkillPreviewController>(m =>
+        {
+            m.characterBuilder = Builder();
+            m.femaleBuilder = Builder();
+            m.animatorController = Child(m, "Character").AddComponent<CharacterAnimatorController>();
+            m.previewCamera = Child(m, "PreviewCamera");
+            m.modelPoint = Child(m, "ModelPoint", true).transform;
+            m.skillPoint = Child(m, "SkillPoint", true).transform;
+            m.freeNode = Child(m, "FreeNode", true).transform;
+            m.target = Child(m, "Target", true).transform;
+            m.shootPoints = new[] { Child(m, "ShootLeft", true).transform, Child(m, "ShootRight", true).transform };
+            m.previewConfigs = Array.ConvertAll(skills, skill => new SkillPreviewController.SkillPreviewConfig { skillName = skill });
+            m.enemyPoint = m.previewEnemys = new[] { Enemy(m, 0), Enemy(m, 1), Enemy(m, 2) };
+        });
         Root<PopCharacterController>(m =>
         {
             m.characterBuilder = Builder();
@@ -196,13 +219,24 @@ public static class Scenes
         });
     }
 
+    /// <summary>A target of the attack preview, with its health bar and hit sensor.</summary>
+    private static PreviewEnemy Enemy(Component preview, int index)
+    {
+        var enemy = Child(preview, "Enemy" + index, true).AddComponent<PreviewEnemy>();
+        enemy.enemyInfo = Child(enemy, "EnemyInfo").AddComponent<EnemyInfoItem>();
+        enemy.animator = enemy.gameObject.AddComponent<Animator>();
+        enemy.sensor = Child(enemy, "Sensor");
+        return enemy;
+    }
+
     /// <summary>A blank prefab that Resources.Load answers at that path.</summary>
-    private static void Blank(string path, Action<GameObject> setup = null)
+    private static GameObject Blank(string path, Action<GameObject> setup = null)
     {
         var prefab = new GameObject(path.Substring(path.IndexOf('/') + 1));
         prefab.SetActive(false);
         setup?.Invoke(prefab);
         EngineHost.AddResource(path, prefab);
+        return prefab;
     }
 
     private static void Bundle<T>(PopManager manager, PackageCategoryFlag category) where T : BaseBundleViewModel

@@ -1056,13 +1056,13 @@ public class RoleViewModel : BindableMonoBehaviour
         WeaponItemModel weapon = BagManager.Instance.CurrentWeaponItem;
         if(selectedItem.IsOwnItem)
         {
-            SkillPreviewController.Instance.PreviewNormalAttack(weapon.StarLevel, selectedItem.AssetName, true, weapon.StarLevel, weapon.NestWeaponItemData.IsDoubleHand, null);
+            SkillPreviewController.Instance.PreviewNormalAttack(weapon.StarLevel, weapon.AssetName, true, weapon.StarLevel, weapon.NestWeaponItemData.IsDoubleHand, null);
         }
         else
         {
             // A role the player does not own previews its attack at the weapon's maximum star
             // level. An owned role uses the weapon's current star level.
-            SkillPreviewController.Instance.PreviewNormalAttack(weapon.MaxStarLevel, selectedItem.AssetName, true, weapon.MaxStarLevel, weapon.NestWeaponItemData.IsDoubleHand, null);
+            SkillPreviewController.Instance.PreviewNormalAttack(weapon.MaxStarLevel, weapon.AssetName, true, weapon.MaxStarLevel, weapon.NestWeaponItemData.IsDoubleHand, null);
         }
     }
 

@@ -256,9 +256,14 @@ namespace Gravity.DravoRo
             }
         }
 
+        /// <summary>
+        /// Null for an ID that names no row, the missing (null) one included, as the callers that
+        /// look up an optional Extra expect.
+        /// </summary>
         private static V Find<K, V>(Dictionary<K, V> dictionary, K key) where V : class
         {
             V value;
+            if (key == null) return null;
             dictionary.TryGetValue(key, out value);
             return value;
         }

@@ -12,9 +12,9 @@ namespace Gravity.DravoRo
     {
         /// <summary>
         /// VIP missions are keyed by their VIP level, which is also their MissionID and the key of
-        /// their VipData.
+        /// their VipData; one for each of the VIP screen's six tabs.
         /// </summary>
-        private const int VipLevelCount = 2;
+        private const int VipLevelCount = 6;
 
         private StateMessageEx message;
 
