@@ -97,6 +97,12 @@ public static class Scenes
             Bundle<PetBundleViewModel>(m, PackageCategoryFlag.SPetBundle);
             Bundle<VIPBundleViewModel>(m, PackageCategoryFlag.VIPBundle);
         });
+        Root<AutoDisplayPackage>(m =>
+        {
+            m.iconImage = Child(m, "Icon", true).AddComponent<UnityEngine.UI.Image>();
+            m.packageItemConfig = new[] { PackageCategoryFlag.SIBCharacterBundle, PackageCategoryFlag.SPetBundle }
+                .Select(flag => new AutoDisplayPackage.ItemUnit { packageItem = flag, duration = 3 }).ToArray();
+        });
         Root<MessageBoxManager>(m =>
         {
             foreach (var box in new[] { "GameExitMessagebox", "GeneralTextMessagebox", "MaskMessageBox", "NetworkMessageBox",
