@@ -1,0 +1,171 @@
+// The combat parts of the level scenes (issue 12): the managers that enemies, bosses, skills and the bow
+// mode need in a level, placeholders for the prefabs they use (the repository has none), and the points
+// the placeholder chunk gains: an enemy spawn point, a boss zone and a bow-mode trigger.
+using System;
+using FluffyUnderware.Curvy;
+using UnityEngine;
+
+public static partial class LevelScenes
+{
+    /// <summary>
+    /// The level's combat managers and the prefabs they load: the last part of the level scene, after
+    /// the camera (the flights to the HUD are seen through it); the player's skill and weapon load on
+    /// the first frame.
+    /// </summary>
+    public static void AddCombat()
+    {
+        Combat.SkillPrefabs();
+        Combat.WeaponPrefabs();
+        var spawner = Combat.Root<EnemySpawner>(s =>
+        {
+            s.enemyPool = s.gameObject.AddComponent<ObjectPool>();
+            s.configs = new[]
+            {
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.NormalAttack, prefab = Combat.GroundEnemy(), preloadNumber = 2 },
+            };
+        });
+        Combat.Root<PowerUpItemCreator>();
+        Combat.Root<ParticlePool>();
+        Combat.Root<GameElementSplineMove>(m =>
+        {
+            m.trailCamera = Camera.main;
+            m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
+            m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
+            m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
+        });
+    }
+
+    /// <summary>
+    /// An enemy that the level brings in when the player nears it: a point distance along the chunk's
+    /// spline, naming the enemy and its HP. Before the chunk measures its points (Chunk.InitChunk).
+    /// </summary>
+    public static EnemySpawnPoint AddEnemySpawnPoint(GameObject chunk, CurvySpline spline, float distance,
+        EnemySpawner.EnemyType type = EnemySpawner.EnemyType.NormalAttack, float hp = 1f)
+    {
+        var point = Combat.Point(chunk, "EnemyPoint", spline, distance);
+        var enemy = point.gameObject.AddComponent<EnemySpawnPoint>();
+        enemy.enemyType = type;
+        enemy.enemyHP = hp;
+        return enemy;
+    }
+
+    /// <summary>The helpers of this part, apart from the level's own.</summary>
+    private static class Combat
+    {
+        /// <summary>
+        /// The character skills the data names (Resources "Skill/" + SkillType): the skill with the
+        /// attack box it switches on.
+        /// </summary>
+        public static void SkillPrefabs()
+        {
+            Prefab("Skill/TornadoSkill", go =>
+            {
+                var skill = go.AddComponent<TornadoSkill>();
+                skill.attackBox = Box(go, "AttackBox", new Vector3(0f, 1f, 2f), new Vector3(6f, 2f, 4f), GenericAttackType.PlayerSkill);
+            });
+        }
+
+        /// <summary>
+        /// The player's weapons that the character builder dresses (Resources slot/asset): each fires the
+        /// player's auto attack, a bullet that flies at the enemy ahead and hits it.
+        /// </summary>
+        public static void WeaponPrefabs()
+        {
+            var bullet = Prefab("Fx/WeaponBullet", go =>
+            {
+                go.AddComponent<SphereCollider>().isTrigger = true;
+                go.AddComponent<Rigidbody>().isKinematic = true;
+                var b = go.AddComponent<Bullet>();
+                b.targetTags = new[] { Tag.Enemy, Tag.Block };
+            });
+            foreach (var weapon in BagManager.Instance.WeaponItemDic.Values)
+                foreach (var slot in new[] { "WeaponDR", "WeaponSL", "WeaponSR" })
+                    Prefab(slot + "/" + weapon.AssetName, go =>
+                    {
+                        var config = go.AddComponent<WeaponConfig>();
+                        config.bulletPrefab = bullet;
+                        config.shootPosition = new Vector3(0f, 1f, 0.5f);
+                    });
+        }
+
+        /// <summary>
+        /// A ground enemy that waits on its lane: its body, model and animator, and the boxes it
+        /// attacks with (off until it attacks) and that its body hits when knocked back.
+        /// </summary>
+        public static GameObject GroundEnemy()
+        {
+            return Prefab("Enemy/NormalAttack", go =>
+            {
+                go.tag = Tag.Enemy;
+                go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+                // Its colliders hit as one body, apart from the chunk's moving group it is put under.
+                go.AddComponent<Rigidbody>().isKinematic = true;
+                var model = Child(go, "Model", Vector3.zero);
+                model.AddComponent<Animator>();
+                model.AddComponent<AnimatorStateController>();
+                model.AddComponent<MeshRenderer>();
+                var enemy = go.AddComponent<AttackEnemy>();
+                enemy.attackType = AttackEnemy.AttackType.Normal;
+                enemy.locomotion = go.AddComponent<LaneLocomotion>();
+                enemy.attackBox = Box(go, "AttackBox", new Vector3(0f, 1f, -1f), new Vector3(1f, 2f, 1f), GenericAttackType.EnemyCollideAttack, Tag.Player);
+                enemy.closeAttackBox = Box(go, "CloseAttackBox", new Vector3(0f, 1f, 0f), new Vector3(0.5f, 2f, 0.5f), GenericAttackType.EnemyCollideAttack, Tag.Player);
+                enemy.deathAttackBox = Box(go, "DeathAttackBox", new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f), GenericAttackType.EnemyCollideAttack, Tag.Enemy, Tag.Block);
+            });
+        }
+
+        /// <summary>A point of the chunk distance along spline, where the level brings in an element.</summary>
+        public static GameElementPoint Point(GameObject chunk, string name, CurvySpline spline, float distance)
+        {
+            var go = Child(chunk, name, Vector3.zero);
+            go.transform.position = spline.transform.TransformPoint(spline.InterpolateByDistance(distance));
+            var point = go.AddComponent<GameElementPoint>();
+            point.totalDistance = distance;
+            return point;
+        }
+
+        /// <summary>A trigger box that hits the tagged objects, with the kinematic body it wakes.</summary>
+        public static AttackBox Box(GameObject parent, string name, Vector3 position, Vector3 size, GenericAttackType type, params string[] tags)
+        {
+            var go = Child(parent, name, position);
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = size;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var attack = go.AddComponent<AttackBox>();
+            attack.targetTags = tags.Length > 0 ? tags : new[] { Tag.Enemy, Tag.Block };
+            attack.damage = new DamageArgs { attackType = type, damagePoint = 1f };
+            return attack;
+        }
+
+        public static T Root<T>(Action<T> setup = null) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            setup?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        public static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            child.transform.localPosition = localPosition;
+            return child;
+        }
+
+        /// <summary>
+        /// A blank prefab that Resources.Load answers at path: built inactive, so that its scripts wake
+        /// only in its copies.
+        /// </summary>
+        public static GameObject Prefab(string path, Action<GameObject> setup)
+        {
+            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+            go.SetActive(false);
+            setup(go);
+            EngineHost.AddResource(path, go);
+            return go;
+        }
+    }
+}
