@@ -8,9 +8,9 @@ using UnityEngine;
 public static partial class LevelScenes
 {
     /// <summary>
-    /// The level's combat managers and the prefabs they load: the last part of the level scene, after
-    /// the camera (the flights to the HUD are seen through it); the player's skill and weapon load on
-    /// the first frame.
+    /// The level's combat managers and the prefabs they load: after the level's managers and before the
+    /// player, whose character builder dresses the weapon that fires its bullet and whose skill manager
+    /// loads its skill.
     /// </summary>
     public static void AddCombat()
     {
@@ -22,13 +22,35 @@ public static partial class LevelScenes
             s.configs = new[]
             {
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.NormalAttack, prefab = Combat.GroundEnemy(), preloadNumber = 2 },
+                // The data do not tell which type lists the counter enemy; the placeholder level
+                // lists it as the big dash enemy.
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.BigDashEnemy, prefab = Combat.CounterEnemy(), preloadNumber = 1 },
             };
+        });
+        Combat.Root<CounterHintController>(m =>
+        {
+            m.renderRoot = Combat.Child(m.gameObject, "Render", Vector3.zero);
+            m.hintParent = m.renderRoot.transform;
+            m.perfectHint = Combat.Child(m.gameObject, "Perfect", Vector3.zero);
+            m.failHint = Combat.Child(m.gameObject, "Fail", Vector3.zero);
+            m.hintAnimator = m.gameObject.AddComponent<Animator>();
+            // Hidden until a counter shows them.
+            m.renderRoot.SetActive(false);
+            m.perfectHint.SetActive(false);
+            m.failHint.SetActive(false);
+            m.hintPrefab = Combat.Prefab("UI/CounterHintItem", go =>
+            {
+                var item = go.AddComponent<CounterHintItem>();
+                item.button = go.AddComponent<UnityEngine.UI.Image>();
+                item.background = new Sprite[3];
+                item.rotationItem = Combat.Child(go, "Arrow", Vector3.zero).transform;
+            });
         });
         Combat.Root<PowerUpItemCreator>();
         Combat.Root<ParticlePool>();
         Combat.Root<GameElementSplineMove>(m =>
         {
-            m.trailCamera = Camera.main;
+            m.trailCamera = Combat.Child(m.gameObject, "TrailCamera", Vector3.zero).AddComponent<Camera>();
             m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
             m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
             m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
@@ -111,6 +133,45 @@ public static partial class LevelScenes
                 enemy.closeAttackBox = Box(go, "CloseAttackBox", new Vector3(0f, 1f, 0f), new Vector3(0.5f, 2f, 0.5f), GenericAttackType.EnemyCollideAttack, Tag.Player);
                 enemy.deathAttackBox = Box(go, "DeathAttackBox", new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f), GenericAttackType.EnemyCollideAttack, Tag.Enemy, Tag.Block);
             });
+        }
+
+        /// <summary>
+        /// An enemy that waits on its lane and, once it sees the player coming, winds up its attack:
+        /// the player's counter box reaching it opens the counter (one swipe in 3 s).
+        /// </summary>
+        public static GameObject CounterEnemy()
+        {
+            return Prefab("Enemy/CounterEnemy", go =>
+            {
+                go.tag = Tag.Enemy;
+                go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+                go.AddComponent<Rigidbody>().isKinematic = true;
+                var model = Child(go, "Model", Vector3.zero);
+                model.AddComponent<Animator>();
+                model.AddComponent<AnimatorStateController>();
+                var enemy = go.AddComponent<CounterEnemy>();
+                enemy.locomotion = go.AddComponent<LaneLocomotion>();
+                enemy.sensor = Sensor(go, "FindSensor", new Vector3(0f, 1f, -6f), new Vector3(1f, 2f, 10f), Tag.Player);
+                enemy.attackBox = Box(go, "AttackBox", new Vector3(0f, 1f, -1f), new Vector3(1f, 2f, 1f), GenericAttackType.EnemyCounter, Tag.Player);
+                enemy.deathConfig.deadFx = Child(go, "DeadFx", Vector3.zero).AddComponent<ParticleSystem>();
+                enemy.counterMaxCount = 1;
+                enemy.counterTimeSpan = 3f;
+            });
+        }
+
+        /// <summary>A trigger box telling its owner what tagged object enters it.</summary>
+        public static SensorController Sensor(GameObject parent, string name, Vector3 position, Vector3 size, params string[] tags)
+        {
+            var go = Child(parent, name, position);
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = size;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var sensor = go.AddComponent<SensorController>();
+            sensor.targetTags = tags;
+            go.AddComponent<SensorEnterHandler>();
+            go.AddComponent<SensorExitHandler>();
+            return sensor;
         }
 
         /// <summary>A point of the chunk distance along spline, where the level brings in an element.</summary>

@@ -50,6 +50,16 @@ public abstract class CombatTest : EngineTest, IDisposable
         RunFrames(3);
     }
 
+    /// <summary>A swipe on the screen: a finger down at from, then up at to.</summary>
+    protected static void Swipe(Vector2 from, Vector2 to)
+    {
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Began, position = from });
+        RunFrames(1);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Ended, position = to });
+        RunFrames(1);
+        EngineHost.SetTouches();
+    }
+
     /// <summary>No exception or error was logged: a job that logs one is broken.</summary>
     protected void AssertNoErrors()
     {
@@ -70,6 +80,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         Root<LevelStateMachine>();
         Root<LevelManager>(m => m.levelType = LevelType.TaskLevel);
         Root<TimeController>();
+        Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
         Root<TouchInput>(touch =>
         {
             touch.swipeInfo = new TouchInput.InputInfo();
@@ -99,9 +110,9 @@ public abstract class CombatTest : EngineTest, IDisposable
         addToLevel?.Invoke();
         Chunk.InitChunk();
         Chunk.gameObject.SetActive(true);
+        LevelScenes.AddCombat();
         BuildPlayer(Lanes[1]);
         CameraAndHud();
-        LevelScenes.AddCombat();
     }
 
     private static GameInput.InputConfig Swipe(GameInput.VirtualButton button, GameInput.SwipeInput swipe)
@@ -141,11 +152,23 @@ public abstract class CombatTest : EngineTest, IDisposable
         Chunk.markInUse = true;
     }
 
-    /// <summary>The camera behind the player and the HUD's fly-to targets.</summary>
+    /// <summary>
+    /// The runner camera following the player with its effects, the main camera under its pivot, and
+    /// the HUD's fly-to targets.
+    /// </summary>
     private static void CameraAndHud()
     {
-        var camera = Root<Camera>(c => c.tag = Tag.MainCamera);
-        camera.transform.position = new Vector3(0f, 4f, -6f);
+        var rig = Inactive("RunnerCamera");
+        var pivot = Child(rig, "Pivot", Vector3.zero);
+        var cameraObject = Child(pivot, "MainCamera", new Vector3(0f, 4f, -6f));
+        cameraObject.tag = Tag.MainCamera;
+        var runner = rig.AddComponent<RunnerCamera>();
+        runner.autoTargetPlayer = true;
+        runner.autoSnap = true;
+        var effects = rig.AddComponent<CameraEffectManager>();
+        effects.cameraPivot = pivot.transform;
+        var camera = effects.mainCamera = cameraObject.AddComponent<Camera>();
+        rig.SetActive(true);
         Root<GameGUIInstance>(gui =>
         {
             gui.uiCamera = camera;
