@@ -3,7 +3,9 @@
 // the placeholder chunk gains: an enemy spawn point, a boss zone and a bow-mode trigger.
 using System;
 using FluffyUnderware.Curvy;
+using Gravity.DravoRo;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static partial class LevelScenes
 {
@@ -46,6 +48,7 @@ public static partial class LevelScenes
                 item.rotationItem = Combat.Child(go, "Arrow", Vector3.zero).transform;
             });
         });
+        Object.FindObjectOfType<ItemEffectManager>().prefabs = Combat.EffectPrefabs();
         Combat.Root<PowerUpItemCreator>();
         Combat.Root<ParticlePool>();
         Combat.Root<GameElementSplineMove>(m =>
@@ -55,6 +58,20 @@ public static partial class LevelScenes
             m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
             m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
         });
+    }
+
+    /// <summary>
+    /// The player's combat parts that its prefab holds: it is the sender of its own hits, its item
+    /// effects go with it, and its pets follow it. After the player is built, before its first frame.
+    /// </summary>
+    public static void AddPlayerCombat(PlayerController player)
+    {
+        var go = player.gameObject;
+        player.attackController.damage.sender = go;
+        foreach (var box in new[] { player.rollingConfig.attackBox, player.impactConfig.attackBox, player.boostController.attackBox })
+            box.damage.sender = go;
+        Object.FindObjectOfType<ItemEffectManager>().transform.SetParent(player.transform, false);
+        Combat.Pets(player);
     }
 
     /// <summary>
@@ -74,6 +91,87 @@ public static partial class LevelScenes
     /// <summary>The helpers of this part, apart from the level's own.</summary>
     private static class Combat
     {
+        /// <summary>
+        /// The item effects the level's code adds by name (ItemEffectManager keys them by prefab
+        /// name), each with the effect object and collider it shows and detects with.
+        /// </summary>
+        public static GameObject[] EffectPrefabs()
+        {
+            return new[]
+            {
+                Prefab("Effect/DoubleCoinEffect", go =>
+                {
+                    var effect = go.AddComponent<DoubleCoinEffect>();
+                    effect.effectDuration = 10f;
+                    effect.fx = Fx(go, "Fx");
+                    effect.detectCollider = Detector(go);
+                }),
+                Prefab("Effect/DoubleScoreEffect", go =>
+                {
+                    var effect = go.AddComponent<DoubleScoreEffect>();
+                    effect.effectDuration = 10f;
+                    effect.fx = Fx(go, "Fx");
+                    effect.detectCollider = Detector(go);
+                }),
+            };
+        }
+
+        /// <summary>
+        /// The pets in the level: a follower that runs behind the player (its body, its follow and
+        /// its skill timer) carrying the nodes the character builders put the pets on, and the pets'
+        /// models, each with the effect its skill plays.
+        /// </summary>
+        public static void Pets(PlayerController player)
+        {
+            foreach (var pet in GameDataSet.Instance.petItemDataDictionary.Values)
+                Prefab("Pet/" + pet.AssetName, go => Fx(go, "SkillFx"));
+            var customization = player.customization;
+            customization.configs = new[]
+            {
+                new CharacterCustomManager.CustomizationConfig { position = CustomizationPosition.PetLeft, prefabPath = "Pet/" },
+                new CharacterCustomManager.CustomizationConfig { position = CustomizationPosition.PetRight, prefabPath = "Pet/" },
+            };
+            var root = new GameObject("Pets");
+            root.transform.position = player.transform.position;
+            var follower = Child(root, "PetFollower", new Vector3(-1.2f, 0f, -1f));
+            follower.SetActive(false);
+            var body = follower.AddComponent<CharacterController>();
+            body.center = new Vector3(0f, 0.5f, 0f);
+            body.height = 1f;
+            var move = follower.AddComponent<PetMoveController>();
+            move.characterController = body;
+            move.maxDistance = 3f;
+            follower.AddComponent<PetSkillCountTimer>();
+            customization.petPoint = follower.transform;
+            foreach (var builder in new[] { customization.characterBuilder, customization.femaleCharacterBuilder })
+                foreach (var node in builder.nodeConfigs)
+                    if (node.name == "PetLeft" || node.name == "PetRight")
+                        node.node = Child(follower, node.name, node.name == "PetLeft" ? Vector3.zero : new Vector3(2.4f, 0f, 0f)).transform;
+            follower.SetActive(true);
+        }
+
+        static ParticleSystem Fx(GameObject parent, string name)
+        {
+            var fx = Child(parent, name, Vector3.zero);
+            fx.SetActive(false);
+            return fx.AddComponent<ParticleSystem>();
+        }
+
+        /// <summary>
+        /// A collider around the effect, reaching a little ahead, that meets the pickups before the
+        /// player does; off until the effect starts; the effect's body makes it the effect's own.
+        /// </summary>
+        static GameObject Detector(GameObject effect)
+        {
+            effect.AddComponent<Rigidbody>().isKinematic = true;
+            var detector = Child(effect, "Detector", new Vector3(0f, 1f, 1f));
+            detector.transform.localScale = Vector3.one * 4f;
+            detector.tag = Tag.CollectableDetect;
+            detector.AddComponent<SphereCollider>().isTrigger = true;
+            detector.SetActive(false);
+            return detector;
+        }
+
         /// <summary>
         /// The character skills the data names (Resources "Skill/" + SkillType): the skill with the
         /// attack box it switches on.

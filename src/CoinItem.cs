@@ -17,10 +17,8 @@ public class CoinItem : CollectableItem {
         float coinValue = this.value;
         if (GameData.Instance)
         {
-            // Doubling affects only the displayed value; gold is added from the base value either
-            // way.
             coinValue = isDoubleScale ? 2 * this.value : this.value;
-            GameData.Instance.GoldNumber += GameData.CalculateFloatGold(this.value);
+            GameData.Instance.GoldNumber += GameData.CalculateFloatGold(coinValue);
             if (gpeType == CollectableGPEType.CoinSilver)
             {
                 // Silver coins also add a configured score bonus, rounded to the nearest integer.

@@ -14,7 +14,7 @@ using Xunit;
 
 public abstract class CombatTest : EngineTest, IDisposable
 {
-    protected const float LaneWidth = 2f, TrackLength = 120f;
+    protected const float LaneWidth = 2f, TrackLength = 500f;
 
     private readonly StringWriter errors = new StringWriter();
     private readonly TextWriter console = Console.Error;
@@ -34,8 +34,11 @@ public abstract class CombatTest : EngineTest, IDisposable
     /// </summary>
     protected void EnterLevel(Action addToLevel = null)
     {
-        Program.Start();
-        RunFrames(10);
+        if (!UnityEngine.Object.FindObjectOfType<GameDataManager>())
+        {
+            Program.Start();
+            RunFrames(10);
+        }
         // What the main menu logs is not the level's.
         errors.GetStringBuilder().Clear();
         EngineHost.SceneBuilder = name =>
@@ -48,6 +51,45 @@ public abstract class CombatTest : EngineTest, IDisposable
         SceneLoaderManager.LoadScene("ForestScene");
         for (int i = 0; i < 30 && !Player; i++) RunFrames(1);
         RunFrames(3);
+    }
+
+    /// <summary>
+    /// The player's own pet, as the shop and the pet screen get it: diamonds bought (paid), the pet
+    /// bought with them, then selected.
+    /// </summary>
+    protected static void EquipPet(string petID)
+    {
+        var server = ClientService.Instance.ServerService;
+        for (int i = 0; i < 2; i++)
+        {
+            Plugins.PaymentPlugin.AnswerNextPaymentAsPaid();
+            server.BuyShopItem(5);
+            RunFrames(1);
+        }
+        server.BuyItem(ItemType.Pet, petID, 0);
+        RunFrames(1);
+        server.SelectPet(petID, false);
+        RunFrames(1);
+        Assert.Equal(petID, BagManager.Instance.CurrentPetItem.NestPetItemData.ItemID);
+    }
+
+    /// <summary>A coin in the chunk distance along the lane: a pickup the player and the effects meet.</summary>
+    protected void AddCoin(CurvySpline lane, float distance)
+    {
+        var point = Child(Chunk.gameObject, "CoinPoint", Vector3.zero);
+        point.transform.position = lane.transform.TransformPoint(lane.InterpolateByDistance(distance)) + Vector3.up * 0.5f;
+        var element = point.AddComponent<GameElementPoint>();
+        element.totalDistance = distance;
+        element.prefab = Placeholder("Item/Coin", coin =>
+        {
+            coin.tag = Tag.Collectable;
+            coin.AddComponent<SphereCollider>().isTrigger = true;
+            coin.AddComponent<Rigidbody>().isKinematic = true;
+            var item = coin.AddComponent<CoinItem>();
+            item.gpeType = CollectableGPEType.CoinGold;
+            item.effectByDoubleEffect = true;
+            Set(item, "recycleByGameElementController", true);
+        });
     }
 
     /// <summary>A swipe on the screen: a finger down at from, then up at to.</summary>
@@ -112,6 +154,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         Chunk.gameObject.SetActive(true);
         LevelScenes.AddCombat();
         BuildPlayer(Lanes[1]);
+        LevelScenes.AddPlayerCombat(PlayerController.Instance);
         CameraAndHud();
     }
 
@@ -172,7 +215,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         Root<GameGUIInstance>(gui =>
         {
             gui.uiCamera = camera;
-            gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.transform;
+            gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.effectRoot = gui.transform;
         });
     }
 
@@ -204,7 +247,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         player.moveConfig = new PlayerController.MoveConfig
         {
             spline = spline, moveSpeed = 10f, gravitySpeed = -10f, impactSpeed = -20f, switchDuration = 0.3f, inputTTL = 0.3f,
-            emotionConfig = new RandomAnimationConfig[0],
+            emotionConfig = new[] { new RandomAnimationConfig { animationTriggerName = "Happy" } },
         };
         player.speedRange = new Vector2(5f, 30f);
         player.comboController = go.AddComponent<ComboController>();
@@ -282,12 +325,6 @@ public abstract class CombatTest : EngineTest, IDisposable
         customization.bowPrefab = Placeholder("Model/Bow");
         customization.arrowPrefab = Placeholder("Model/Arrow");
         customization.boostFxPrefab = Placeholder("Fx/Boost");
-        customization.configs = new[]
-        {
-            new CharacterCustomManager.CustomizationConfig { position = CustomizationPosition.PetLeft, prefabPath = "Pet/" },
-            new CharacterCustomManager.CustomizationConfig { position = CustomizationPosition.PetRight, prefabPath = "Pet/" },
-        };
-        customization.petPoint = Child(model, "PetPoint", new Vector3(-1f, 0f, 0f)).transform;
         return customization;
     }
 

@@ -39,4 +39,53 @@ public class CombatTests : CombatTest
         Assert.True(Player.Hsm.In("IdleState"));
         AssertNoErrors();
     }
+
+    [Fact]
+    public void PetFollowsThePlayerAlongTheRunAndAcrossALane()
+    {
+        Program.Start();
+        RunFrames(10);
+        EquipPet("Pet_1");
+        EnterLevel();
+        var pet = Object.FindObjectOfType<PetMoveController>();
+        Assert.NotNull(pet.GetComponentInChildren<ParticleSystem>(true));
+        RunFrames(60);
+        var gap = Player.transform.position - pet.transform.position;
+        Assert.InRange(gap.z, 0f, 3f);
+
+        Swipe(new Vector2(100, 300), new Vector2(400, 300));
+        RunFrames(30);
+        Assert.Equal(gap.x, (Player.transform.position - pet.transform.position).x, 1);
+        Assert.InRange((Player.transform.position - pet.transform.position).z, 0f, 3f);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void PetsPowerUpDoublesACoinForItsDurationThenStops()
+    {
+        Program.Start();
+        RunFrames(10);
+        EquipPet("Pet_1");
+        // The fox's skill, every 20 s for 20 s, doubles the coins it meets: one at 30 s, one at 45 s.
+        EnterLevel(() =>
+        {
+            AddCoin(Lanes[1], 300f);
+            AddCoin(Lanes[1], 450f);
+        });
+        var effects = ItemEffectManager.Instance;
+        double gold = 0;
+        var gains = new System.Collections.Generic.List<double>();
+        var active = new System.Collections.Generic.List<bool>();
+        for (int i = 0; i < 1500 && gains.Count < 2; i++)
+        {
+            RunFrames(1);
+            if (GameData.Instance.GoldNumber == gold) continue;
+            gains.Add(GameData.Instance.GoldNumber - gold);
+            active.Add(effects.HasEffect("DoubleCoinEffect"));
+            gold = GameData.Instance.GoldNumber;
+        }
+        Assert.Equal(new[] { true, false }, active);
+        Assert.Equal(2 * gains[1], gains[0]);
+        AssertNoErrors();
+    }
 }

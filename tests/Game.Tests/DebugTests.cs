@@ -11,14 +11,15 @@ public class DebugTests : CombatTest
     [Fact]
     public void Dbg()
     {
-        EnterLevel(() => LevelScenes.AddEnemySpawnPoint(Chunk.gameObject, Lanes[1], 30f, EnemySpawner.EnemyType.BigDashEnemy));
+        Program.Start();
+        RunFrames(10);
+        EquipPet("Pet_1");
+        EnterLevel(() => { AddCoin(Lanes[1], 300f); AddCoin(Lanes[1], 450f); });
         try { AssertNoErrors(); } catch (System.Exception e) { output.WriteLine(e.Message); }
-        var enemy = Object.FindObjectOfType<CounterEnemy>();
-        var hint = CounterHintController.Instance;
-        for (int i = 0; i < 120; i++)
+        for (int i = 0; i < 1500; i++)
         {
             RunFrames(1);
-            output.WriteLine($"{i} p={Player.transform.position} e={enemy?.transform.position} act={enemy?.gameObject.activeInHierarchy} ctr={enemy?.IsCountered} st={Player.Hsm.CurrentStateName} hint={hint.renderRoot.activeSelf} hp={Player.attributeConfig.HP}");
+            if (i % 50 == 0 || (i > 200 && i < 215)) output.WriteLine($"{i} p={Player.transform.position} sp={Player.locomotion.Speed} tf={Player.locomotion.CurrentTF} wp={Player.locomotion.WorldPosition} sw={Player.locomotion.IsSwitching} dis={Player.Distance} st={Player.Hsm.CurrentStateName} gold={GameData.Instance.GoldNumber} eff={ItemEffectManager.Instance.HasEffect("DoubleCoinEffect")} coin={Object.FindObjectOfType<CoinItem>()?.transform.position} t={Time.time}");
         }
         try { AssertNoErrors(); } catch (System.Exception e) { output.WriteLine(e.Message); }
     }
