@@ -27,6 +27,7 @@ public static partial class LevelScenes
                 // The data do not tell which type lists the counter enemy; the placeholder level
                 // lists it as the big dash enemy.
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.BigDashEnemy, prefab = Combat.CounterEnemy(), preloadNumber = 1 },
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.WaterBoss, prefab = Combat.WaterBoss(), preloadNumber = 1 },
             };
         });
         Combat.Root<CounterHintController>(m =>
@@ -86,6 +87,38 @@ public static partial class LevelScenes
         enemy.enemyType = type;
         enemy.enemyHP = hp;
         return enemy;
+    }
+
+    /// <summary>
+    /// A boss fight: the arena the chunk's lanes lead on to (the boss spawns on the spline after the
+    /// centre one), and across the lanes distance along the centre spline the boss zone that brings
+    /// the boss in on the arena, a boss of hp with its battle settings.
+    /// </summary>
+    public static GeneralTrigger AddBossZone(GameObject chunk, CurvySpline[] lanes, float distance,
+        EnemySpawner.EnemyType boss = EnemySpawner.EnemyType.WaterBoss, float hp = 100f)
+    {
+        var arena = Combat.Lanes(chunk.transform.parent, "BossArena", lanes[1].transform.TransformPoint(lanes[1].LastVisibleControlPoint.transform.localPosition), 200f);
+        var indexes = new[] { CurvySplineHelper.ConnectChunkIndex.Left, CurvySplineHelper.ConnectChunkIndex.Center, CurvySplineHelper.ConnectChunkIndex.Right };
+        foreach (var index in indexes)
+            CurvySplineHelper.ConnectLane(lanes[1].GetComponent<Lane>(), arena[1].GetComponent<Lane>(), index);
+
+        var center = lanes[1];
+        var go = Combat.Child(chunk, "BossZone", Vector3.zero);
+        go.transform.position = center.transform.TransformPoint(center.InterpolateByDistance(distance)) + Vector3.up;
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(8f, 2f, 1f);
+        var trigger = go.AddComponent<GeneralTrigger>();
+        trigger.triggerType = GeneralTrigger.TriggerType.BossZone;
+        trigger.spline = center;
+        var point = Combat.Child(go, "BossPoint", Vector3.zero);
+        point.transform.position = arena[1].transform.TransformPoint(arena[1].InterpolateByDistance(20f));
+        trigger.spawnPoint = point.AddComponent<EnemySpawnPoint>();
+        trigger.spawnPoint.enemyType = boss;
+        trigger.spawnPoint.enemyHP = hp;
+        var config = point.AddComponent<BossEnemyConfig>();
+        config.attackPatterns = new[] { new BossEnemyConfig.AttackConfig { attackPattern = BossAttackPattern.FallingSpear } };
+        return trigger;
     }
 
     /// <summary>The helpers of this part, apart from the level's own.</summary>
@@ -150,7 +183,7 @@ public static partial class LevelScenes
             follower.SetActive(true);
         }
 
-        static ParticleSystem Fx(GameObject parent, string name)
+        public static ParticleSystem Fx(GameObject parent, string name)
         {
             var fx = Child(parent, name, Vector3.zero);
             fx.SetActive(false);
@@ -255,6 +288,70 @@ public static partial class LevelScenes
                 enemy.counterMaxCount = 1;
                 enemy.counterTimeSpan = 3f;
             });
+        }
+
+        /// <summary>
+        /// The water boss: its body on its lane, the root its model drops in with, the points the
+        /// camera holds on, its effects and time scales, and the sensor that starts the battle once
+        /// the player comes near. Its attack waits longer than the placeholder fight lasts.
+        /// </summary>
+        public static GameObject WaterBoss()
+        {
+            return Prefab("Enemy/WaterBoss", go =>
+            {
+                go.tag = Tag.Enemy;
+                var body = go.AddComponent<CharacterController>();
+                body.center = new Vector3(0f, 1.5f, 0f);
+                body.height = 3f;
+                go.AddComponent<Rigidbody>().isKinematic = true;
+                var boss = go.AddComponent<BossEnemy>();
+                boss.locomotion = go.AddComponent<LaneLocomotion>();
+                boss.bossRoot = Child(go, "BossRoot", Vector3.zero);
+                boss.modelRoot = Child(boss.bossRoot, "Model", Vector3.zero);
+                boss.modelRoot.AddComponent<Animator>();
+                boss.modelRoot.AddComponent<AnimatorStateController>();
+                boss.cameraFollowPoint = Child(go, "CameraFollowPoint", new Vector3(0f, 2f, 0f)).transform;
+                boss.cameraPoints = new[] { Child(go, "CameraPoint", new Vector3(0f, 3f, -8f)).transform };
+                boss.hurtFx = Fx(go, "HurtFx");
+                boss.deadFx = Fx(go, "DeadFx");
+                boss.tauntFx = Fx(go, "TauntFx");
+                boss.attackTimeScale = go.AddComponent<TimeScaleController>();
+                boss.deadTimeScale = boss.attackTimeScale;
+                boss.moveSensor = Sensor(go, "MoveSensor", new Vector3(0f, 1f, -10f), new Vector3(8f, 2f, 8f), Tag.Player);
+                boss.cameraHoldTime = 1f;
+                boss.tauntDuration = 1f;
+                boss.battleDitance = 15f;
+                boss.attackCoolDownTime = 60f;
+                boss.preDeadDuration = 1f;
+                boss.deadDuration = 1f;
+            });
+        }
+
+        /// <summary>
+        /// Three lanes LaneWidth apart from start along the +z the track runs, on solid ground.
+        /// </summary>
+        public static CurvySpline[] Lanes(Transform parent, string name, Vector3 start, float length)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.position = start;
+            var splines = new CurvySpline[3];
+            for (int i = 0; i < 3; i++)
+            {
+                splines[i] = Child(go, "Lane" + i, new Vector3((i - 1) * 2f, 0f, 0f)).AddComponent<CurvySpline>();
+                Child(splines[i].gameObject, "CP0", Vector3.zero).AddComponent<CurvySplineSegment>();
+                Child(splines[i].gameObject, "CP1", new Vector3(0f, 0f, length)).AddComponent<CurvySplineSegment>();
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                var lane = splines[i].gameObject.AddComponent<Lane>();
+                lane.leftSpline = i > 0 ? splines[i - 1] : null;
+                lane.rightSpline = i < 2 ? splines[i + 1] : null;
+            }
+            var ground = Child(go, "Ground", new Vector3(0f, -0.5f, length / 2)).AddComponent<BoxCollider>();
+            ground.size = new Vector3(8f, 1f, length);
+            ground.gameObject.tag = Tag.Ground;
+            return splines;
         }
 
         /// <summary>A trigger box telling its owner what tagged object enters it.</summary>

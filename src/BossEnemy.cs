@@ -518,7 +518,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 			var containers = new List<IState>();
 			containers.Add(new ShootAttackWaitState(owner, hsm));
 			containers.Add(new DoShootAttackState(owner, hsm));
-			Init(containers, "DoJumpAttackState");
+			Init(containers, "DoShootAttackState");
 		}
 
 		public override void OnEnter() {
@@ -566,7 +566,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 
 			timer.Update();
 			if (timer.IsEnd) {
-				hsm.ChangeState("JumpAttackState::DoJumpAttackState");
+				hsm.ChangeState("ShootAttackState::DoShootAttackState");
 			}
 		}
 	}
@@ -666,7 +666,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 				owner.HandleAttackEnd();
 			}
 			else {
-				hsm.ChangeState("JumpAttackState::JumpAttackWaitState");
+				hsm.ChangeState("ShootAttackState::ShootAttackWaitState");
 			}
 		}
 
@@ -1483,7 +1483,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 
 		// If the player dies during a shoot or summon attack, the attack is ended at once so the
 		// boss stops attacking.
-		if (PlayerController.Instance.IsDead && hsm.In("JumpAttackState", "SummonState")) {
+		if (PlayerController.Instance.IsDead && hsm.In("ShootAttackState", "SummonState")) {
 			HandleAttackEnd();
 		}
 	}
@@ -1550,7 +1550,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 		jumpAttackConfig.attackWaveMin = config.attackWaveMin;
 		jumpAttackConfig.jumpAttackWaitTime = config.bossWaveWaitTime;
 		jumpAttackConfig.bulletPrefab = config.bulletPrefab;
-		hsm.ChangeState("JumpAttackState");
+		hsm.ChangeState("ShootAttackState");
 	}
 
 	void ChooseAttackPattern() {
@@ -1582,7 +1582,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 				jumpAttackConfig.jumpAttackWaitTime = patternConfig.bossWaveWaitTime;
 				jumpAttackConfig.bulletPrefab = patternConfig.bulletPrefab;
 
-				hsm.ChangeState("JumpAttackState");
+				hsm.ChangeState("ShootAttackState");
 				break;
 			case BossAttackPattern.ThrowSpear:
 				summonAttackConfig.attackWaveMax = patternConfig.attackWaveMax;

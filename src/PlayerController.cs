@@ -5,7 +5,7 @@ using FluffyUnderware.Curvy;
 using Gravity.DataBinding;
 using Gravity.DravoRo;
 
-public class PlayerController : MonoBehaviour, IDamageable, ICameraTarget, ICollideMessageReceiver, IHsmUser
+public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarget, ICollideMessageReceiver, IHsmUser
 {
     #region Types
     public enum DeadType
@@ -3882,6 +3882,7 @@ public class PlayerController : MonoBehaviour, IDamageable, ICameraTarget, IColl
         states.Add(new SpringRunState(this, hsm));
         states.Add(new SkillState(this, hsm));
         states.Add(new CounterState(this, hsm));
+        states.Add(new BossCounterState(this, hsm));
         states.Add(new BossCounterExitState(this, hsm));
         states.Add(new CounterDeadState(this, hsm));
         states.Add(new BowAttackState(this, hsm));

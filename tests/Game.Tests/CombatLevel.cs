@@ -14,7 +14,10 @@ using Xunit;
 
 public abstract class CombatTest : EngineTest, IDisposable
 {
-    protected const float LaneWidth = 2f, TrackLength = 500f;
+    protected const float LaneWidth = 2f;
+
+    /// <summary>The chunk's length, long enough for the test's run.</summary>
+    protected float TrackLength = 500f;
 
     private readonly StringWriter errors = new StringWriter();
     private readonly TextWriter console = Console.Error;

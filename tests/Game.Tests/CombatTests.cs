@@ -88,4 +88,32 @@ public class CombatTests : CombatTest
         Assert.Equal(2 * gains[1], gains[0]);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void BossZoneBringsTheBossWhoseBattleRunsFromItsStartToItsDeath()
+    {
+        TrackLength = 40f;
+        EnterLevel(() => LevelScenes.AddBossZone(Chunk.gameObject, Lanes, 20f));
+        var battle = BossBattleController.Instance;
+        BossEnemy boss = null;
+        for (int i = 0; i < 90 && !boss; i++, RunFrames(1)) boss = Object.FindObjectOfType<BossEnemy>();
+        Assert.NotNull(boss);
+        Assert.False(battle.BossBattleStart);
+
+        for (int i = 0; i < 120 && !battle.BossBattleStart; i++) RunFrames(1);
+        Assert.True(battle.BossBattleStart);
+        Assert.True(Player.Hsm.In("TauntState"));
+        for (int i = 0; i < 120 && !battle.EnableBossHP; i++) RunFrames(1);
+        Assert.True(Player.Hsm.In("IdleState"));
+
+        for (int i = 0; i < 300 && !boss.IsDead; i++) RunFrames(1);
+        Assert.True(boss.IsDead);
+        Assert.Equal(0f, battle.HpFillAmount);
+        for (int i = 0; i < 120 && boss.gameObject.activeInHierarchy; i++) RunFrames(1);
+        Assert.False(boss.gameObject.activeInHierarchy);
+        Assert.Equal(1f, TaskViewModel.Instance.FirstTaskModel.CurrentDoneProgress);
+        RunFrames(90);
+        Assert.False(battle.BossBattleStart);
+        AssertNoErrors();
+    }
 }

@@ -11,15 +11,17 @@ public class DebugTests : CombatTest
     [Fact]
     public void Dbg()
     {
-        Program.Start();
-        RunFrames(10);
-        EquipPet("Pet_1");
-        EnterLevel(() => { AddCoin(Lanes[1], 300f); AddCoin(Lanes[1], 450f); });
-        try { AssertNoErrors(); } catch (System.Exception e) { output.WriteLine(e.Message); }
-        for (int i = 0; i < 1500; i++)
+        TrackLength = 40f;
+        EnterLevel(() => LevelScenes.AddBossZone(Chunk.gameObject, Lanes, 20f));
+        string last = "";
+        for (int i = 0; i < 400; i++)
         {
             RunFrames(1);
-            if (i % 50 == 0 || (i > 200 && i < 215)) output.WriteLine($"{i} p={Player.transform.position} sp={Player.locomotion.Speed} tf={Player.locomotion.CurrentTF} wp={Player.locomotion.WorldPosition} sw={Player.locomotion.IsSwitching} dis={Player.Distance} st={Player.Hsm.CurrentStateName} gold={GameData.Instance.GoldNumber} eff={ItemEffectManager.Instance.HasEffect("DoubleCoinEffect")} coin={Object.FindObjectOfType<CoinItem>()?.transform.position} t={Time.time}");
+            var boss = Object.FindObjectOfType<BossEnemy>();
+            var st = boss ? ((HierarchicalStateMachine)typeof(BossEnemy).GetField("hsm", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(boss)).CurrentStateName : "-";
+            var line = $"boss={st} hp={boss?.HP} act={boss?.gameObject.activeInHierarchy} player={Player.Hsm.CurrentStateName} start={BossBattleController.Instance.BossBattleStart} hpbar={BossBattleController.Instance.EnableBossHP}";
+            if (line != last) output.WriteLine(i + " " + line + $" p={Player.transform.position} b={boss?.transform.position}");
+            last = line;
         }
         try { AssertNoErrors(); } catch (System.Exception e) { output.WriteLine(e.Message); }
     }
