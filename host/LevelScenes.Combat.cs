@@ -2,6 +2,8 @@
 // mode need in a level, placeholders for the prefabs they use (the repository has none), and the points
 // the placeholder chunk gains: an enemy spawn point, a boss zone and a bow-mode trigger.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using FluffyUnderware.Curvy;
 using Gravity.DravoRo;
 using UnityEngine;
@@ -28,6 +30,8 @@ public static partial class LevelScenes
                 // lists it as the big dash enemy.
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.BigDashEnemy, prefab = Combat.CounterEnemy(), preloadNumber = 1 },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.WaterBoss, prefab = Combat.WaterBoss(), preloadNumber = 1 },
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsEnemy, prefab = Combat.FpsEnemy(), preloadNumber = 3 },
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsFlyingEnemy, prefab = Combat.FpsFlyingEnemy(), preloadNumber = 2 },
             };
         });
         Combat.Root<CounterHintController>(m =>
@@ -51,6 +55,32 @@ public static partial class LevelScenes
         });
         Object.FindObjectOfType<ItemEffectManager>().prefabs = Combat.EffectPrefabs();
         Combat.Root<PowerUpItemCreator>();
+        // The bow round: a few seconds of targets rushing in, the level's spawn waves, one arrow
+        // every reload.
+        Combat.Root<FPSModeController>(m =>
+        {
+            m.duration = 6f;
+            m.spawnSpan = 0.5f;
+            m.prepareDuration = 0.5f;
+            m.exitDuration = 0.5f;
+            m.statisticDuration = 1f;
+            m.viewOutPoint = 0.5f;
+            m.maxDetectDistance = 40f;
+            m.virtualTargetDistance = 30f;
+            m.targetLayer = ~0;
+            m.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill, damagePoint = 1f };
+            m.attackTimeScale = m.gameObject.AddComponent<TimeScaleController>();
+            m.arrow = Combat.Prefab("Fx/Arrow", go =>
+            {
+                var arrow = go.AddComponent<Arrow>();
+                arrow.lifeTime = 3f;
+                arrow.velocity = 40f;
+                arrow.targetTags = new[] { Tag.Enemy };
+                arrow.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill, damagePoint = 1f };
+                go.AddComponent<SphereCollider>().isTrigger = true;
+                go.AddComponent<Rigidbody>().isKinematic = true;
+            });
+        });
         Combat.Root<ParticlePool>();
         Combat.Root<GameElementSplineMove>(m =>
         {
@@ -73,6 +103,14 @@ public static partial class LevelScenes
             box.damage.sender = go;
         Object.FindObjectOfType<ItemEffectManager>().transform.SetParent(player.transform, false);
         Combat.Pets(player);
+        // The bow mode: the arrows leave from the bow, the targets come in from ahead of the player.
+        player.attackController.bowShootPoint = Combat.Child(go, "BowShootPoint", new Vector3(0f, 1.5f, 0.5f)).transform;
+        var points = Combat.Child(go, "FpsSpawnPoints", Vector3.zero).AddComponent<FpsSpawnPointController>();
+        points.normalEnemyPoints = new[] { -2.5f, 0f, 2.5f }.Select(x => Combat.Child(points.gameObject, "Normal", new Vector3(x, 0f, 25f)).transform).ToArray();
+        points.flyingEnemyPoints = new[] { -2.5f, 2.5f }.Select(x => Combat.Child(points.gameObject, "Flying", new Vector3(x, 6f, 25f)).transform).ToArray();
+        points.topHeightRange = new List<float> { 3f };
+        points.downHeightRange = new List<float> { 0f };
+        Object.FindObjectOfType<FPSModeController>().spawnPointController = points;
     }
 
     /// <summary>
@@ -118,6 +156,22 @@ public static partial class LevelScenes
         trigger.spawnPoint.enemyHP = hp;
         var config = point.AddComponent<BossEnemyConfig>();
         config.attackPatterns = new[] { new BossEnemyConfig.AttackConfig { attackPattern = BossAttackPattern.FallingSpear } };
+        return trigger;
+    }
+
+    /// <summary>
+    /// A trigger across the lanes distance along spline that turns the run into a bow round.
+    /// </summary>
+    public static GeneralTrigger AddFpsTrigger(GameObject chunk, CurvySpline spline, float distance)
+    {
+        var go = Combat.Child(chunk, "FpsTrigger", Vector3.zero);
+        go.transform.position = spline.transform.TransformPoint(spline.InterpolateByDistance(distance)) + Vector3.up;
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(8f, 2f, 1f);
+        var trigger = go.AddComponent<GeneralTrigger>();
+        trigger.triggerType = GeneralTrigger.TriggerType.FPSMode;
+        trigger.spline = spline;
         return trigger;
     }
 
@@ -325,6 +379,67 @@ public static partial class LevelScenes
                 boss.preDeadDuration = 1f;
                 boss.deadDuration = 1f;
             });
+        }
+
+        /// <summary>
+        /// A bow-round target that rushes at the player and jumps at it once near: its body, the
+        /// collider the arrows aim at, its aim hint and the sensor that sees the player.
+        /// </summary>
+        public static GameObject FpsEnemy()
+        {
+            return Prefab("Enemy/FpsEnemy", go =>
+            {
+                var enemy = go.AddComponent<FpsEnemy>();
+                FpsTarget(go, enemy.raycaster = Child(go, "Raycaster", new Vector3(0f, 1f, 0f)));
+                enemy.aimHint = Child(go, "AimHint", new Vector3(0f, 2.5f, 0f));
+                enemy.aimParticle = Fx(go, "AimFx");
+                enemy.targetSensor = Sensor(go, "TargetSensor", new Vector3(0f, 1f, -3f), new Vector3(1f, 2f, 2f), Tag.Player);
+                enemy.rushSpeed = -6f;
+                enemy.gravitySpeed = -10f;
+                enemy.jumpAttackConfig.duration = 0.6f;
+                enemy.jumpAttackConfig.jumpHeight = 1f;
+                enemy.jumpAttackConfig.jumpCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 0f);
+                enemy.jumpAttackConfig.damagePoint = 0.3f;
+                enemy.jumpAttackConfig.moveSpeed = -6f;
+                enemy.deadConfig.duration = 0.5f;
+                enemy.escapeConfig.duration = 1f;
+                enemy.escapeConfig.escapeSpeed = 10f;
+            });
+        }
+
+        /// <summary>A bow-round target that flies in from above and then at the player.</summary>
+        public static GameObject FpsFlyingEnemy()
+        {
+            return Prefab("Enemy/FpsFlyingEnemy", go =>
+            {
+                var enemy = go.AddComponent<FPSFlyingEnemy>();
+                FpsTarget(go, enemy.raycaster = Child(go, "Raycaster", new Vector3(0f, 1f, 0f)));
+                enemy.hintItem = Child(go, "AimHint", new Vector3(0f, 2.5f, 0f));
+                enemy.aimParticle = Fx(go, "AimFx");
+                enemy.feetSensor = Sensor(go, "FeetSensor", Vector3.zero, new Vector3(1f, 0.2f, 1f), Tag.Ground);
+                enemy.flyInConfig.duration = 1f;
+                enemy.flyInConfig.curve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
+                enemy.flyToPlayerSpeed = 8f;
+                enemy.deadConfig.duration = 0.5f;
+                enemy.deadConfig.gravitySpeed = -10f;
+                enemy.escapeConfig.duration = 1f;
+                enemy.escapeConfig.escapeSpeed = 10f;
+            });
+        }
+
+        /// <summary>The body and model of a bow-round target, and the collider that answers the aim.</summary>
+        static void FpsTarget(GameObject go, GameObject raycaster)
+        {
+            go.tag = Tag.Enemy;
+            go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var model = Child(go, "Model", Vector3.zero);
+            model.AddComponent<Animator>();
+            model.AddComponent<AnimatorStateController>();
+            var box = raycaster.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(1.5f, 2f, 1.5f);
+            raycaster.AddComponent<FpsRaycaster>().owner = go;
         }
 
         /// <summary>

@@ -249,7 +249,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         player.locomotion = go.AddComponent<LaneLocomotion>();
         player.moveConfig = new PlayerController.MoveConfig
         {
-            spline = spline, moveSpeed = 10f, gravitySpeed = -10f, impactSpeed = -20f, switchDuration = 0.3f, inputTTL = 0.3f,
+            spline = spline, moveSpeed = 10f, forwardAcceleration = 20f, gravitySpeed = -10f, impactSpeed = -20f, switchDuration = 0.3f, inputTTL = 0.3f,
             emotionConfig = new[] { new RandomAnimationConfig { animationTriggerName = "Happy" } },
         };
         player.speedRange = new Vector2(5f, 30f);
@@ -311,6 +311,10 @@ public abstract class CombatTest : EngineTest, IDisposable
         var shadow = Child(go, "Shadow", Vector3.zero).AddComponent<SpriteShadow>();
         Set(shadow, "shadow", Child(shadow.gameObject, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>());
 
+        // The item effects' magnet that brings pickups to the player.
+        var effects = UnityEngine.Object.FindObjectOfType<ItemEffectManager>();
+        effects.moveToPlayerEffect = Child(go, "MoveToPlayerEffect", Vector3.zero).AddComponent<MagnetEffect>();
+        effects.moveToPlayerEffect.ignoreUpdateTimer = true;
         player.customization = Customization(go);
         go.SetActive(true);
     }

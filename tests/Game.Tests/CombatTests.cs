@@ -116,4 +116,26 @@ public class CombatTests : CombatTest
         Assert.False(battle.BossBattleStart);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void FpsTriggerTurnsTheRunIntoABowRoundAndBack()
+    {
+        EnterLevel(() => LevelScenes.AddFpsTrigger(Chunk.gameObject, Lanes[1], 15f));
+        var fps = FPSModeController.Instance;
+        for (int i = 0; i < 90 && !fps.EnableFpsMode; i++) RunFrames(1);
+        Assert.True(fps.EnableFpsMode);
+        Assert.True(Player.Hsm.In("BowAttackState"));
+        RunFrames(30);
+        var z = Player.transform.position.z;
+        Assert.True(fps.Hsm.In("PauseAttackState"));
+        Assert.NotNull(Object.FindObjectOfType<FpsEnemy>());
+
+        for (int i = 0; i < 300 && fps.EnableFpsMode; i++) RunFrames(1);
+        Assert.False(fps.EnableFpsMode);
+        Assert.InRange(Player.transform.position.z, z, z + 0.5f);
+        RunFrames(30);
+        Assert.True(Player.Hsm.In("IdleState"));
+        Assert.True(Player.transform.position.z > z + 3f);
+        AssertNoErrors();
+    }
 }

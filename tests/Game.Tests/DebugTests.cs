@@ -11,17 +11,17 @@ public class DebugTests : CombatTest
     [Fact]
     public void Dbg()
     {
-        TrackLength = 40f;
-        EnterLevel(() => LevelScenes.AddBossZone(Chunk.gameObject, Lanes, 20f));
+        EnterLevel(() => LevelScenes.AddFpsTrigger(Chunk.gameObject, Lanes[1], 15f));
+        try { AssertNoErrors(); } catch (System.Exception e) { output.WriteLine(e.Message); }
         string last = "";
         for (int i = 0; i < 400; i++)
         {
             RunFrames(1);
-            var boss = Object.FindObjectOfType<BossEnemy>();
-            var st = boss ? ((HierarchicalStateMachine)typeof(BossEnemy).GetField("hsm", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(boss)).CurrentStateName : "-";
-            var line = $"boss={st} hp={boss?.HP} act={boss?.gameObject.activeInHierarchy} player={Player.Hsm.CurrentStateName} start={BossBattleController.Instance.BossBattleStart} hpbar={BossBattleController.Instance.EnableBossHP}";
-            if (line != last) output.WriteLine(i + " " + line + $" p={Player.transform.position} b={boss?.transform.position}");
-            last = line;
+            var fps = FPSModeController.Instance;
+            var e = Object.FindObjectOfType<FpsEnemy>();
+            var line = $"fps={fps?.Hsm.CurrentStateName} on={fps?.EnableFpsMode} player={Player.Hsm.CurrentStateName} enemy={(e ? e.Hsm.CurrentStateName : "-")}";
+            if (line != last) output.WriteLine(i + " " + line + $" p={Player.transform.position} e={(e ? e.transform.position.ToString() : "")} t={fps?.RemainTime}");
+            last = line; if (i % 50 == 0) output.WriteLine($"  {i} p={Player.transform.position} sp={Player.locomotion.Speed} mv={Player.MoveType}");
         }
         try { AssertNoErrors(); } catch (System.Exception e) { output.WriteLine(e.Message); }
     }
