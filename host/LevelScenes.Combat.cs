@@ -20,7 +20,7 @@ public static partial class LevelScenes
     {
         Combat.SkillPrefabs();
         Combat.WeaponPrefabs();
-        var spawner = Combat.Root<EnemySpawner>(s =>
+        Combat.Root<EnemySpawner>(s =>
         {
             s.enemyPool = s.gameObject.AddComponent<ObjectPool>();
             s.configs = new[]
@@ -443,7 +443,7 @@ public static partial class LevelScenes
         }
 
         /// <summary>
-        /// Three lanes LaneWidth apart from start along the +z the track runs, on solid ground.
+        /// Three lanes 2 apart from start along the +z the track runs, on solid ground.
         /// </summary>
         public static CurvySpline[] Lanes(Transform parent, string name, Vector3 start, float length)
         {

@@ -1,4 +1,7 @@
-using Gravity.DravoRo;
+// Combat in a story level (issue 12), through the level's own parts and the player's input: the auto
+// attack on an enemy ahead, a counter answered as its hint shows, a pet following the run, the pet's
+// power-up on coins, a boss fight from its zone to its death, and a bow round from its trigger and back.
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +17,7 @@ public class CombatTests : CombatTest
         for (int i = 0; i < 120 && !enemy.IsDead; i++) RunFrames(1);
         Assert.True(enemy.IsDead);
         Assert.True(GameData.Instance.Score > score);
+        // Level 1's goal counts the kills.
         Assert.Equal(1f, TaskViewModel.Instance.FirstTaskModel.CurrentDoneProgress);
         AssertNoErrors();
     }
@@ -74,8 +78,8 @@ public class CombatTests : CombatTest
         });
         var effects = ItemEffectManager.Instance;
         double gold = 0;
-        var gains = new System.Collections.Generic.List<double>();
-        var active = new System.Collections.Generic.List<bool>();
+        var gains = new List<double>();
+        var active = new List<bool>();
         for (int i = 0; i < 1500 && gains.Count < 2; i++)
         {
             RunFrames(1);

@@ -146,6 +146,14 @@ public abstract class CombatTest : EngineTest, IDisposable
         });
         Root<GameData>();
         Root<TaskViewModel>();
+        var resume = Root<GameResumeViewModel>();
+        var payment = Root<QuickPaymentViewModel>();
+        Root<GamePropManager>(m =>
+        {
+            m.gameResumeViewModel = resume;
+            m.quickPaymentViewModel = payment;
+            m.counterDuration = 5f;
+        });
         Root<ItemEffectManager>();
         Root<BossBattleController>();
         Root<ScoreAddController>();
@@ -218,6 +226,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         Root<GameGUIInstance>(gui =>
         {
             gui.uiCamera = camera;
+            gui.pauseButton = Child(gui.gameObject, "PauseButton", Vector3.zero);
             gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.effectRoot = gui.transform;
         });
     }
@@ -229,7 +238,8 @@ public abstract class CombatTest : EngineTest, IDisposable
     /// <summary>
     /// The player as the level scene holds it: its controller and the parts it drives, its sensors and
     /// attack boxes, the character builders its customization dresses from the bag, and the model
-    /// placeholders Resources answers for the bag's character, weapon and pet.
+    /// placeholders Resources answers for the bag's character (its weapon, skill and pets come with the
+    /// combat parts).
     /// </summary>
     private static void BuildPlayer(CurvySpline spline)
     {
@@ -292,7 +302,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         attack.attackFrequency = 0.5f;
         attack.velocity = 30f;
         attack.attackSpeedScale = 1f;
-        attack.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill, sender = go };
+        attack.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill };
         attack.points = new[] { Vector3.zero, Vector3.up };
         attack.radius = 0.3f;
         attack.maxDetectDistance = 30f;
@@ -309,7 +319,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         player.skillManager = skills;
 
         var shadow = Child(go, "Shadow", Vector3.zero).AddComponent<SpriteShadow>();
-        Set(shadow, "shadow", Child(shadow.gameObject, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>());
+        shadow.shadow = Child(shadow.gameObject, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>();
 
         // The item effects' magnet that brings pickups to the player.
         var effects = UnityEngine.Object.FindObjectOfType<ItemEffectManager>();
@@ -413,7 +423,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         go.AddComponent<Rigidbody>().isKinematic = true;
         var box = go.AddComponent<AttackBox>();
         box.targetTags = new[] { Tag.Enemy, Tag.Block };
-        box.damage = new DamageArgs { attackType = type, damagePoint = 1f, sender = parent };
+        box.damage = new DamageArgs { attackType = type, damagePoint = 1f };
         return box;
     }
 
