@@ -1,0 +1,145 @@
+// Combat in a story level (issue 12), through the level's own parts and the player's input: the auto
+// attack on an enemy ahead, a counter answered as its hint shows, a pet following the run, the pet's
+// power-up on coins, a boss fight from its zone to its death, and a bow round from its trigger and back.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests : CombatTest
+{
+    [Fact]
+    public void PlayersAttackKillsTheEnemyAheadCountingScoreAndKill()
+    {
+        EnterLevel(() => LevelScenes.AddEnemySpawnPoint(Chunk.gameObject, Lanes[1], 40f));
+        var enemy = Object.FindObjectOfType<AttackEnemy>();
+        Assert.NotNull(enemy);
+        var score = GameData.Instance.Score;
+        for (int i = 0; i < 120 && !enemy.IsDead; i++) RunFrames(1);
+        Assert.True(enemy.IsDead);
+        Assert.True(GameData.Instance.Score > score);
+        // Level 1's goal counts the kills.
+        Assert.Equal(1f, TaskViewModel.Instance.FirstTaskModel.CurrentDoneProgress);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void CounterAnsweredWithTheHintedSwipeBringsTheEnemyDown()
+    {
+        EnterLevel(() => LevelScenes.AddEnemySpawnPoint(Chunk.gameObject, Lanes[1], 30f, EnemySpawner.EnemyType.BigDashEnemy));
+        var enemy = Object.FindObjectOfType<CounterEnemy>();
+        var hint = CounterHintController.Instance;
+        for (int i = 0; i < 150 && !hint.renderRoot.activeSelf; i++) RunFrames(1);
+        Assert.True(Player.Hsm.In("CounterState"));
+        Assert.True(enemy.IsCountered);
+
+        // The arrow the hint shows: up as drawn, turned a quarter left for Right, right for Left.
+        var arrow = hint.GetComponentInChildren<CounterHintItem>().rotationItem.rotation.eulerAngles.z;
+        var to = arrow < 1f ? new Vector2(300, 500) : arrow > 179f && arrow < 181f ? new Vector2(300, 100)
+            : arrow > 89f && arrow < 91f ? new Vector2(100, 300) : new Vector2(500, 300);
+        Swipe(new Vector2(300, 300), to);
+        Assert.True(hint.perfectHint.activeSelf);
+        RunFrames(100);
+        Assert.False(enemy.gameObject.activeInHierarchy);
+        Assert.True(Player.Hsm.In("IdleState"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void PetFollowsThePlayerAlongTheRunAndAcrossALane()
+    {
+        Program.Start();
+        RunFrames(10);
+        EquipPet("Pet_1");
+        EnterLevel();
+        var pet = Object.FindObjectOfType<PetMoveController>();
+        Assert.NotNull(pet.GetComponentInChildren<ParticleSystem>(true));
+        RunFrames(60);
+        var gap = Player.transform.position - pet.transform.position;
+        Assert.InRange(gap.z, 0f, 3f);
+
+        Swipe(new Vector2(100, 300), new Vector2(400, 300));
+        RunFrames(30);
+        Assert.Equal(gap.x, (Player.transform.position - pet.transform.position).x, 1);
+        Assert.InRange((Player.transform.position - pet.transform.position).z, 0f, 3f);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void PetsPowerUpDoublesACoinForItsDurationThenStops()
+    {
+        Program.Start();
+        RunFrames(10);
+        EquipPet("Pet_1");
+        // The fox's skill, every 20 s for 20 s, doubles the coins it meets: one at 30 s, one at 45 s.
+        EnterLevel(() =>
+        {
+            AddCoin(Lanes[1], 300f);
+            AddCoin(Lanes[1], 450f);
+        });
+        var effects = ItemEffectManager.Instance;
+        double gold = 0;
+        var gains = new List<double>();
+        var active = new List<bool>();
+        for (int i = 0; i < 1500 && gains.Count < 2; i++)
+        {
+            RunFrames(1);
+            if (GameData.Instance.GoldNumber == gold) continue;
+            gains.Add(GameData.Instance.GoldNumber - gold);
+            active.Add(effects.HasEffect("DoubleCoinEffect"));
+            gold = GameData.Instance.GoldNumber;
+        }
+        Assert.Equal(new[] { true, false }, active);
+        Assert.Equal(2 * gains[1], gains[0]);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BossZoneBringsTheBossWhoseBattleRunsFromItsStartToItsDeath()
+    {
+        TrackLength = 40f;
+        EnterLevel(() => LevelScenes.AddBossZone(Chunk.gameObject, Lanes, 20f));
+        var battle = BossBattleController.Instance;
+        BossEnemy boss = null;
+        for (int i = 0; i < 90 && !boss; i++, RunFrames(1)) boss = Object.FindObjectOfType<BossEnemy>();
+        Assert.NotNull(boss);
+        Assert.False(battle.BossBattleStart);
+
+        for (int i = 0; i < 120 && !battle.BossBattleStart; i++) RunFrames(1);
+        Assert.True(battle.BossBattleStart);
+        Assert.True(Player.Hsm.In("TauntState"));
+        for (int i = 0; i < 120 && !battle.EnableBossHP; i++) RunFrames(1);
+        Assert.True(Player.Hsm.In("IdleState"));
+
+        for (int i = 0; i < 300 && !boss.IsDead; i++) RunFrames(1);
+        Assert.True(boss.IsDead);
+        Assert.Equal(0f, battle.HpFillAmount);
+        for (int i = 0; i < 120 && boss.gameObject.activeInHierarchy; i++) RunFrames(1);
+        Assert.False(boss.gameObject.activeInHierarchy);
+        Assert.Equal(1f, TaskViewModel.Instance.FirstTaskModel.CurrentDoneProgress);
+        RunFrames(90);
+        Assert.False(battle.BossBattleStart);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void FpsTriggerTurnsTheRunIntoABowRoundAndBack()
+    {
+        EnterLevel(() => LevelScenes.AddFpsTrigger(Chunk.gameObject, Lanes[1], 15f));
+        var fps = FPSModeController.Instance;
+        for (int i = 0; i < 90 && !fps.EnableFpsMode; i++) RunFrames(1);
+        Assert.True(fps.EnableFpsMode);
+        Assert.True(Player.Hsm.In("BowAttackState"));
+        RunFrames(30);
+        var z = Player.transform.position.z;
+        Assert.True(fps.Hsm.In("PauseAttackState"));
+        Assert.NotNull(Object.FindObjectOfType<FpsEnemy>());
+
+        for (int i = 0; i < 300 && fps.EnableFpsMode; i++) RunFrames(1);
+        Assert.False(fps.EnableFpsMode);
+        Assert.InRange(Player.transform.position.z, z, z + 0.5f);
+        RunFrames(30);
+        Assert.True(Player.Hsm.In("IdleState"));
+        Assert.True(Player.transform.position.z > z + 3f);
+        AssertNoErrors();
+    }
+}
