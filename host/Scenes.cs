@@ -26,6 +26,7 @@ public static class Scenes
     public static void Build(string name)
     {
         if (Table.TryGetValue(name, out var build)) build();
+        else if (LevelScenes.TryBuild(name)) { }
         else Debug.LogWarning("Scene '" + name + "' is not in the host's scene table; it loads empty.");
     }
 

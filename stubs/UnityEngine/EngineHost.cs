@@ -30,6 +30,12 @@ namespace UnityEngine
             Resources.s_Placed[path] = asset;
         }
 
+        /// <summary>The fingers on the screen from now on, as Input.touches reports them (none: no touch).</summary>
+        public static void SetTouches(params Touch[] touches)
+        {
+            Input.s_Touches = touches;
+        }
+
         /// <summary>True once the game has called Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -87,6 +93,7 @@ namespace UnityEngine
             s_PendingScene = null;
             s_PendingOperation = null;
             Resources.s_Placed.Clear();
+            Input.s_Touches = new Touch[0];
             s_ActiveScene = "";
             s_Frame = 0;
             QuitRequested = false;

@@ -1,0 +1,420 @@
+// The level scenes of the build settings, which are not in the repository: the scene a level's data names
+// (every LevelData.SceneName, and "ForestScene" that the endless run loads) with the objects the level's
+// code finds, and the results scenes "Statistic" and "EndlessStatistic" with their view models. The track's
+// level design is absent too: in its place the level holds the plainest track that lets a run go, a
+// straight chunk of three lane splines with a coin on the right lane, ending in a goal zone.
+using System;
+using System.Linq;
+using System.Reflection;
+using FluffyUnderware.Curvy;
+using Gravity.DataBinding;
+using Gravity.DravoRo;
+using UnityEngine;
+using UnityEngine.UI;
+
+static partial class LevelScenes
+{
+    // The placeholder track: lanes LaneWidth apart along +z, TrackLength long, the coin CoinDistance in on
+    // the right lane.
+    private const float LaneWidth = 2f, TrackLength = 60f, CoinDistance = 20f;
+
+    public static bool TryBuild(string sceneName)
+    {
+        if (sceneName == "Statistic")
+            Statistic();
+        else if (sceneName == "EndlessStatistic")
+            EndlessStatistic();
+        else if (sceneName == "ForestScene" || GameDataSet.Instance.levelDataDictionary.Values.Any(x => x.SceneName == sceneName))
+            Level();
+        else
+            return false;
+        return true;
+    }
+
+    #region level
+
+    /// <summary>
+    /// The level's managers, input, HUD view models, track, player and camera. The input comes before the
+    /// player, so a swipe read in the input's Update reaches the player's Update of the same frame.
+    /// </summary>
+    private static void Level()
+    {
+        var mode = GameDataManager.GetInstance().statisticData.levelModel;
+        var levelType = mode == GameLevelModeType.EndlessMode ? LevelType.EndlessLevel : LevelType.TaskLevel;
+        Root<LevelStateMachine>();
+        Root<LevelManager>(m => m.levelType = levelType);
+        Root<TimeController>();
+        Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
+        Root<TouchInput>(touch =>
+        {
+            touch.swipeInfo = new TouchInput.InputInfo();
+            touch.gameObject.AddComponent<GameInput>(input =>
+            {
+                input.touchInput = touch;
+                input.inputConfigs = new[]
+                {
+                    Swipe(GameInput.VirtualButton.Left, GameInput.SwipeInput.SwipeLeft),
+                    Swipe(GameInput.VirtualButton.Right, GameInput.SwipeInput.SwipeRight),
+                    Swipe(GameInput.VirtualButton.Up, GameInput.SwipeInput.SwipeUp),
+                    Swipe(GameInput.VirtualButton.Down, GameInput.SwipeInput.SwipeDown),
+                    Swipe(GameInput.VirtualButton.SingleTap, GameInput.SwipeInput.SingleTap),
+                    Swipe(GameInput.VirtualButton.Bomb, GameInput.SwipeInput.DoubleTap),
+                };
+                Set(input, "enableInput", true);
+            });
+        });
+        Root<GameData>();
+        // Its counters of every KPI (kept under its enableDebug switch) are what the results scene reads
+        // and sends to the server: the level's task, the coins and the score.
+        Root<TaskViewModel>(m => m.enableDebug = true);
+        var resume = Root<GameResumeViewModel>();
+        var payment = Root<QuickPaymentViewModel>();
+        Root<GamePropManager>(m =>
+        {
+            m.gameResumeViewModel = resume;
+            m.quickPaymentViewModel = payment;
+            m.counterDuration = 5f;
+        });
+        var effects = Root<ItemEffectManager>();
+        Root<BossBattleController>();
+        Root<ScoreAddController>(m => Set(m, "popupParent", m.transform));
+        Root<GameElementController>(m => m.pool = m.gameObject.AddComponent<ObjectPool>());
+        Root<ChunkManager>(m => m.levelType = levelType);
+        var chunk = Track();
+        Player(chunk.centerLane.GetComponent<CurvySpline>(), effects);
+        CameraRig();
+    }
+
+    private static GameInput.InputConfig Swipe(GameInput.VirtualButton button, GameInput.SwipeInput swipe)
+    {
+        return new GameInput.InputConfig { input = button, swipeInput = swipe };
+    }
+
+    /// <summary>
+    /// A story chunk placed in the scene: three lane splines on solid ground, a coin point on the right
+    /// lane and a goal-zone trigger across the lanes at the end. Its distances are baked as the editor's
+    /// Init Chunk does.
+    /// </summary>
+    private static Chunk Track()
+    {
+        var go = Inactive("Chunk");
+        var lanes = new CurvySpline[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var spline = Child(go, "Lane" + i, new Vector3((i - 1) * LaneWidth, 0f, 0f)).AddComponent<CurvySpline>();
+            Child(spline.gameObject, "CP0", Vector3.zero).AddComponent<CurvySplineSegment>();
+            Child(spline.gameObject, "CP1", new Vector3(0f, 0f, TrackLength)).AddComponent<CurvySplineSegment>();
+            lanes[i] = spline;
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            var lane = lanes[i].gameObject.AddComponent<Lane>();
+            lane.leftSpline = i > 0 ? lanes[i - 1] : null;
+            lane.rightSpline = i < 2 ? lanes[i + 1] : null;
+        }
+        var ground = Child(go, "Ground", new Vector3(0f, -0.5f, TrackLength / 2)).AddComponent<BoxCollider>();
+        ground.size = new Vector3(3 * LaneWidth + 2f, 1f, TrackLength + 20f);
+
+        var point = Child(go, "CoinPoint", new Vector3(LaneWidth, 0.5f, CoinDistance)).AddComponent<GameElementPoint>();
+        point.prefab = Coin();
+        point.totalDistance = CoinDistance;
+
+        var goal = Child(go, "GoalZone", new Vector3(0f, 1f, TrackLength - 5f));
+        var goalBox = goal.AddComponent<BoxCollider>();
+        goalBox.isTrigger = true;
+        goalBox.size = new Vector3(3 * LaneWidth + 2f, 2f, 1f);
+        goal.AddComponent<GeneralTrigger>(t =>
+        {
+            t.triggerType = GeneralTrigger.TriggerType.GoalZone;
+            t.spline = lanes[1];
+        });
+
+        // The chunk's own trigger tells ChunkManager when the player enters it.
+        var enter = go.AddComponent<BoxCollider>();
+        enter.isTrigger = true;
+        enter.center = new Vector3(0f, 1f, 1f);
+        enter.size = new Vector3(3 * LaneWidth, 2f, 1f);
+        var chunk = go.AddComponent<Chunk>();
+        chunk.startNode = Child(go, "StartNode", Vector3.zero).transform;
+        chunk.endNode = Child(go, "EndNode", new Vector3(0f, 0f, TrackLength)).transform;
+        chunk.trigger = chunk.startNode;
+        chunk.centerLane = lanes[1].GetComponent<Lane>();
+        chunk.extraLanes = new Lane[0];
+        chunk.connectPointsPeer = new Chunk.ConnectPointsPeer[0];
+        chunk.splines = lanes;
+        chunk.autoPushSpawnPoint = true;
+        chunk.markInUse = true;
+        chunk.InitChunk();
+        go.SetActive(true);
+        return chunk;
+    }
+
+    /// <summary>A gold coin the level brings in from its pool: a trigger that the player collects.</summary>
+    private static GameObject Coin()
+    {
+        var coin = Prefab("Coin");
+        coin.AddComponent<SphereCollider>().isTrigger = true;
+        var item = coin.AddComponent<CoinItem>();
+        item.gpeType = CollectableGPEType.CoinGold;
+        return coin;
+    }
+
+    /// <summary>
+    /// The player on the start of the given lane: its controller with the movement, combat, skill and
+    /// customization components it drives, its sensors and hit boxes, and the character builders its
+    /// model is built in from the bag's outfit.
+    /// </summary>
+    private static void Player(CurvySpline spline, ItemEffectManager effects)
+    {
+        var go = Inactive("Player");
+        go.tag = "Player";
+        var body = go.AddComponent<CharacterController>();
+        body.center = new Vector3(0f, 1f, 0f);
+        var player = go.AddComponent<PlayerController>();
+        player.enableMove = true;
+        player.locomotion = go.AddComponent<LaneLocomotion>();
+        player.moveConfig.spline = spline;
+        player.moveConfig.moveSpeed = 10f;
+        player.moveConfig.forwardAcceleration = 10f;
+        player.moveConfig.gravitySpeed = -10f;
+        player.moveConfig.switchDuration = 0.3f;
+        player.moveConfig.switchInputDetectTime = 0.2f;
+        player.moveConfig.inputTTL = 0.3f;
+        player.moveConfig.emotionConfig = new[] { new RandomAnimationConfig { animationTriggerName = "Happy" } };
+        player.speedRange = new Vector2(6f, 12f);
+        player.deadDuration = 1f;
+        player.hurtTimeScaleController = go.AddComponent<TimeScaleController>();
+        player.goalZoneScaleController = go.AddComponent<TimeScaleController>();
+        player.throwScaleController = go.AddComponent<TimeScaleController>();
+        player.comboController = go.AddComponent<ComboController>();
+        player.perfectAttackController = go.AddComponent<PerfectAttackController>();
+        player.boostController = go.AddComponent<BoostController>();
+        player.boostController.attackBox = HitBox(go, "BoostAttackBox");
+        player.rollingConfig.attackBox = HitBox(go, "RollAttackBox");
+        player.impactConfig.attackBox = HitBox(go, "ImpactAttackBox");
+        player.availableTargets = Sensor<AvailableTargets>(go, "AvailableTargets");
+        player.counterController = Sensor<CounterController>(go, "CounterController");
+        player.blockSensor = Sensor<SensorController>(go, "BlockSensor");
+        player.footSensor = Sensor<SensorController>(go, "FootSensor");
+        player.enemySensor = Sensor<SensorController>(go, "EnemySensor");
+        player.footObstacleSensor = Sensor<SensorController>(go, "FootObstacleSensor");
+        player.skillManager = go.AddComponent<SkillManager>();
+        player.attackController = go.AddComponent<AttackController>(a =>
+        {
+            a.owner = player;
+            a.targetSensor = Sensor<SensorController>(go, "TargetSensor");
+            a.attackFrequency = 1f;
+            a.attackSpeedScale = 1f;
+            a.attackSpeedRange = new Vector2(1f, 2f);
+            a.attackAnimationSpeedRange = new Vector2(1f, 2f);
+            a.points = new[] { Vector3.zero, Vector3.up };
+            a.radius = 0.5f;
+            a.maxDetectDistance = 20f;
+            a.shootPoints = new[] { Child(go, "ShootLeft", Vector3.zero).transform, Child(go, "ShootRight", Vector3.zero).transform };
+        });
+        player.attributeConfig = go.AddComponent<PlayerConfig>(c =>
+        {
+            c.attackBoxs = new AttackBox[0];
+            c.sliceAttackBox = player.availableTargets;
+            c.counterAttackBox = player.counterController;
+        });
+        var shadow = Child(go, "Shadow", Vector3.zero).AddComponent<SpriteShadow>();
+        shadow.shadow = Child(shadow.gameObject, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>();
+        // The item effects' magnet that brings pickups to the player.
+        effects.moveToPlayerEffect = Child(go, "MoveToPlayerEffect", Vector3.zero).AddComponent<MagnetEffect>();
+        effects.moveToPlayerEffect.ignoreUpdateTimer = true;
+        player.customization = Customization(go);
+        foreach (var owner in BagManager.Instance.SkillOwnerList.Where(x => x != null && x.ActiveSkill != null))
+            SkillPlaceholder(owner.ActiveSkill.ActiveSkillEffectName.ToString());
+        go.transform.position = spline.transform.TransformPoint(spline.Interpolate(0f));
+        go.SetActive(true);
+    }
+
+    private static AttackBox HitBox(GameObject player, string name)
+    {
+        var box = Child(player, name, new Vector3(0f, 1f, 0.5f));
+        box.AddComponent<Rigidbody>().isKinematic = true;
+        box.AddComponent<BoxCollider>().isTrigger = true;
+        return box.AddComponent<AttackBox>();
+    }
+
+    /// <summary>A trigger box ahead of the player carrying T.</summary>
+    private static T Sensor<T>(GameObject player, string name) where T : Component
+    {
+        var sensor = Child(player, name, new Vector3(0f, 1f, 1f));
+        sensor.AddComponent<Rigidbody>().isKinematic = true;
+        sensor.AddComponent<BoxCollider>().isTrigger = true;
+        return sensor.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// The model node: a male and a female character builder, each with its animator root and the nodes
+    /// parts attach to, the characters' attach points, and the bow, arrow and boost effect it adds.
+    /// </summary>
+    private static CustomizationController Customization(GameObject player)
+    {
+        var model = Child(player, "Model", Vector3.zero);
+        var customization = model.AddComponent<CustomizationController>();
+        customization.animatorController = model.AddComponent<CharacterAnimatorController>();
+        customization.characterBuilder = Builder(model, "MaleBuilder");
+        customization.femaleCharacterBuilder = Builder(model, "FemaleBuilder");
+        customization.customer = model.AddComponent<CharactorCustomer>();
+        customization.femaleCustomer = customization.customer;
+        customization.dizzyFx = Child(model, "DizzyFx", Vector3.zero).AddComponent<FollowPlayer>();
+        customization.bowPrefab = Prefab("Bow");
+        customization.arrowPrefab = Prefab("Arrow");
+        customization.boostFxPrefab = Prefab("BoostFx");
+        foreach (var element in BagManager.Instance.CreateCurrentConfig().dictionary.Values)
+            ModelPlaceholder(element);
+        return customization;
+    }
+
+    private static CharacterBuilder Builder(GameObject model, string name)
+    {
+        var builder = Child(model, name, Vector3.zero).AddComponent<CharacterBuilder>();
+        var root = Child(builder.gameObject, "Root", Vector3.zero);
+        root.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+        root.AddComponent<AnimatorStateController>();
+        builder.rootNode = root.transform;
+        builder.modelNode = Child(root, "Model", Vector3.zero).transform;
+        builder.combinedNode = Child(root, "Combined", Vector3.zero).transform;
+        foreach (var node in new[] { "HeadNode", "HatNode", "BagNode", "WeaponSR", "WeaponSL", "WeaponDR", "PetLeft", "PetRight" })
+            builder.nodeConfigs.Add(new CharacterBuilder.NodeConfig { name = node, node = Child(root, node, Vector3.zero).transform });
+        return builder;
+    }
+
+    /// <summary>
+    /// The art of an outfit part is not in the repository: a blank model at the path the character
+    /// builder loads it from, a weapon carrying its weapon config.
+    /// </summary>
+    private static void ModelPlaceholder(CharacterElement element)
+    {
+        if (string.IsNullOrEmpty(element.modelName))
+            return;
+        string path = element.elementType + "/" + element.modelName;
+        if (Resources.Load<GameObject>(path))
+            return;
+        var prefab = Inactive(element.modelName);
+        if (element.elementType.ToString().StartsWith("Weapon"))
+            prefab.AddComponent<WeaponConfig>();
+        EngineHost.AddResource(path, prefab);
+    }
+
+    /// <summary>
+    /// The prefab of an active skill is not in the repository: a blank one at the path the skill manager
+    /// loads it from, carrying the skill's class of that name with hit boxes for its attack boxes.
+    /// </summary>
+    private static void SkillPlaceholder(string name)
+    {
+        var type = typeof(BaseSkill).Assembly.GetType(name);
+        if (type == null || Resources.Load<GameObject>("Skill/" + name))
+            return;
+        var prefab = Inactive(name);
+        var skill = typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(type).Invoke(prefab, null);
+        foreach (var field in type.GetFields().Where(f => f.FieldType == typeof(AttackBox)))
+            field.SetValue(skill, HitBox(prefab, field.Name));
+        EngineHost.AddResource("Skill/" + name, prefab);
+    }
+
+    /// <summary>
+    /// The level camera: the runner camera following the player, its pivot, which the camera effects
+    /// move, and the main camera under it.
+    /// </summary>
+    private static void CameraRig()
+    {
+        var rig = Inactive("RunnerCamera");
+        var pivot = Child(rig, "Pivot", Vector3.zero);
+        var camera = Child(pivot, "MainCamera", new Vector3(0f, 4f, -6f));
+        camera.tag = "MainCamera";
+        var runner = rig.AddComponent<RunnerCamera>();
+        runner.autoTargetPlayer = true;
+        runner.autoSnap = true;
+        var effects = rig.AddComponent<CameraEffectManager>();
+        effects.cameraPivot = pivot.transform;
+        effects.mainCamera = camera.AddComponent<UnityEngine.Camera>();
+        rig.SetActive(true);
+    }
+
+    /// <summary>A prefab the scene refers to: an inactive object outside the track that copies are made of.</summary>
+    private static GameObject Prefab(string name)
+    {
+        return Inactive(name);
+    }
+
+    #endregion
+
+    #region results
+
+    /// <summary>
+    /// A story level's results: the screen manager showing the statistic panel, which the view model
+    /// fills with the run and the server's reply, the star effects and the sounds.
+    /// </summary>
+    private static void Statistic()
+    {
+        Results("StatisticPanel");
+        Root<StatisticViewModel>();
+    }
+
+    /// <summary>An endless run's results: its panel and view model.</summary>
+    private static void EndlessStatistic()
+    {
+        Results("EndlessStatisticPanel");
+        Root<EndlessStatisticViewModel>();
+    }
+
+    private static void Results(string panel)
+    {
+        Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
+        Root<MainMenuEffectManager>();
+        Root<ScreenManagerEx>(m =>
+        {
+            m.startState = panel;
+            Child(m.gameObject, panel, Vector3.zero).SetActive(false);
+        });
+    }
+
+    #endregion
+
+    #region helpers
+
+    /// <summary>A root object holding T, set up before its Awake runs, as the scene file would have it.</summary>
+    private static T Root<T>(Action<T> setup = null) where T : Component
+    {
+        var go = Inactive(typeof(T).Name);
+        var component = go.AddComponent<T>();
+        setup?.Invoke(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    private static GameObject Inactive(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        child.transform.localPosition = localPosition;
+        return child;
+    }
+
+    /// <summary>Adds T to an object and sets it up; on an inactive object before its Awake.</summary>
+    private static T AddComponent<T>(this GameObject go, Action<T> setup) where T : Component
+    {
+        var component = go.AddComponent<T>();
+        setup(component);
+        return component;
+    }
+
+    /// <summary>A private serialized field, set as Unity's scene loader sets it.</summary>
+    private static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    #endregion
+}

@@ -1,0 +1,121 @@
+// A story level under the host: started as the level box starts it, run on the placeholder track (lanes,
+// coin, goal zone) through the game's input, ending on the results scene and the server's reply.
+using System;
+using System.IO;
+using System.Linq;
+using FluffyUnderware.Curvy;
+using Gravity.DravoRo;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LevelTests : EngineTest
+{
+    private readonly StringWriter errors = new StringWriter();
+
+    /// <summary>
+    /// From a started game, the first level as the level box starts it (LevelBeginViewModel): a click
+    /// on its node selects it in story mode, StartStoryLevelCommand asks the server, and on the
+    /// server's success the fly command loads the level's scene through SceneLoaderManager. What is
+    /// logged as an error from then on is kept.
+    /// </summary>
+    private PlayerController StartStoryLevel()
+    {
+        Program.Start();
+        RunFrames(10);
+        var node = GameStateManager.Instance.LevelNodeList.First(n => n.NestLevelData.LevelID == 1);
+        GameDataManager.GetInstance().statisticData.levelModel = GameLevelModeType.StoryMode;
+        GameStateManager.Instance.SelectedLevelNode = node;
+        Console.SetError(errors);
+        ClientService.Instance.ReplyStartStoryLevelEvent += result =>
+        {
+            Assert.Equal(LevelResult.Success, result);
+            SceneLoaderManager.LoadScene(node.NestLevelData.SceneName);
+        };
+        ClientService.Instance.ServerService.StartStoryLevel(node.NestLevelData.LevelID);
+        RunUntil(() => SceneManager.GetActiveScene().name == "ForestScene", 20);
+        RunFrames(2);
+        return PlayerController.Instance;
+    }
+
+    private static void RunUntil(Func<bool> done, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++) RunFrames(1);
+        Assert.True(done());
+    }
+
+    private static void Swipe(Vector2 from, Vector2 to)
+    {
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Began, position = from });
+        RunFrames(1);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Ended, position = to });
+        RunFrames(1);
+        EngineHost.SetTouches();
+    }
+
+    private StatisticViewModel Results()
+    {
+        RunUntil(() => SceneManager.GetActiveScene().name == "Statistic", 300);
+        RunFrames(100);
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.DoesNotContain("Exception", errors.ToString());
+        return UnityEngine.Object.FindObjectOfType<StatisticViewModel>();
+    }
+
+    [Fact]
+    public void StoryLevelRunsAlongTheLanesCollectsTheCoinReachesTheGoalAndShowsTheServersReply()
+    {
+        var player = StartStoryLevel();
+        var chunk = UnityEngine.Object.FindObjectOfType<Chunk>();
+        var center = chunk.centerLane.GetComponent<CurvySpline>();
+        float z = player.transform.position.z;
+        RunFrames(10);
+        Assert.Same(center, player.locomotion.CurrentSpline);
+        Assert.True(player.transform.position.z > z + 2f);
+        Assert.Equal(0f, player.transform.position.x, 3);
+
+        Swipe(new Vector2(100, 300), new Vector2(400, 300));
+        RunFrames(15);
+        Assert.Same(chunk.centerLane.rightSpline, player.locomotion.CurrentSpline);
+        Assert.Equal(2f, player.transform.position.x, 3);
+        Assert.Equal(0, GameData.Instance.GoldNumber);
+
+        RunUntil(() => GameData.Instance.GoldNumber > 0, 100);
+        double gold = GameData.Instance.GoldNumber;
+        RunUntil(() => player.IsVictory, 150);
+
+        var replies = 0;
+        ClientService.Instance.ReplyEndStoryLevelEvent += (result, message) => replies++;
+        var results = Results();
+        Assert.Equal(1, replies);
+        Assert.Equal((long)gold, results.Coin);
+        Assert.False(results.IsSuccess);
+        Assert.True(results.IsFixedRewardEmpty);
+        Assert.Single(results.PickUpRewardItemList);
+    }
+
+    [Fact]
+    public void DeathWithoutReviveEndsOnTheResults()
+    {
+        var player = StartStoryLevel();
+        var hazard = new GameObject("Hazard");
+        hazard.transform.position = player.transform.position + new Vector3(0f, 1f, 5f);
+        hazard.AddComponent<BoxCollider>().isTrigger = true;
+        var zone = hazard.AddComponent<DamageZone>();
+        zone.targetTags = new[] { "Player" };
+        zone.damage.damagePoint = 100f;
+
+        RunUntil(() => player.IsDead, 30);
+        RunUntil(() => GamePropManager.Instance.OverPropPanelEnable, 60);
+        Assert.True(LevelStateMachine.GetInstance().IsPaused);
+
+        // The first levels revive for free and wait for the player's choice: no revive.
+        RunFrames(200);
+        Assert.Equal("ForestScene", SceneManager.GetActiveScene().name);
+        GamePropManager.Instance.StatisticCommand.Execute();
+
+        var results = Results();
+        Assert.False(results.IsSuccess);
+        Assert.Equal(1, GameStateManager.Instance.ClearLevelFailedCount);
+    }
+}
