@@ -7,10 +7,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using FluffyUnderware.Curvy;
-using Gravity.DataBinding;
 using Gravity.DravoRo;
 using UnityEngine;
-using UnityEngine.UI;
 
 static partial class LevelScenes
 {
@@ -39,8 +37,10 @@ static partial class LevelScenes
     /// </summary>
     private static void Level()
     {
-        var mode = GameDataManager.GetInstance().statisticData.levelModel;
-        var levelType = mode == GameLevelModeType.EndlessMode ? LevelType.EndlessLevel : LevelType.TaskLevel;
+        // The endless run and the story levels share the scene; the kind of level is the one started.
+        var node = GameStateManager.Instance.SelectedLevelNode;
+        var levelType = GameDataManager.GetInstance().statisticData.levelModel == GameLevelModeType.EndlessMode ? LevelType.EndlessLevel
+            : node != null && node.IsBossLevel ? LevelType.BossLevel : LevelType.TaskLevel;
         Root<LevelStateMachine>();
         Root<LevelManager>(m => m.levelType = levelType);
         Root<TimeController>();
@@ -63,7 +63,12 @@ static partial class LevelScenes
                 Set(input, "enableInput", true);
             });
         });
-        Root<GameData>();
+        Root<GameData>(m =>
+        {
+            m.hintDistanceSpan = 500;
+            m.distanceHintDuration = 2f;
+        });
+        Root<PowerUpItemCreator>();
         // Its counters of every KPI (kept under its enableDebug switch) are what the results scene reads
         // and sends to the server: the level's task, the coins and the score.
         Root<TaskViewModel>(m => m.enableDebug = true);
@@ -77,7 +82,7 @@ static partial class LevelScenes
         });
         var effects = Root<ItemEffectManager>();
         Root<BossBattleController>();
-        Root<ScoreAddController>(m => Set(m, "popupParent", m.transform));
+        Root<ScoreAddController>();
         Root<GameElementController>(m => m.pool = m.gameObject.AddComponent<ObjectPool>());
         Root<ChunkManager>(m => m.levelType = levelType);
         var chunk = Track();
@@ -152,7 +157,7 @@ static partial class LevelScenes
     /// <summary>A gold coin the level brings in from its pool: a trigger that the player collects.</summary>
     private static GameObject Coin()
     {
-        var coin = Prefab("Coin");
+        var coin = Inactive("Coin");
         coin.AddComponent<SphereCollider>().isTrigger = true;
         var item = coin.AddComponent<CoinItem>();
         item.gpeType = CollectableGPEType.CoinGold;
@@ -181,6 +186,14 @@ static partial class LevelScenes
         player.moveConfig.switchInputDetectTime = 0.2f;
         player.moveConfig.inputTTL = 0.3f;
         player.moveConfig.emotionConfig = new[] { new RandomAnimationConfig { animationTriggerName = "Happy" } };
+        // A jump: 2 m up and down again in 0.6 s; a slide: 0.6 s on a half-height body.
+        player.jumpConfig.curve = new AnimationCurve(new Keyframe(0f, 0f, 4f, 4f), new Keyframe(0.5f, 1f, 0f, 0f), new Keyframe(1f, 0f, -4f, -4f));
+        player.jumpConfig.height = 2f;
+        player.jumpConfig.jumpTime = 0.6f;
+        player.jumpConfig.upPercentage = 0.5f;
+        player.rollingConfig.duration = 0.6f;
+        player.rollingConfig.colliderHeight = 1f;
+        player.rollingConfig.colliderCenter = new Vector3(0f, 0.5f, 0f);
         player.speedRange = new Vector2(6f, 12f);
         player.deadDuration = 1f;
         player.hurtTimeScaleController = go.AddComponent<TimeScaleController>();
@@ -261,9 +274,9 @@ static partial class LevelScenes
         customization.customer = model.AddComponent<CharactorCustomer>();
         customization.femaleCustomer = customization.customer;
         customization.dizzyFx = Child(model, "DizzyFx", Vector3.zero).AddComponent<FollowPlayer>();
-        customization.bowPrefab = Prefab("Bow");
-        customization.arrowPrefab = Prefab("Arrow");
-        customization.boostFxPrefab = Prefab("BoostFx");
+        customization.bowPrefab = Inactive("Bow");
+        customization.arrowPrefab = Inactive("Arrow");
+        customization.boostFxPrefab = Inactive("BoostFx");
         foreach (var element in BagManager.Instance.CreateCurrentConfig().dictionary.Values)
             ModelPlaceholder(element);
         return customization;
@@ -335,12 +348,6 @@ static partial class LevelScenes
         rig.SetActive(true);
     }
 
-    /// <summary>A prefab the scene refers to: an inactive object outside the track that copies are made of.</summary>
-    private static GameObject Prefab(string name)
-    {
-        return Inactive(name);
-    }
-
     #endregion
 
     #region results
@@ -387,6 +394,10 @@ static partial class LevelScenes
         return component;
     }
 
+    /// <summary>
+    /// An inactive root object: one of the scene set up before it wakes, or a prefab the scene refers to,
+    /// which copies are made of.
+    /// </summary>
     private static GameObject Inactive(string name)
     {
         var go = new GameObject(name);

@@ -27,11 +27,15 @@ public class LevelTests : EngineTest
         GameDataManager.GetInstance().statisticData.levelModel = GameLevelModeType.StoryMode;
         GameStateManager.Instance.SelectedLevelNode = node;
         Console.SetError(errors);
-        ClientService.Instance.ReplyStartStoryLevelEvent += result =>
+        // ClientService outlives the test: its handler goes once it has answered.
+        Action<LevelResult> onReply = null;
+        onReply = result =>
         {
+            ClientService.Instance.ReplyStartStoryLevelEvent -= onReply;
             Assert.Equal(LevelResult.Success, result);
             SceneLoaderManager.LoadScene(node.NestLevelData.SceneName);
         };
+        ClientService.Instance.ReplyStartStoryLevelEvent += onReply;
         ClientService.Instance.ServerService.StartStoryLevel(node.NestLevelData.LevelID);
         RunUntil(() => SceneManager.GetActiveScene().name == "ForestScene", 20);
         RunFrames(2);
@@ -53,13 +57,19 @@ public class LevelTests : EngineTest
         EngineHost.SetTouches();
     }
 
+    /// <summary>
+    /// The results scene once its reply and animations are through, the run having logged no
+    /// exception. The game is then quit, which ends the server's heart refill, as a fresh process has it.
+    /// </summary>
     private StatisticViewModel Results()
     {
         RunUntil(() => SceneManager.GetActiveScene().name == "Statistic", 300);
         RunFrames(100);
         Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
         Assert.DoesNotContain("Exception", errors.ToString());
-        return UnityEngine.Object.FindObjectOfType<StatisticViewModel>();
+        var results = UnityEngine.Object.FindObjectOfType<StatisticViewModel>();
+        EngineHost.Quit();
+        return results;
     }
 
     [Fact]
@@ -85,8 +95,10 @@ public class LevelTests : EngineTest
         RunUntil(() => player.IsVictory, 150);
 
         var replies = 0;
-        ClientService.Instance.ReplyEndStoryLevelEvent += (result, message) => replies++;
+        Action<LevelResult, LevelEndReplyMessage> onEnd = (result, message) => replies++;
+        ClientService.Instance.ReplyEndStoryLevelEvent += onEnd;
         var results = Results();
+        ClientService.Instance.ReplyEndStoryLevelEvent -= onEnd;
         Assert.Equal(1, replies);
         Assert.Equal((long)gold, results.Coin);
         Assert.False(results.IsSuccess);
