@@ -44,7 +44,7 @@ static partial class LevelScenes
         Root<LevelStateMachine>();
         Root<LevelManager>(m => m.levelType = levelType);
         Root<TimeController>();
-        Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
+        Sounds();
         Root<TouchInput>(touch =>
         {
             touch.swipeInfo = new TouchInput.InputInfo();
@@ -353,29 +353,47 @@ static partial class LevelScenes
     #region results
 
     /// <summary>
-    /// A story level's results: the screen manager showing the statistic panel, which the view model
-    /// fills with the run and the server's reply, the star effects and the sounds.
+    /// A story level's results: the statistic panel, shown from the start, which the view model fills
+    /// with the run and, on the server's reply, the rewards, the stars, score and coins. The screen
+    /// manager comes before the view model, so its start shows the panel before the view model
+    /// registers the panel's entry, which the reply then runs once.
     /// </summary>
     private static void Statistic()
     {
-        Results("StatisticPanel");
+        Sounds();
+        Root<MainMenuEffectManager>();
+        Screens("StatisticPanel", "StatisticPanel");
         Root<StatisticViewModel>();
     }
 
-    /// <summary>An endless run's results: its panel and view model.</summary>
+    /// <summary>
+    /// An endless run's results: the view model waits for the server (offline it asks to reconnect in
+    /// the exit box) and then moves on to its panel, whose entry shows the run with the menu's models.
+    /// </summary>
     private static void EndlessStatistic()
     {
-        Results("EndlessStatisticPanel");
+        Sounds();
+        Root<GameMainMenuModelManager>();
+        Root<MessageBoxManager>(m =>
+        {
+            Child(m.gameObject, "GameExitMessagebox", Vector3.zero).SetActive(false);
+            Child(m.gameObject, "NetworkMessageBox", Vector3.zero).SetActive(false);
+        });
+        Screens(null, "EndlessStatisticPanel");
         Root<EndlessStatisticViewModel>();
     }
 
-    private static void Results(string panel)
+    private static void Sounds()
     {
         Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
-        Root<MainMenuEffectManager>();
+    }
+
+    /// <summary>The screen manager with its panel, entered at the start when startState names it.</summary>
+    private static void Screens(string startState, string panel)
+    {
         Root<ScreenManagerEx>(m =>
         {
-            m.startState = panel;
+            m.startState = startState;
             Child(m.gameObject, panel, Vector3.zero).SetActive(false);
         });
     }

@@ -100,7 +100,7 @@ public class LevelTests : EngineTest
         var results = Results();
         ClientService.Instance.ReplyEndStoryLevelEvent -= onEnd;
         Assert.Equal(1, replies);
-        Assert.Equal((long)gold, results.Coin);
+        Assert.Equal(Convert.ToInt64(gold), results.Coin);
         Assert.False(results.IsSuccess);
         Assert.True(results.IsFixedRewardEmpty);
         Assert.Single(results.PickUpRewardItemList);
