@@ -47,7 +47,6 @@ static partial class LevelScenes
         Sounds();
         Root<TouchInput>(touch =>
         {
-            touch.swipeInfo = new TouchInput.InputInfo();
             touch.gameObject.AddComponent<GameInput>(input =>
             {
                 input.touchInput = touch;
@@ -78,6 +77,7 @@ static partial class LevelScenes
         {
             m.gameResumeViewModel = resume;
             m.quickPaymentViewModel = payment;
+            // The revive choice waits 5 s (in the paid levels).
             m.counterDuration = 5f;
         });
         var effects = Root<ItemEffectManager>();
@@ -144,8 +144,6 @@ static partial class LevelScenes
         chunk.endNode = Child(go, "EndNode", new Vector3(0f, 0f, TrackLength)).transform;
         chunk.trigger = chunk.startNode;
         chunk.centerLane = lanes[1].GetComponent<Lane>();
-        chunk.extraLanes = new Lane[0];
-        chunk.connectPointsPeer = new Chunk.ConnectPointsPeer[0];
         chunk.splines = lanes;
         chunk.autoPushSpawnPoint = true;
         chunk.markInUse = true;
@@ -227,7 +225,6 @@ static partial class LevelScenes
         });
         player.attributeConfig = go.AddComponent<PlayerConfig>(c =>
         {
-            c.attackBoxs = new AttackBox[0];
             c.sliceAttackBox = player.availableTargets;
             c.counterAttackBox = player.counterController;
         });

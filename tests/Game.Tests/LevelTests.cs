@@ -128,6 +128,6 @@ public class LevelTests : EngineTest
 
         var results = Results();
         Assert.False(results.IsSuccess);
-        Assert.Equal(1, GameStateManager.Instance.ClearLevelFailedCount);
+        Assert.Equal("Defeat 0/5 enemies", results.TargetDesc);
     }
 }
