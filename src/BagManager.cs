@@ -664,6 +664,11 @@ public class BagManager : BindableObject, IDataModifier
     {
         // Nulling this list makes later equip updates throw until CreateInstance runs again.
         this.skillOwnerList = null;
+        // What was equipped belongs to the models being cleared; the next build equips from the pushes.
+        currentCharacterItem = secondaryCharacterItem = null;
+        currentPetItem = currentSecondPetItem = null;
+        currentWeaponItem = null;
+        fashionAccessoryItem = headAccessoryItem = backAccessoryItem = shoesAccessoryItem = null;
 
         if (GameDataManager.GetInstance())
         {
