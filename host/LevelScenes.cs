@@ -85,8 +85,9 @@ static partial class LevelScenes
         Root<ScoreAddController>();
         Root<GameElementController>(m => m.pool = m.gameObject.AddComponent<ObjectPool>());
         Root<ChunkManager>(m => m.levelType = levelType);
+        AddCombat();
         var chunk = Track();
-        Player(chunk.centerLane.GetComponent<CurvySpline>(), effects);
+        AddPlayerCombat(Player(chunk.centerLane.GetComponent<CurvySpline>(), effects));
         CameraRig();
     }
 
@@ -147,6 +148,8 @@ static partial class LevelScenes
         chunk.splines = lanes;
         chunk.autoPushSpawnPoint = true;
         chunk.markInUse = true;
+        // An enemy on the left lane, out of the way of the run to the goal.
+        AddEnemySpawnPoint(go, lanes[0], 150f);
         chunk.InitChunk();
         go.SetActive(true);
         return chunk;
@@ -167,7 +170,7 @@ static partial class LevelScenes
     /// customization components it drives, its sensors and hit boxes, and the character builders its
     /// model is built in from the bag's outfit.
     /// </summary>
-    private static void Player(CurvySpline spline, ItemEffectManager effects)
+    private static PlayerController Player(CurvySpline spline, ItemEffectManager effects)
     {
         var go = Inactive("Player");
         go.tag = "Player";
@@ -238,6 +241,7 @@ static partial class LevelScenes
             SkillPlaceholder(owner.ActiveSkill.ActiveSkillEffectName.ToString());
         go.transform.position = spline.transform.TransformPoint(spline.Interpolate(0f));
         go.SetActive(true);
+        return player;
     }
 
     private static AttackBox HitBox(GameObject player, string name)
