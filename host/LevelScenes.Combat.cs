@@ -20,7 +20,7 @@ public static partial class LevelScenes
     {
         Combat.SkillPrefabs();
         Combat.WeaponPrefabs();
-        Combat.Root<EnemySpawner>(s =>
+        Root<EnemySpawner>(s =>
         {
             s.enemyPool = s.gameObject.AddComponent<ObjectPool>();
             s.configs = new[]
@@ -34,12 +34,12 @@ public static partial class LevelScenes
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsFlyingEnemy, prefab = Combat.FpsFlyingEnemy(), preloadNumber = 2 },
             };
         });
-        Combat.Root<CounterHintController>(m =>
+        Root<CounterHintController>(m =>
         {
-            m.renderRoot = Combat.Child(m.gameObject, "Render", Vector3.zero);
+            m.renderRoot = Child(m.gameObject, "Render", Vector3.zero);
             m.hintParent = m.renderRoot.transform;
-            m.perfectHint = Combat.Child(m.gameObject, "Perfect", Vector3.zero);
-            m.failHint = Combat.Child(m.gameObject, "Fail", Vector3.zero);
+            m.perfectHint = Child(m.gameObject, "Perfect", Vector3.zero);
+            m.failHint = Child(m.gameObject, "Fail", Vector3.zero);
             m.hintAnimator = m.gameObject.AddComponent<Animator>();
             // Hidden until a counter shows them.
             m.renderRoot.SetActive(false);
@@ -50,14 +50,13 @@ public static partial class LevelScenes
                 var item = go.AddComponent<CounterHintItem>();
                 item.button = go.AddComponent<UnityEngine.UI.Image>();
                 item.background = new Sprite[3];
-                item.rotationItem = Combat.Child(go, "Arrow", Vector3.zero).transform;
+                item.rotationItem = Child(go, "Arrow", Vector3.zero).transform;
             });
         });
         Object.FindObjectOfType<ItemEffectManager>().prefabs = Combat.EffectPrefabs();
-        Combat.Root<PowerUpItemCreator>();
         // The bow round: a few seconds of targets rushing in, the level's spawn waves, one arrow
         // every reload.
-        Combat.Root<FPSModeController>(m =>
+        Root<FPSModeController>(m =>
         {
             m.duration = 6f;
             m.spawnSpan = 0.5f;
@@ -81,10 +80,10 @@ public static partial class LevelScenes
                 go.AddComponent<Rigidbody>().isKinematic = true;
             });
         });
-        Combat.Root<ParticlePool>();
-        Combat.Root<GameElementSplineMove>(m =>
+        Root<ParticlePool>();
+        Root<GameElementSplineMove>(m =>
         {
-            m.trailCamera = Combat.Child(m.gameObject, "TrailCamera", Vector3.zero).AddComponent<Camera>();
+            m.trailCamera = Child(m.gameObject, "TrailCamera", Vector3.zero).AddComponent<Camera>();
             m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
             m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
             m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
@@ -102,12 +101,18 @@ public static partial class LevelScenes
         foreach (var box in new[] { player.rollingConfig.attackBox, player.impactConfig.attackBox, player.boostController.attackBox })
             box.damage.sender = go;
         Object.FindObjectOfType<ItemEffectManager>().transform.SetParent(player.transform, false);
+        // What its sensors meet, ahead of it: the enemies it shoots at and sees, the targets it slices
+        // and the attacks it counters.
+        Combat.Sees(player.attackController.targetSensor, new Vector3(1f, 2f, 30f), Tag.Enemy);
+        Combat.Sees(player.enemySensor, new Vector3(1f, 2f, 20f), Tag.Enemy);
+        Combat.Reach(player.availableTargets, new Vector3(3 * LaneWidth, 3f, 24f)).args = new DamageArgs();
+        Combat.Reach(player.counterController, new Vector3(1f, 2f, 2f)).args = new DamageArgs { attackType = GenericAttackType.PlayerQTE };
         Combat.Pets(player);
         // The bow mode: the arrows leave from the bow, the targets come in from ahead of the player.
-        player.attackController.bowShootPoint = Combat.Child(go, "BowShootPoint", new Vector3(0f, 1.5f, 0.5f)).transform;
-        var points = Combat.Child(go, "FpsSpawnPoints", Vector3.zero).AddComponent<FpsSpawnPointController>();
-        points.normalEnemyPoints = new[] { -2.5f, 0f, 2.5f }.Select(x => Combat.Child(points.gameObject, "Normal", new Vector3(x, 0f, 25f)).transform).ToArray();
-        points.flyingEnemyPoints = new[] { -2.5f, 2.5f }.Select(x => Combat.Child(points.gameObject, "Flying", new Vector3(x, 6f, 25f)).transform).ToArray();
+        player.attackController.bowShootPoint = Child(go, "BowShootPoint", new Vector3(0f, 1.5f, 0.5f)).transform;
+        var points = Child(go, "FpsSpawnPoints", Vector3.zero).AddComponent<FpsSpawnPointController>();
+        points.normalEnemyPoints = new[] { -2.5f, 0f, 2.5f }.Select(x => Child(points.gameObject, "Normal", new Vector3(x, 0f, 25f)).transform).ToArray();
+        points.flyingEnemyPoints = new[] { -2.5f, 2.5f }.Select(x => Child(points.gameObject, "Flying", new Vector3(x, 6f, 25f)).transform).ToArray();
         points.topHeightRange = new List<float> { 3f };
         points.downHeightRange = new List<float> { 0f };
         Object.FindObjectOfType<FPSModeController>().spawnPointController = points;
@@ -140,16 +145,8 @@ public static partial class LevelScenes
         foreach (var index in indexes)
             CurvySplineHelper.ConnectLane(lanes[1].GetComponent<Lane>(), arena[1].GetComponent<Lane>(), index);
 
-        var center = lanes[1];
-        var go = Combat.Child(chunk, "BossZone", Vector3.zero);
-        go.transform.position = center.transform.TransformPoint(center.InterpolateByDistance(distance)) + Vector3.up;
-        var box = go.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.size = new Vector3(8f, 2f, 1f);
-        var trigger = go.AddComponent<GeneralTrigger>();
-        trigger.triggerType = GeneralTrigger.TriggerType.BossZone;
-        trigger.spline = center;
-        var point = Combat.Child(go, "BossPoint", Vector3.zero);
+        var trigger = Combat.AcrossLanes(chunk, "BossZone", lanes[1], distance, GeneralTrigger.TriggerType.BossZone);
+        var point = Child(trigger.gameObject, "BossPoint", Vector3.zero);
         point.transform.position = arena[1].transform.TransformPoint(arena[1].InterpolateByDistance(20f));
         trigger.spawnPoint = point.AddComponent<EnemySpawnPoint>();
         trigger.spawnPoint.enemyType = boss;
@@ -164,20 +161,26 @@ public static partial class LevelScenes
     /// </summary>
     public static GeneralTrigger AddFpsTrigger(GameObject chunk, CurvySpline spline, float distance)
     {
-        var go = Combat.Child(chunk, "FpsTrigger", Vector3.zero);
-        go.transform.position = spline.transform.TransformPoint(spline.InterpolateByDistance(distance)) + Vector3.up;
-        var box = go.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.size = new Vector3(8f, 2f, 1f);
-        var trigger = go.AddComponent<GeneralTrigger>();
-        trigger.triggerType = GeneralTrigger.TriggerType.FPSMode;
-        trigger.spline = spline;
-        return trigger;
+        return Combat.AcrossLanes(chunk, "FpsTrigger", spline, distance, GeneralTrigger.TriggerType.FPSMode);
     }
 
     /// <summary>The helpers of this part, apart from the level's own.</summary>
     private static class Combat
     {
+        /// <summary>A trigger of type across the lanes, distance along spline.</summary>
+        public static GeneralTrigger AcrossLanes(GameObject chunk, string name, CurvySpline spline, float distance, GeneralTrigger.TriggerType type)
+        {
+            var go = Child(chunk, name, Vector3.zero);
+            go.transform.position = spline.transform.TransformPoint(spline.InterpolateByDistance(distance)) + Vector3.up;
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(8f, 2f, 1f);
+            var trigger = go.AddComponent<GeneralTrigger>();
+            trigger.triggerType = type;
+            trigger.spline = spline;
+            return trigger;
+        }
+
         /// <summary>
         /// The item effects the level's code adds by name (ItemEffectManager keys them by prefab
         /// name), each with the effect object and collider it shows and detects with.
@@ -235,6 +238,23 @@ public static partial class LevelScenes
                     if (node.name == "PetLeft" || node.name == "PetRight")
                         node.node = Child(follower, node.name, node.name == "PetLeft" ? Vector3.zero : new Vector3(2.4f, 0f, 0f)).transform;
             follower.SetActive(true);
+        }
+
+        /// <summary>The player's trigger box holding sensor, reaching size ahead of the player.</summary>
+        public static T Reach<T>(T sensor, Vector3 size) where T : Component
+        {
+            var box = sensor.GetComponent<BoxCollider>();
+            box.size = size;
+            box.center = new Vector3(0f, 0f, size.z / 2f - 1f);
+            return sensor;
+        }
+
+        /// <summary>The player's sensor, reaching size ahead of it, telling of the tagged objects it meets.</summary>
+        public static void Sees(SensorController sensor, Vector3 size, params string[] tags)
+        {
+            Reach(sensor, size).targetTags = tags;
+            sensor.gameObject.AddComponent<SensorEnterHandler>();
+            sensor.gameObject.AddComponent<SensorExitHandler>();
         }
 
         public static ParticleSystem Fx(GameObject parent, string name)
@@ -303,14 +323,7 @@ public static partial class LevelScenes
         {
             return Prefab("Enemy/NormalAttack", go =>
             {
-                go.tag = Tag.Enemy;
-                go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-                // Its colliders hit as one body, apart from the chunk's moving group it is put under.
-                go.AddComponent<Rigidbody>().isKinematic = true;
-                var model = Child(go, "Model", Vector3.zero);
-                model.AddComponent<Animator>();
-                model.AddComponent<AnimatorStateController>();
-                model.AddComponent<MeshRenderer>();
+                EnemyBody(go).AddComponent<MeshRenderer>();
                 var enemy = go.AddComponent<AttackEnemy>();
                 enemy.attackType = AttackEnemy.AttackType.Normal;
                 enemy.locomotion = go.AddComponent<LaneLocomotion>();
@@ -328,12 +341,7 @@ public static partial class LevelScenes
         {
             return Prefab("Enemy/CounterEnemy", go =>
             {
-                go.tag = Tag.Enemy;
-                go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-                go.AddComponent<Rigidbody>().isKinematic = true;
-                var model = Child(go, "Model", Vector3.zero);
-                model.AddComponent<Animator>();
-                model.AddComponent<AnimatorStateController>();
+                EnemyBody(go);
                 var enemy = go.AddComponent<CounterEnemy>();
                 enemy.locomotion = go.AddComponent<LaneLocomotion>();
                 enemy.sensor = Sensor(go, "FindSensor", new Vector3(0f, 1f, -6f), new Vector3(1f, 2f, 10f), Tag.Player);
@@ -427,8 +435,11 @@ public static partial class LevelScenes
             });
         }
 
-        /// <summary>The body and model of a bow-round target, and the collider that answers the aim.</summary>
-        static void FpsTarget(GameObject go, GameObject raycaster)
+        /// <summary>
+        /// An enemy's body on its lane and its animated model (returned); its colliders hit as one body,
+        /// apart from the chunk's moving group it is put under.
+        /// </summary>
+        static GameObject EnemyBody(GameObject go)
         {
             go.tag = Tag.Enemy;
             go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
@@ -436,6 +447,13 @@ public static partial class LevelScenes
             var model = Child(go, "Model", Vector3.zero);
             model.AddComponent<Animator>();
             model.AddComponent<AnimatorStateController>();
+            return model;
+        }
+
+        /// <summary>The body and model of a bow-round target, and the collider that answers the aim.</summary>
+        static void FpsTarget(GameObject go, GameObject raycaster)
+        {
+            EnemyBody(go);
             var box = raycaster.AddComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = new Vector3(1.5f, 2f, 1.5f);
@@ -508,32 +526,13 @@ public static partial class LevelScenes
             return attack;
         }
 
-        public static T Root<T>(Action<T> setup = null) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            setup?.Invoke(component);
-            go.SetActive(true);
-            return component;
-        }
-
-        public static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            child.transform.localPosition = localPosition;
-            return child;
-        }
-
         /// <summary>
         /// A blank prefab that Resources.Load answers at path: built inactive, so that its scripts wake
         /// only in its copies.
         /// </summary>
         public static GameObject Prefab(string path, Action<GameObject> setup)
         {
-            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-            go.SetActive(false);
+            var go = Inactive(path.Substring(path.LastIndexOf('/') + 1));
             setup(go);
             EngineHost.AddResource(path, go);
             return go;

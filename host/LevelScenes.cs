@@ -14,7 +14,14 @@ static partial class LevelScenes
 {
     // The placeholder track: lanes LaneWidth apart along +z, TrackLength long, the coin CoinDistance in on
     // the right lane.
-    private const float LaneWidth = 2f, TrackLength = 60f, CoinDistance = 20f;
+    private const float LaneWidth = 2f, CoinDistance = 20f;
+
+    /// <summary>
+    /// The tests' hooks, left alone by the program: the track's length, and what a test adds to the chunk
+    /// (points on its lanes) before the chunk measures its points. A test that sets them resets them.
+    /// </summary>
+    public static float TrackLength = 60f;
+    public static Action<GameObject, CurvySpline[]> ExtraPoints;
 
     public static bool TryBuild(string sceneName)
     {
@@ -121,9 +128,7 @@ static partial class LevelScenes
         var ground = Child(go, "Ground", new Vector3(0f, -0.5f, TrackLength / 2)).AddComponent<BoxCollider>();
         ground.size = new Vector3(3 * LaneWidth + 2f, 1f, TrackLength + 20f);
 
-        var point = Child(go, "CoinPoint", new Vector3(LaneWidth, 0.5f, CoinDistance)).AddComponent<GameElementPoint>();
-        point.prefab = Coin();
-        point.totalDistance = CoinDistance;
+        AddCoinPoint(go, lanes[2], CoinDistance);
 
         var goal = Child(go, "GoalZone", new Vector3(0f, 1f, TrackLength - 5f));
         var goalBox = goal.AddComponent<BoxCollider>();
@@ -150,19 +155,28 @@ static partial class LevelScenes
         chunk.markInUse = true;
         // An enemy on the left lane, out of the way of the run to the goal.
         AddEnemySpawnPoint(go, lanes[0], 150f);
+        ExtraPoints?.Invoke(go, lanes);
         chunk.InitChunk();
         go.SetActive(true);
         return chunk;
     }
 
-    /// <summary>A gold coin the level brings in from its pool: a trigger that the player collects.</summary>
-    private static GameObject Coin()
+    /// <summary>
+    /// A point of the chunk distance along the lane where the level brings in a gold coin: a trigger that
+    /// the player collects and the double-coin effect doubles.
+    /// </summary>
+    public static GameElementPoint AddCoinPoint(GameObject chunk, CurvySpline lane, float distance)
     {
-        var coin = Inactive("Coin");
-        coin.AddComponent<SphereCollider>().isTrigger = true;
-        var item = coin.AddComponent<CoinItem>();
+        var point = Combat.Point(chunk, "CoinPoint", lane, distance);
+        point.transform.position += Vector3.up * 0.5f;
+        point.prefab = Inactive("Coin");
+        point.prefab.tag = Tag.Collectable;
+        point.prefab.AddComponent<SphereCollider>().isTrigger = true;
+        point.prefab.AddComponent<Rigidbody>().isKinematic = true;
+        var item = point.prefab.AddComponent<CoinItem>();
         item.gpeType = CollectableGPEType.CoinGold;
-        return coin;
+        item.effectByDoubleEffect = true;
+        return point;
     }
 
     /// <summary>
@@ -223,11 +237,14 @@ static partial class LevelScenes
             a.attackAnimationSpeedRange = new Vector2(1f, 2f);
             a.points = new[] { Vector3.zero, Vector3.up };
             a.radius = 0.5f;
-            a.maxDetectDistance = 20f;
-            a.shootPoints = new[] { Child(go, "ShootLeft", Vector3.zero).transform, Child(go, "ShootRight", Vector3.zero).transform };
+            a.maxDetectDistance = 30f;
+            a.velocity = 30f;
+            a.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill };
+            a.shootPoints = new[] { Child(go, "ShootLeft", new Vector3(0f, 1f, 0.5f)).transform, Child(go, "ShootRight", new Vector3(0f, 1f, 0.5f)).transform };
         });
         player.attributeConfig = go.AddComponent<PlayerConfig>(c =>
         {
+            c.attackBoxs = new[] { player.rollingConfig.attackBox, player.impactConfig.attackBox, player.boostController.attackBox };
             c.sliceAttackBox = player.availableTargets;
             c.counterAttackBox = player.counterController;
         });
@@ -332,7 +349,7 @@ static partial class LevelScenes
 
     /// <summary>
     /// The level camera: the runner camera following the player, its pivot, which the camera effects
-    /// move, and the main camera under it.
+    /// move, and the main camera under it; and the HUD.
     /// </summary>
     private static void CameraRig()
     {
@@ -347,6 +364,13 @@ static partial class LevelScenes
         effects.cameraPivot = pivot.transform;
         effects.mainCamera = camera.AddComponent<UnityEngine.Camera>();
         rig.SetActive(true);
+        // The HUD: its pause button and the targets that pickups and kills fly to.
+        Root<GameGUIInstance>(gui =>
+        {
+            gui.uiCamera = effects.mainCamera;
+            gui.pauseButton = Child(gui.gameObject, "PauseButton", Vector3.zero);
+            gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.effectRoot = gui.transform;
+        });
     }
 
     #endregion

@@ -10,7 +10,7 @@ public class CombatTests : CombatTest
     [Fact]
     public void PlayersAttackKillsTheEnemyAheadCountingScoreAndKill()
     {
-        EnterLevel(() => LevelScenes.AddEnemySpawnPoint(Chunk.gameObject, Lanes[1], 40f));
+        EnterLevel((chunk, lanes) => LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 40f));
         var enemy = Object.FindObjectOfType<AttackEnemy>();
         Assert.NotNull(enemy);
         var score = GameData.Instance.Score;
@@ -25,7 +25,7 @@ public class CombatTests : CombatTest
     [Fact]
     public void CounterAnsweredWithTheHintedSwipeBringsTheEnemyDown()
     {
-        EnterLevel(() => LevelScenes.AddEnemySpawnPoint(Chunk.gameObject, Lanes[1], 30f, EnemySpawner.EnemyType.BigDashEnemy));
+        EnterLevel((chunk, lanes) => LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 30f, EnemySpawner.EnemyType.BigDashEnemy));
         var enemy = Object.FindObjectOfType<CounterEnemy>();
         var hint = CounterHintController.Instance;
         for (int i = 0; i < 150 && !hint.renderRoot.activeSelf; i++) RunFrames(1);
@@ -71,10 +71,11 @@ public class CombatTests : CombatTest
         RunFrames(10);
         EquipPet("Pet_1");
         // The fox's skill, every 20 s for 20 s, doubles the coins it meets: one at 30 s, one at 45 s.
-        EnterLevel(() =>
+        LevelScenes.TrackLength = 500f;
+        EnterLevel((chunk, lanes) =>
         {
-            AddCoin(Lanes[1], 300f);
-            AddCoin(Lanes[1], 450f);
+            LevelScenes.AddCoinPoint(chunk, lanes[1], 300f);
+            LevelScenes.AddCoinPoint(chunk, lanes[1], 450f);
         });
         var effects = ItemEffectManager.Instance;
         double gold = 0;
@@ -96,8 +97,13 @@ public class CombatTests : CombatTest
     [Fact]
     public void BossZoneBringsTheBossWhoseBattleRunsFromItsStartToItsDeath()
     {
-        TrackLength = 40f;
-        EnterLevel(() => LevelScenes.AddBossZone(Chunk.gameObject, Lanes, 20f));
+        // The boss's death ends the level: the run's goal zone is not on its way.
+        LevelScenes.TrackLength = 40f;
+        EnterLevel((chunk, lanes) =>
+        {
+            chunk.transform.Find("GoalZone").gameObject.SetActive(false);
+            LevelScenes.AddBossZone(chunk, lanes, 20f);
+        });
         var battle = BossBattleController.Instance;
         BossEnemy boss = null;
         for (int i = 0; i < 90 && !boss; i++, RunFrames(1)) boss = Object.FindObjectOfType<BossEnemy>();
@@ -124,7 +130,7 @@ public class CombatTests : CombatTest
     [Fact]
     public void FpsTriggerTurnsTheRunIntoABowRoundAndBack()
     {
-        EnterLevel(() => LevelScenes.AddFpsTrigger(Chunk.gameObject, Lanes[1], 15f));
+        EnterLevel((chunk, lanes) => LevelScenes.AddFpsTrigger(chunk, lanes[1], 15f));
         var fps = FPSModeController.Instance;
         for (int i = 0; i < 90 && !fps.EnableFpsMode; i++) RunFrames(1);
         Assert.True(fps.EnableFpsMode);
