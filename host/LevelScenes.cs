@@ -93,7 +93,7 @@ static partial class LevelScenes
         Root<GameElementController>(m => m.pool = m.gameObject.AddComponent<ObjectPool>());
         Root<ChunkManager>(m => m.levelType = levelType);
         AddCombat();
-        var chunk = Track();
+        var chunk = Track(levelType == LevelType.BossLevel);
         AddPlayerCombat(Player(chunk.centerLane.GetComponent<CurvySpline>(), effects));
         CameraRig();
     }
@@ -105,10 +105,10 @@ static partial class LevelScenes
 
     /// <summary>
     /// A story chunk placed in the scene: three lane splines on solid ground, a coin point on the right
-    /// lane and a goal-zone trigger across the lanes at the end. Its distances are baked as the editor's
-    /// Init Chunk does.
+    /// lane and a goal-zone trigger across the lanes at the end; a boss level ends with its boss instead,
+    /// whom a boss zone brings in. Its distances are baked as the editor's Init Chunk does.
     /// </summary>
-    private static Chunk Track()
+    private static Chunk Track(bool bossLevel)
     {
         var go = Inactive("Chunk");
         var lanes = new CurvySpline[3];
@@ -155,6 +155,11 @@ static partial class LevelScenes
         chunk.markInUse = true;
         // An enemy on the left lane, out of the way of the run to the goal.
         AddEnemySpawnPoint(go, lanes[0], 150f);
+        if (bossLevel)
+        {
+            goal.SetActive(false);
+            AddBossZone(go, lanes, TrackLength - 20f);
+        }
         ExtraPoints?.Invoke(go, lanes);
         chunk.InitChunk();
         go.SetActive(true);

@@ -23,10 +23,10 @@ public abstract class CombatTest : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Starts the game, enters story level 1 (addToLevel puts what the test needs into the level's chunk
+    /// Starts the game, enters a story level, 1 unless said (addToLevel puts what the test needs into the level's chunk
     /// and lanes before the chunk measures its points), runs until the run has begun.
     /// </summary>
-    protected void EnterLevel(Action<GameObject, CurvySpline[]> addToLevel = null)
+    protected void EnterLevel(Action<GameObject, CurvySpline[]> addToLevel = null, int levelID = 1)
     {
         if (!UnityEngine.Object.FindObjectOfType<GameDataManager>())
         {
@@ -37,7 +37,7 @@ public abstract class CombatTest : EngineTest, IDisposable
         errors.GetStringBuilder().Clear();
         LevelScenes.ExtraPoints = addToLevel;
         GameDataManager.GetInstance().statisticData.levelModel = GameLevelModeType.StoryMode;
-        GameStateManager.Instance.SelectedLevelNode = GameStateManager.Instance.LevelNodeDic[1];
+        GameStateManager.Instance.SelectedLevelNode = GameStateManager.Instance.LevelNodeDic[levelID];
         SceneLoaderManager.LoadScene("ForestScene");
         for (int i = 0; i < 30 && !Player; i++) RunFrames(1);
         RunFrames(3);

@@ -97,16 +97,11 @@ public class CombatTests : CombatTest
     [Fact]
     public void BossZoneBringsTheBossWhoseBattleRunsFromItsStartToItsDeath()
     {
-        // The boss's death ends the level: the run's goal zone is not on its way.
-        LevelScenes.TrackLength = 40f;
-        EnterLevel((chunk, lanes) =>
-        {
-            chunk.transform.Find("GoalZone").gameObject.SetActive(false);
-            LevelScenes.AddBossZone(chunk, lanes, 20f);
-        });
+        // Level 3 is a boss level: its boss zone brings the boss in, and its death ends the level.
+        EnterLevel(null, 3);
         var battle = BossBattleController.Instance;
         BossEnemy boss = null;
-        for (int i = 0; i < 90 && !boss; i++, RunFrames(1)) boss = Object.FindObjectOfType<BossEnemy>();
+        for (int i = 0; i < 150 && !boss; i++, RunFrames(1)) boss = Object.FindObjectOfType<BossEnemy>();
         Assert.NotNull(boss);
         Assert.False(battle.BossBattleStart);
 
