@@ -410,6 +410,8 @@ static partial class LevelScenes
             Child(m.gameObject, "NetworkMessageBox", Vector3.zero).SetActive(false);
         });
         Screens(null, "EndlessStatisticPanel");
+        // Its panel shows the character and the gachabox models, as the menu does.
+        Scenes.Previews();
         Root<EndlessStatisticViewModel>();
     }
 

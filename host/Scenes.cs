@@ -133,7 +133,7 @@ public static class Scenes
     /// The menu's 3D previews: the dressing-room character with its two builders, pet and weapon points,
     /// and the new-item preview; their model prefabs, which the repository lacks, are blank stand-ins.
     /// </summary>
-    private static void Previews()
+    internal static void Previews()
     {
         var bag = BagManager.Instance;
         foreach (var c in bag.CharacterItemList)

@@ -130,4 +130,37 @@ public class LevelTests : EngineTest
         Assert.False(results.IsSuccess);
         Assert.Equal("Defeat 0/5 enemies", results.TargetDesc);
     }
+
+    [Fact]
+    public void EndlessRunEndsOnItsResultsPanelAfterTheOfflineReconnectPrompt()
+    {
+        Program.Start();
+        RunFrames(10);
+        GameDataManager.GetInstance().statisticData.levelModel = GameLevelModeType.EndlessMode;
+        ClientService.Instance.ServerService.StartEndlessLevel();
+        RunFrames(1);
+        Console.SetError(errors);
+        SceneLoaderManager.LoadScene("ForestScene");
+        RunUntil(() => SceneManager.GetActiveScene().name == "ForestScene", 20);
+        RunFrames(2);
+        var player = PlayerController.Instance;
+        var hazard = new GameObject("Hazard");
+        hazard.transform.position = player.transform.position + new Vector3(0f, 1f, 5f);
+        hazard.AddComponent<BoxCollider>().isTrigger = true;
+        var zone = hazard.AddComponent<DamageZone>();
+        zone.targetTags = new[] { "Player" };
+        zone.damage.damagePoint = 100f;
+        RunUntil(() => GamePropManager.Instance.OverPropPanelEnable, 90);
+        GamePropManager.Instance.StatisticCommand.Execute();
+
+        // Offline, the ladder's end asks to reconnect; no goes on to the results.
+        RunUntil(() => SceneManager.GetActiveScene().name == "EndlessStatistic", 300);
+        RunFrames(30);
+        MessageBoxManager.Instance.GetMessageBoxItem("GameExitMessagebox").NoCommand.Execute();
+        RunFrames(30);
+        Assert.Equal("EndlessStatisticPanel", ScreenManagerEx.Instance.GetPeekStateName());
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.DoesNotContain("Exception", errors.ToString());
+        EngineHost.Quit();
+    }
 }
