@@ -388,17 +388,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + name + " has no receiver!");
         }
 
-        /// <summary>Sends OnApplicationPause and OnApplicationFocus, as the player does when the app goes to the background and back.</summary>
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (var b in Behaviours())
-                if (b && b.isActiveAndEnabled)
-                {
-                    Call(b, "OnApplicationPause", paused);
-                    Call(b, "OnApplicationFocus", !paused);
-                }
-        }
-
         #endregion
 
         #region coroutines
