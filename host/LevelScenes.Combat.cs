@@ -87,6 +87,12 @@ public static partial class LevelScenes
             m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
             m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
             m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
+            // A tutorial's item hint: its text, the item's place and the button that closes it.
+            m.tutorialHint = Child(m.gameObject, "TutorialHint", Vector3.zero);
+            m.tutorialHint.SetActive(false);
+            m.tutorialDesc = Child(m.tutorialHint, "Desc", Vector3.zero).AddComponent<UnityEngine.UI.Text>();
+            m.itemParentNode = Child(m.tutorialHint, "Item", Vector3.zero).transform;
+            Child(m.tutorialHint, "Close", Vector3.zero).AddComponent<UnityEngine.UI.Button>().onClick.AddListener(m.DisableTutorialItemHint);
         });
     }
 

@@ -88,6 +88,10 @@ static partial class LevelScenes
             m.counterDuration = 5f;
         });
         var effects = Root<ItemEffectManager>();
+        // The tutorials: the hints they show, and their manager, which shows an endless run's hints
+        // (speed up, enemy growth) once each.
+        Root<InputGuiderHint>();
+        Root<TutorialManager>(m => m.itemPrefabConfig = new GameElementSplineMove.TutorialItemConfig[0]);
         Root<BossBattleController>();
         Root<ScoreAddController>();
         Root<GameElementController>(m => m.pool = m.gameObject.AddComponent<ObjectPool>());

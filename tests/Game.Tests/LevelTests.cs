@@ -131,8 +131,8 @@ public class LevelTests : EngineTest
         Assert.Equal("Defeat 0/5 enemies", results.TargetDesc);
     }
 
-    [Fact]
-    public void EndlessRunEndsOnItsResultsPanelAfterTheOfflineReconnectPrompt()
+    /// <summary>An endless run, started as the endless screen starts it; what is logged as an error is kept.</summary>
+    private PlayerController StartEndlessLevel()
     {
         Program.Start();
         RunFrames(10);
@@ -143,7 +143,13 @@ public class LevelTests : EngineTest
         SceneLoaderManager.LoadScene("ForestScene");
         RunUntil(() => SceneManager.GetActiveScene().name == "ForestScene", 20);
         RunFrames(2);
-        var player = PlayerController.Instance;
+        return PlayerController.Instance;
+    }
+
+    [Fact]
+    public void EndlessRunEndsOnItsResultsPanelAfterTheOfflineReconnectPrompt()
+    {
+        var player = StartEndlessLevel();
         var hazard = new GameObject("Hazard");
         hazard.transform.position = player.transform.position + new Vector3(0f, 1f, 5f);
         hazard.AddComponent<BoxCollider>().isTrigger = true;
@@ -159,6 +165,28 @@ public class LevelTests : EngineTest
         MessageBoxManager.Instance.GetMessageBoxItem("GameExitMessagebox").NoCommand.Execute();
         RunFrames(30);
         Assert.Equal("EndlessStatisticPanel", ScreenManagerEx.Instance.GetPeekStateName());
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.DoesNotContain("Exception", errors.ToString());
+        EngineHost.Quit();
+    }
+
+    [Fact]
+    public void EndlessRunShowsItsEnemyGrowthTutorialOnceAndGoesOnWhenItIsClosed()
+    {
+        var player = StartEndlessLevel();
+        // The enemies grow every 10 m instead of every 1000 m.
+        GameData.Instance.enemyGrowthDistance = 10;
+        var hint = GameElementSplineMove.Instance.tutorialHint;
+        RunUntil(() => hint.activeSelf, 300);
+        Assert.True(hint.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(TutorialManager.TutorialCompleted, PlayerPrefs.GetString("EnemyGrowthHint"));
+
+        hint.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        var z = player.transform.position.z;
+        RunFrames(200);
+        Assert.False(hint.activeSelf);
+        Assert.True(player.transform.position.z > z + 10f);
         Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
         Assert.DoesNotContain("Exception", errors.ToString());
         EngineHost.Quit();
