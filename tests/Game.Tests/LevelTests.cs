@@ -107,15 +107,28 @@ public class LevelTests : EngineTest
     }
 
     [Fact]
+    public void DeathWithTheReviveChosenRunsOnFromWhereThePlayerFell()
+    {
+        var player = StartStoryLevel();
+        var hazard = Hazard(player);
+        RunUntil(() => GamePropManager.Instance.OverPropPanelEnable, 90);
+        UnityEngine.Object.Destroy(hazard);
+
+        GamePropManager.Instance.ReviveCommand.Execute();
+        RunUntil(() => !player.IsDead, 120);
+        var z = player.transform.position.z;
+        RunFrames(120);
+        Assert.False(player.IsDead);
+        Assert.False(LevelStateMachine.GetInstance().IsPaused);
+        Assert.True(player.transform.position.z > z + 5f);
+        Assert.DoesNotContain("Exception", errors.ToString());
+    }
+
+    [Fact]
     public void DeathWithoutReviveEndsOnTheResults()
     {
         var player = StartStoryLevel();
-        var hazard = new GameObject("Hazard");
-        hazard.transform.position = player.transform.position + new Vector3(0f, 1f, 5f);
-        hazard.AddComponent<BoxCollider>().isTrigger = true;
-        var zone = hazard.AddComponent<DamageZone>();
-        zone.targetTags = new[] { "Player" };
-        zone.damage.damagePoint = 100f;
+        Hazard(player);
 
         RunUntil(() => player.IsDead, 30);
         RunUntil(() => GamePropManager.Instance.OverPropPanelEnable, 60);
@@ -129,6 +142,18 @@ public class LevelTests : EngineTest
         var results = Results();
         Assert.False(results.IsSuccess);
         Assert.Equal("Defeat 0/5 enemies", results.TargetDesc);
+    }
+
+    /// <summary>A zone 5 m ahead of the player that takes all its HP.</summary>
+    private static GameObject Hazard(PlayerController player)
+    {
+        var hazard = new GameObject("Hazard");
+        hazard.transform.position = player.transform.position + new Vector3(0f, 1f, 5f);
+        hazard.AddComponent<BoxCollider>().isTrigger = true;
+        var zone = hazard.AddComponent<DamageZone>();
+        zone.targetTags = new[] { "Player" };
+        zone.damage.damagePoint = 100f;
+        return hazard;
     }
 
     /// <summary>An endless run, started as the endless screen starts it; what is logged as an error is kept.</summary>
@@ -150,12 +175,7 @@ public class LevelTests : EngineTest
     public void EndlessRunEndsOnItsResultsPanelAfterTheOfflineReconnectPrompt()
     {
         var player = StartEndlessLevel();
-        var hazard = new GameObject("Hazard");
-        hazard.transform.position = player.transform.position + new Vector3(0f, 1f, 5f);
-        hazard.AddComponent<BoxCollider>().isTrigger = true;
-        var zone = hazard.AddComponent<DamageZone>();
-        zone.targetTags = new[] { "Player" };
-        zone.damage.damagePoint = 100f;
+        Hazard(player);
         RunUntil(() => GamePropManager.Instance.OverPropPanelEnable, 90);
         GamePropManager.Instance.StatisticCommand.Execute();
 
