@@ -30,6 +30,10 @@ public static partial class LevelScenes
                 // lists it as the big dash enemy.
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.BigDashEnemy, prefab = Combat.CounterEnemy(), preloadNumber = 1 },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.WaterBoss, prefab = Combat.WaterBoss(), preloadNumber = 1 },
+                // The data do not tell which type lists the samurai or the barbarian; the placeholder
+                // level lists its chapter's boss as the fire boss: the samurai in chapter 2, the
+                // barbarian in chapter 3.
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FireBoss, prefab = BossChapter == 3 ? Combat.Barbarian() : Combat.Samurai(), preloadNumber = 1 },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsEnemy, prefab = Combat.FpsEnemy(), preloadNumber = 3 },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsFlyingEnemy, prefab = Combat.FpsFlyingEnemy(), preloadNumber = 2 },
             };
@@ -132,13 +136,17 @@ public static partial class LevelScenes
         return enemy;
     }
 
+    /// <summary>The chapter of the level started, whose boss its boss level brings in.</summary>
+    static int BossChapter => GameStateManager.Instance.SelectedLevelNode?.ChapterID ?? 1;
+
     /// <summary>
     /// A boss fight: the arena the chunk's lanes lead on to (the boss spawns on the spline after the
     /// centre one), and across the lanes distance along the centre spline the boss zone that brings
-    /// the boss in on the arena, a boss of hp with its battle settings.
+    /// the boss in on the arena, a boss of hp with its battle settings: an attack it has.
     /// </summary>
     public static GeneralTrigger AddBossZone(GameObject chunk, CurvySpline[] lanes, float distance,
-        EnemySpawner.EnemyType boss = EnemySpawner.EnemyType.WaterBoss, float hp = 100f)
+        EnemySpawner.EnemyType boss = EnemySpawner.EnemyType.WaterBoss, float hp = 100f,
+        BossAttackPattern attack = BossAttackPattern.FallingSpear)
     {
         var arena = Combat.Lanes(chunk.transform.parent, "BossArena", lanes[1].transform.TransformPoint(lanes[1].LastVisibleControlPoint.transform.localPosition), 200f);
         var indexes = new[] { CurvySplineHelper.ConnectChunkIndex.Left, CurvySplineHelper.ConnectChunkIndex.Center, CurvySplineHelper.ConnectChunkIndex.Right };
@@ -152,7 +160,7 @@ public static partial class LevelScenes
         trigger.spawnPoint.enemyType = boss;
         trigger.spawnPoint.enemyHP = hp;
         var config = point.AddComponent<BossEnemyConfig>();
-        config.attackPatterns = new[] { new BossEnemyConfig.AttackConfig { attackPattern = BossAttackPattern.FallingSpear } };
+        config.attackPatterns = new[] { new BossEnemyConfig.AttackConfig { attackPattern = attack } };
         return trigger;
     }
 
@@ -361,25 +369,12 @@ public static partial class LevelScenes
         {
             return Prefab("Enemy/WaterBoss", go =>
             {
-                go.tag = Tag.Enemy;
-                var body = go.AddComponent<CharacterController>();
-                body.center = new Vector3(0f, 1.5f, 0f);
-                body.height = 3f;
-                go.AddComponent<Rigidbody>().isKinematic = true;
                 var boss = go.AddComponent<BossEnemy>();
-                boss.locomotion = go.AddComponent<LaneLocomotion>();
-                boss.bossRoot = Child(go, "BossRoot", Vector3.zero);
-                boss.modelRoot = Child(boss.bossRoot, "Model", Vector3.zero);
-                boss.modelRoot.AddComponent<Animator>();
-                boss.modelRoot.AddComponent<AnimatorStateController>();
-                boss.cameraFollowPoint = Child(go, "CameraFollowPoint", new Vector3(0f, 2f, 0f)).transform;
-                boss.cameraPoints = new[] { Child(go, "CameraPoint", new Vector3(0f, 3f, -8f)).transform };
-                boss.hurtFx = Fx(go, "HurtFx");
+                boss.locomotion = BossBody(go, out boss.bossRoot, out boss.modelRoot, out boss.cameraFollowPoint,
+                    out boss.cameraPoints, out boss.hurtFx, out boss.attackTimeScale, out boss.moveSensor);
                 boss.deadFx = Fx(go, "DeadFx");
                 boss.tauntFx = Fx(go, "TauntFx");
-                boss.attackTimeScale = go.AddComponent<TimeScaleController>();
                 boss.deadTimeScale = boss.attackTimeScale;
-                boss.moveSensor = Sensor(go, "MoveSensor", new Vector3(0f, 1f, -10f), new Vector3(8f, 2f, 8f), Tag.Player);
                 boss.cameraHoldTime = 1f;
                 boss.tauntDuration = 1f;
                 boss.battleDitance = 15f;
@@ -387,6 +382,77 @@ public static partial class LevelScenes
                 boss.preDeadDuration = 1f;
                 boss.deadDuration = 1f;
             });
+        }
+
+        /// <summary>
+        /// The samurai, chapter 2's boss, built as the water boss is; it drops in with its model, and its
+        /// last hit wears it down for a second before it dies, its weapon and model fading out.
+        /// </summary>
+        public static GameObject Samurai()
+        {
+            return Prefab("Enemy/Samurai", go =>
+            {
+                var boss = go.AddComponent<BossSamurai>();
+                boss.locomotion = BossBody(go, out boss.bossRoot, out boss.modelRoot, out boss.cameraFollowPoint,
+                    out boss.cameraPoints, out boss.hurtFx, out boss.deadTimeScale, out boss.moveSensor);
+                boss.startTimeScale = boss.deadTimeScale;
+                boss.deadConfig.renderer = boss.modelRoot.AddComponent<SkinnedMeshRenderer>();
+                boss.deadConfig.weapon = Child(boss.modelRoot, "Weapon", Vector3.zero);
+                boss.cameraHoldTime = 1f;
+                boss.tauntDuration = 1f;
+                boss.moveInDuration = 0.5f;
+                boss.battleDitance = 15f;
+                boss.attackCoolDownTime = 60f;
+                boss.hurtDuration = 1f;
+                boss.deadConfig.deadDuration = 1f;
+            });
+        }
+
+        /// <summary>
+        /// The barbarian, chapter 3's boss, built as the water boss is; it rolls in from ahead, and its
+        /// last hit sends it off for a second before it dies, its model fading out.
+        /// </summary>
+        public static GameObject Barbarian()
+        {
+            return Prefab("Enemy/Barbarian", go =>
+            {
+                var boss = go.AddComponent<BossBarbarian>();
+                boss.locomotion = BossBody(go, out boss.bossRoot, out boss.modelRoot, out boss.cameraFollowPoint,
+                    out boss.cameraPoints, out boss.hurtFx, out boss.deadTimeScale, out boss.moveSensor);
+                boss.startTimeScale = boss.deadTimeScale;
+                boss.deadConfig.renderer = boss.modelRoot.AddComponent<SkinnedMeshRenderer>();
+                boss.cameraHoldTime = 1f;
+                boss.tauntDuration = 1f;
+                boss.moveInDuration = 0.5f;
+                boss.attackCoolDownTime = 60f;
+                boss.hurtDuration = 1f;
+                boss.deadConfig.deadDuration = 1f;
+            });
+        }
+
+        /// <summary>
+        /// A boss's body on its lane (its locomotion returned), the root its model drops in with, the
+        /// points the camera holds on, the effect its hits play, its time scale and the sensor that
+        /// starts the battle once the player comes near.
+        /// </summary>
+        static LaneLocomotion BossBody(GameObject go, out GameObject bossRoot, out GameObject modelRoot, out Transform cameraFollowPoint,
+            out Transform[] cameraPoints, out ParticleSystem hurtFx, out TimeScaleController timeScale, out SensorController moveSensor)
+        {
+            go.tag = Tag.Enemy;
+            var body = go.AddComponent<CharacterController>();
+            body.center = new Vector3(0f, 1.5f, 0f);
+            body.height = 3f;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            bossRoot = Child(go, "BossRoot", Vector3.zero);
+            modelRoot = Child(bossRoot, "Model", Vector3.zero);
+            modelRoot.AddComponent<Animator>();
+            modelRoot.AddComponent<AnimatorStateController>();
+            cameraFollowPoint = Child(go, "CameraFollowPoint", new Vector3(0f, 2f, 0f)).transform;
+            cameraPoints = new[] { Child(go, "CameraPoint", new Vector3(0f, 3f, -8f)).transform };
+            hurtFx = Fx(go, "HurtFx");
+            timeScale = go.AddComponent<TimeScaleController>();
+            moveSensor = Sensor(go, "MoveSensor", new Vector3(0f, 1f, -10f), new Vector3(8f, 2f, 8f), Tag.Player);
+            return go.AddComponent<LaneLocomotion>();
         }
 
         /// <summary>

@@ -158,7 +158,9 @@ static partial class LevelScenes
         if (bossLevel)
         {
             goal.SetActive(false);
-            AddBossZone(go, lanes, TrackLength - 20f);
+            // Chapter 1's boss is the water boss, the later ones the fire boss (AddCombat).
+            AddBossZone(go, lanes, TrackLength - 20f, BossChapter == 1 ? EnemySpawner.EnemyType.WaterBoss : EnemySpawner.EnemyType.FireBoss,
+                attack: BossChapter == 3 ? BossAttackPattern.BladeAttack : BossAttackPattern.FallingSpear);
         }
         ExtraPoints?.Invoke(go, lanes);
         chunk.InitChunk();

@@ -94,14 +94,18 @@ public class CombatTests : CombatTest
         AssertNoErrors();
     }
 
-    [Fact]
-    public void BossZoneBringsTheBossWhoseBattleRunsFromItsStartToItsDeath()
+    [Theory]
+    [InlineData(3, typeof(BossEnemy))]
+    [InlineData(6, typeof(BossSamurai))]
+    [InlineData(7, typeof(BossBarbarian))]
+    public void BossZoneBringsTheChaptersBossWhoseBattleRunsFromItsStartToItsDeath(int level, System.Type type)
     {
-        // Level 3 is a boss level: its boss zone brings the boss in, and its death ends the level.
-        EnterLevel(null, 3);
+        // Levels 3, 6 and 7 are the boss levels of chapters 1 to 3: the boss zone brings in the
+        // chapter's boss, and its death ends the level.
+        EnterLevel(null, level);
         var battle = BossBattleController.Instance;
-        BossEnemy boss = null;
-        for (int i = 0; i < 150 && !boss; i++, RunFrames(1)) boss = Object.FindObjectOfType<BossEnemy>();
+        MonoBehaviour boss = null;
+        for (int i = 0; i < 150 && !boss; i++, RunFrames(1)) boss = (MonoBehaviour)Object.FindObjectOfType(type);
         Assert.NotNull(boss);
         Assert.False(battle.BossBattleStart);
 
@@ -111,8 +115,9 @@ public class CombatTests : CombatTest
         for (int i = 0; i < 120 && !battle.EnableBossHP; i++) RunFrames(1);
         Assert.True(Player.Hsm.In("IdleState"));
 
-        for (int i = 0; i < 300 && !boss.IsDead; i++) RunFrames(1);
-        Assert.True(boss.IsDead);
+        var enemy = (IEnemy)boss;
+        for (int i = 0; i < 300 && !enemy.IsDead; i++) RunFrames(1);
+        Assert.True(enemy.IsDead);
         Assert.Equal(0f, battle.HpFillAmount);
         for (int i = 0; i < 120 && boss.gameObject.activeInHierarchy; i++) RunFrames(1);
         Assert.False(boss.gameObject.activeInHierarchy);
