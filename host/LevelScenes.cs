@@ -375,11 +375,14 @@ static partial class LevelScenes
         effects.cameraPivot = pivot.transform;
         effects.mainCamera = camera.AddComponent<UnityEngine.Camera>();
         rig.SetActive(true);
-        // The HUD: its pause button and the targets that pickups and kills fly to.
+        // The HUD: its pause button and the targets that pickups and kills fly to, and the input its
+        // buttons take.
+        Root<UnityEngine.EventSystems.EventSystem>();
         Root<GameGUIInstance>(gui =>
         {
             gui.uiCamera = effects.mainCamera;
             gui.pauseButton = Child(gui.gameObject, "PauseButton", Vector3.zero);
+            gui.startIntroEnabeTargets = new GameObject[0];
             gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.effectRoot = gui.transform;
         });
     }

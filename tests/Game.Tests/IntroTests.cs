@@ -1,0 +1,29 @@
+// The level's intro cut-scene, as a level scene holding one plays it when the level starts.
+using UnityEngine;
+using Xunit;
+
+public class IntroTests : CombatTest
+{
+    [Fact]
+    public void IntroPlaysAsTheLevelStartsThenTheRunGoesOnFromWhereItLeftThePlayer()
+    {
+        SequenceAnimatorController intro = null;
+        EnterLevel((chunk, lanes) => intro = LevelScenes.AddIntro(chunk, lanes[1], 10f, 1f));
+        Assert.True(Player.Hsm.In("IntroState"));
+        Assert.False(GameInput.Instance.EnableInput);
+        Assert.False(LevelStateMachine.GetInstance().isIntroEnd);
+
+        for (int i = 0; i < 90 && !LevelStateMachine.GetInstance().isIntroEnd; i++) RunFrames(1);
+        Assert.True(LevelStateMachine.GetInstance().isIntroEnd);
+        Assert.True(GameInput.Instance.EnableInput);
+        Assert.InRange(Player.transform.position.z, 9.5f, 10.5f);
+        RunFrames(30);
+        Assert.False(intro);
+        Assert.True(Player.Hsm.In("IdleState"));
+        // The player waits where the intro left it until its first move.
+        Swipe(new Vector2(100f, 100f), new Vector2(300f, 100f));
+        RunFrames(30);
+        Assert.True(Player.transform.position.z > 12f);
+        AssertNoErrors();
+    }
+}
