@@ -1,5 +1,5 @@
-// The level's intro cut-scene (issue 12): the camera-animator intro that a level scene may hold, played as
-// the level starts. Its art is absent: the cameras, animators and model points are blank objects.
+// The level's intro cut-scenes (issue 12): the camera-animator intro and the portal intro that a level scene
+// may hold, played as the level starts. Their art is absent: cameras, animators and points are blank objects.
 using FluffyUnderware.Curvy;
 using UnityEngine;
 
@@ -34,6 +34,44 @@ public static partial class LevelScenes
         var character = BagManager.Instance.CurrentCharacterItem.AssetName;
         if (!Resources.Load<GameObject>("IntroPrefabs/" + character))
             EngineHost.AddResource("IntroPrefabs/" + character, Inactive(character));
+        return intro;
+    }
+
+    /// <summary>
+    /// A portal intro that plays as the level starts: the player stands in a passage beside the track,
+    /// turns and runs into the passage's portal, which takes it to the start of the lane; the intro ends
+    /// once the camera, following on, has passed the portal too.
+    /// </summary>
+    public static SequenceSimulator AddPortalIntro(GameObject chunk, CurvySpline lane)
+    {
+        var passage = Child(chunk, "Passage", new Vector3(20f, 0f, 0f));
+        var ground = Child(passage, "Ground", new Vector3(0f, -0.5f, 0f)).AddComponent<BoxCollider>();
+        ground.size = new Vector3(4f, 1f, 30f);
+        var go = Child(chunk, "PortalIntro", Vector3.zero);
+        var intro = go.AddComponent<SequenceSimulator>();
+        intro.playOnStart = true;
+        intro.standDuration = 1f;
+        intro.actionPoint = 0.3f;
+        intro.portalChangePoint = 0.5f;
+        intro.turnBackDuration = 0.3f;
+        intro.passagewayMoveSpeed = 5f;
+        intro.acceleration = 2f;
+        intro.startPoint = Child(passage, "StartPoint", new Vector3(0f, 0f, -10f)).transform;
+        intro.pointCamera = Child(passage, "PointCamera", new Vector3(0f, 3f, -6f)).transform;
+        intro.enterDoorEffect = Child(passage, "DoorEffect", Vector3.zero).AddComponent<Animator>();
+        // One portal, from the passage to the lane's start, where the level's chunks are entered.
+        var portal = Child(passage, "Portal", Vector3.zero);
+        intro.portalController = intro.portalBController = portal.AddComponent<PortalController>();
+        intro.portalController.cameraA = Child(portal, "CameraA", Vector3.zero).AddComponent<Camera>();
+        intro.portalController.cameraB = Child(portal, "CameraB", Vector3.zero).AddComponent<Camera>();
+        ChunkManager.Instance.portalEnterNode = Child(chunk, "PortalEnterNode", lane.transform.localPosition).transform;
+        var box = portal.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(4f, 20f, 1f);
+        var trigger = portal.AddComponent<PortalTrigger>();
+        trigger.portalController = intro.portalController;
+        trigger.lastIntroPortal = true;
+        trigger.args = new CameraRotateEffect.RotateCameraArgs { disabled = true };
         return intro;
     }
 }

@@ -100,6 +100,9 @@ static partial class LevelScenes
         var chunk = Track(levelType == LevelType.BossLevel);
         AddPlayerCombat(Player(chunk.centerLane.GetComponent<CurvySpline>(), effects));
         CameraRig();
+        // The chunk wakes with the player, camera and HUD already there, as in a scene whose player
+        // is preloaded.
+        chunk.gameObject.SetActive(true);
     }
 
     private static GameInput.InputConfig Swipe(GameInput.VirtualButton button, GameInput.SwipeInput swipe)
@@ -168,7 +171,6 @@ static partial class LevelScenes
         }
         ExtraPoints?.Invoke(go, lanes);
         chunk.InitChunk();
-        go.SetActive(true);
         return chunk;
     }
 
@@ -368,6 +370,8 @@ static partial class LevelScenes
         var pivot = Child(rig, "Pivot", Vector3.zero);
         var camera = Child(pivot, "MainCamera", new Vector3(0f, 4f, -6f));
         camera.tag = "MainCamera";
+        // The camera's body, by which an intro's portal knows the camera has passed it.
+        camera.AddComponent<SphereCollider>().isTrigger = true;
         var runner = rig.AddComponent<RunnerCamera>();
         runner.autoTargetPlayer = true;
         runner.autoSnap = true;
@@ -380,7 +384,7 @@ static partial class LevelScenes
         Root<UnityEngine.EventSystems.EventSystem>();
         Root<GameGUIInstance>(gui =>
         {
-            gui.uiCamera = effects.mainCamera;
+            gui.uiCamera = Child(gui.gameObject, "UICamera", Vector3.zero).AddComponent<UnityEngine.Camera>();
             gui.pauseButton = Child(gui.gameObject, "PauseButton", Vector3.zero);
             gui.startIntroEnabeTargets = new GameObject[0];
             gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.effectRoot = gui.transform;

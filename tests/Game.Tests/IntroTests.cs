@@ -26,4 +26,22 @@ public class IntroTests : CombatTest
         Assert.True(Player.transform.position.z > 12f);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void PortalIntroTakesThePlayerAndTheCameraFromItsPassageToTheLane()
+    {
+        SequenceSimulator intro = null;
+        EnterLevel((chunk, lanes) => intro = LevelScenes.AddPortalIntro(chunk, lanes[1]));
+        Assert.True(Player.Hsm.In("IntroState"));
+        Assert.Equal(20f, Player.transform.position.x, 3);
+
+        for (int i = 0; i < 300 && !LevelStateMachine.GetInstance().isIntroEnd; i++) RunFrames(1);
+        Assert.True(LevelStateMachine.GetInstance().isIntroEnd);
+        Assert.False(intro);
+        Assert.True(Player.Hsm.In("IdleState"));
+        Assert.Equal(0f, Player.transform.position.x, 3);
+        Assert.InRange(RunnerCamera.Instance.transform.position.x, -1f, 1f);
+        Assert.True(GameInput.Instance.EnableInput);
+        AssertNoErrors();
+    }
 }
