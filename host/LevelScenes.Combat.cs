@@ -36,7 +36,7 @@ public static partial class LevelScenes
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FireBoss, prefab = BossChapter == 3 ? Combat.Barbarian() : Combat.Samurai(), preloadNumber = 1 },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsEnemy, prefab = Combat.FpsEnemy(), preloadNumber = 3 },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.FpsFlyingEnemy, prefab = Combat.FpsFlyingEnemy(), preloadNumber = 2 },
-            };
+            }.Concat(Enemies.Configs()).ToArray();
         });
         Root<CounterHintController>(m =>
         {
@@ -511,7 +511,7 @@ public static partial class LevelScenes
         /// An enemy's body on its lane and its animated model (returned); its colliders hit as one body,
         /// apart from the chunk's moving group it is put under.
         /// </summary>
-        static GameObject EnemyBody(GameObject go)
+        internal static GameObject EnemyBody(GameObject go)
         {
             go.tag = Tag.Enemy;
             go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
