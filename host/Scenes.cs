@@ -144,7 +144,12 @@ public static class Scenes
         foreach (var a in bag.AccessoryItemDic.Values)
             Blank(new[] { "Body/", "Hat/", "Bag/", "Feet/" }[(int)a.AccessoryType] + a.AssetName);
         // The weapon's bullet is an asset the weapon refers to; placed as one, it stays out of the scene.
-        var bullet = Blank("Bullet", go => { go.AddComponent<SphereCollider>(); go.AddComponent<Bullet>(); });
+        // In the attack preview it hits the preview enemies.
+        var bullet = Blank("Bullet", go =>
+        {
+            go.AddComponent<SphereCollider>().isTrigger = true;
+            go.AddComponent<Bullet>().targetTags = new[] { Tag.Enemy };
+        });
         foreach (var w in bag.WeaponItemList)
             foreach (var folder in w.IsDoubleHand ? new[] { "WeaponSR/", "WeaponSL/" } : new[] { "WeaponDR/" })
                 Blank(folder + w.AssetName, go =>
@@ -182,7 +187,9 @@ public static class Scenes
             m.weaponNewRotatePoint = Child(m, "WeaponNewRotatePoint", true);
             m.weaponMaxRotatePoint = Child(m, "WeaponMaxRotatePoint", true);
         });
-        // The skill and attack previews of the growth screens, one preview for each character's skill.
+        // The skill and attack previews of the growth screens, one preview for each character's skill:
+        // the character shoots from its sides at a row of three enemies ahead, which a skill kills
+        // half a second into it; the enemies' hits play their effect through the particle pool.
         var skills = bag.CharacterItemList.Select(c => c.ActiveSkill.ActiveSkillEffectName.ToString()).Distinct().ToArray();
         foreach (var skill in skills)
             Blank("SkillPreview/" + skill);
@@ -197,9 +204,15 @@ public static class Scenes
             m.freeNode = Child(m, "FreeNode", true).transform;
             m.target = Child(m, "Target", true).transform;
             m.shootPoints = new[] { Child(m, "ShootLeft", true).transform, Child(m, "ShootRight", true).transform };
-            m.previewConfigs = Array.ConvertAll(skills, skill => new SkillPreviewController.SkillPreviewConfig { skillName = skill });
+            m.shootPoints[0].localPosition = new Vector3(-0.5f, 1f, 0f);
+            m.shootPoints[1].localPosition = new Vector3(0.5f, 1f, 0f);
+            m.previewConfigs = Array.ConvertAll(skills, skill => new SkillPreviewController.SkillPreviewConfig
+                { skillName = skill, prepareDuration = 0.5f, damagePoint = 0.5f, skillDuration = 2f });
             m.enemyPoint = m.previewEnemys = new[] { Enemy(m, 0), Enemy(m, 1), Enemy(m, 2) };
+            m.maxHP = 3;
+            m.bulletInitVelocity = 20;
         });
+        Root<ParticlePool>();
         Root<PopCharacterController>(m =>
         {
             m.characterBuilder = Builder();
@@ -226,13 +239,25 @@ public static class Scenes
         });
     }
 
-    /// <summary>A target of the attack preview, with its health bar and hit sensor.</summary>
+    /// <summary>
+    /// A target of the attack preview, in a row 2.5 apart and 8 ahead, with its health bar and the
+    /// body its hit sensor belongs to; once dead, it lies a second before it goes.
+    /// </summary>
     private static PreviewEnemy Enemy(Component preview, int index)
     {
         var enemy = Child(preview, "Enemy" + index, true).AddComponent<PreviewEnemy>();
         enemy.enemyInfo = Child(enemy, "EnemyInfo").AddComponent<EnemyInfoItem>();
+        enemy.enemyInfo.fillImage = enemy.enemyInfo.gameObject.AddComponent<SlicedMesh>();
         enemy.animator = enemy.gameObject.AddComponent<Animator>();
-        enemy.sensor = Child(enemy, "Sensor");
+        enemy.enemyDieDuration = 1f;
+        enemy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        enemy.sensor = Child(enemy, "Sensor", true);
+        enemy.sensor.tag = Tag.Enemy;
+        var body = enemy.sensor.AddComponent<BoxCollider>();
+        body.center = new Vector3(0f, 1f, 0f);
+        body.size = new Vector3(2f, 2f, 1f);
+        // Placed last: a child keeps its world place when parented, so the parts sit on the enemy.
+        enemy.transform.localPosition = new Vector3((index - 1) * 2.5f, 0f, 8f);
         return enemy;
     }
 

@@ -73,6 +73,32 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void TheRoleScreensAttackPreviewShootsAnEnemyDownAndItsSkillPreviewRunsTheSelectedCharactersSkill()
+    {
+        Press(MainMenu.RoleCommand);
+        var role = Source<RoleViewModel>("RoleViewModel");
+        var preview = SkillPreviewController.Instance;
+
+        // The fan sword shoots straight ahead: three hits down the middle enemy, which lies a second and goes.
+        Press(role.AttackPreviewCommand);
+        Assert.True(IsOpen("SkillPreviewMessageBox"));
+        RunFrames(75);
+        Assert.Equal(new[] { true, false, true }, preview.previewEnemys.Select(e => e.gameObject.activeSelf));
+        Press(MessageBoxManager.Instance.GetMessageBoxItem("SkillPreviewMessageBox").CancelCommand);
+        Assert.Equal(SkillPreviewController.PreviewState.Idle, preview.State);
+        Assert.False(preview.previewCamera.activeSelf);
+        Assert.All(preview.previewEnemys, e => Assert.True(e.gameObject.activeSelf));
+
+        // Zhang, not owned, shows his firestorm, which downs the whole row half a second in.
+        Press(role.CharacterItemList.Single(x => x.ItemID == "MC_ZWJ").SelectCommand);
+        Press(role.SkillPreviewCommand);
+        Assert.True(preview.skillPoint.Find("FirestormSkill(Clone)").gameObject.activeSelf);
+        RunFrames(40);
+        Assert.Equal(SkillPreviewController.PreviewState.Taking, preview.State);
+        Assert.All(preview.previewEnemys, e => Assert.False(e.sensor.activeSelf));
+    }
+
+    [Fact]
     public void UpgradingTheWeaponRaisesItsLevel()
     {
         Server.AddGold(1000);
