@@ -99,6 +99,7 @@ static partial class LevelScenes
         AddCombat();
         var chunk = Track(levelType == LevelType.BossLevel);
         AddPlayerCombat(Player(chunk.centerLane.GetComponent<CurvySpline>(), effects));
+        AddPlayerObstacles(PlayerController.Instance);
         CameraRig();
     }
 
