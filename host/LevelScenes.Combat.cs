@@ -108,8 +108,13 @@ public static partial class LevelScenes
     {
         var go = player.gameObject;
         player.attackController.damage.sender = go;
+        // Its hit boxes hit enemies and blocks; the boost box is off until a boost turns it on.
         foreach (var box in new[] { player.rollingConfig.attackBox, player.impactConfig.attackBox, player.boostController.attackBox })
+        {
             box.damage.sender = go;
+            box.targetTags = new[] { Tag.Enemy, Tag.Block };
+        }
+        player.boostController.attackBox.gameObject.SetActive(false);
         Object.FindObjectOfType<ItemEffectManager>().transform.SetParent(player.transform, false);
         // What its sensors meet, ahead of it: the enemies it shoots at and sees, the targets it slices
         // and the attacks it counters.
