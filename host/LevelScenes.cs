@@ -94,7 +94,11 @@ static partial class LevelScenes
         Root<TutorialManager>(m => m.itemPrefabConfig = new GameElementSplineMove.TutorialItemConfig[0]);
         Root<BossBattleController>();
         Root<ScoreAddController>();
-        Root<GameElementController>(m => m.pool = m.gameObject.AddComponent<ObjectPool>());
+        Root<GameElementController>(m =>
+        {
+            m.pool = m.gameObject.AddComponent<ObjectPool>();
+            m.dogFood = Combat.Prefab("Item/DogFood", go => { });
+        });
         Root<ChunkManager>(m => m.levelType = levelType);
         AddCombat();
         var chunk = Track(levelType == LevelType.BossLevel);
@@ -135,6 +139,7 @@ static partial class LevelScenes
         }
         var ground = Child(go, "Ground", new Vector3(0f, -0.5f, TrackLength / 2)).AddComponent<BoxCollider>();
         ground.size = new Vector3(3 * LaneWidth + 2f, 1f, TrackLength + 20f);
+        ground.gameObject.tag = Tag.Ground;
 
         AddCoinPoint(go, lanes[2], CoinDistance);
 

@@ -104,13 +104,17 @@ public class GameElementController : MonoBehaviour
     }
 
     /// <summary>
-    /// A pooled instance, hidden; a prefab seen for the first time gets a pool that grows as needed.
+    /// A pooled instance, shown (its callers place it, some never show it); a prefab seen for the first
+    /// time gets a pool that grows as needed.
     /// </summary>
     public GameObject GetFreeObject(GameObject prefab)
     {
         if (!pool.CheckPrefabInPool(prefab))
             pool.RegisterPrefab(prefab, 1, true, 0);
-        return pool.GetFreeObject(prefab);
+        var instance = pool.GetFreeObject(prefab);
+        if (instance)
+            instance.SetActive(true);
+        return instance;
     }
 
     /// <summary>
@@ -175,6 +179,10 @@ public class GameElementController : MonoBehaviour
                 item.ActiveInstance();
             }
         }
+        // What moves along its lane follows the lane it is spawned on.
+        if (instance)
+            foreach (var item in instance.GetComponentsInChildren<ISplineMoveItem>(true))
+                item.Spline = spline;
         point.elementInstance = instance ? instance.GetComponent<IDynamicGroupElement>() : null;
     }
 }

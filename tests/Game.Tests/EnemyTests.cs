@@ -39,13 +39,15 @@ public class EnemyTests : CombatTest
     }
 
     [Fact]
-    public void FlyingEnemyStepsIntoThePlayersLaneWhereThePlayersAttackKillsIt()
+    public void FlyingEnemyStepsIntoThePlayersLaneAndDropsItsBombTillThePlayersAttackKillsIt()
     {
         EnterLevel((chunk, lanes) => LevelScenes.AddEnemySpawnPoint(chunk, lanes[0], 40f, EnemySpawner.EnemyType.FlyingEnemy).switchLane = EenemySwitchDirection.Right);
         var enemy = Object.FindObjectOfType<FlyingEnemy>();
         var x = enemy.transform.position.x;
-        for (int i = 0; i < 200 && !enemy.IsDead; i++) RunFrames(1);
+        var bombed = false;
+        for (int i = 0; i < 200 && !enemy.IsDead; i++, RunFrames(1)) bombed |= Object.FindObjectOfType<TargetLockBullet>();
         Assert.True(enemy.IsDead);
+        Assert.True(bombed);
         Assert.Equal(Player.transform.position.x, enemy.transform.position.x, 1);
         Assert.True(enemy.transform.position.x > x + 1f);
         AssertNoErrors();

@@ -89,10 +89,10 @@ public class MenuScreenTests : EngineTest, IDisposable
         Assert.False(preview.previewCamera.activeSelf);
         Assert.All(preview.previewEnemys, e => Assert.True(e.gameObject.activeSelf));
 
-        // Zhang, not owned, shows his firestorm, which downs the whole row half a second in.
+        // Zhang, not owned, shows his skill in his default look, which downs the whole row half a second in.
         Press(role.CharacterItemList.Single(x => x.ItemID == "MC_ZWJ").SelectCommand);
         Press(role.SkillPreviewCommand);
-        Assert.True(preview.skillPoint.Find("FirestormSkill(Clone)").gameObject.activeSelf);
+        Assert.True(preview.skillPoint.Find("TornadoSkill(Clone)").gameObject.activeSelf);
         RunFrames(40);
         Assert.Equal(SkillPreviewController.PreviewState.Taking, preview.State);
         Assert.All(preview.previewEnemys, e => Assert.False(e.sensor.activeSelf));
