@@ -1,5 +1,6 @@
-// The level's intro cut-scenes (issue 12): the camera-animator intro and the portal intro that a level scene
-// may hold, played as the level starts. Their art is absent: cameras, animators and points are blank objects.
+// The level's intro cut-scenes and tutorial zones (issue 12): the camera-animator intro and the portal intro
+// that a level scene may hold, played as the level starts, and the zones of a tutorial level. Their art is
+// absent: cameras, animators and points are blank objects.
 using FluffyUnderware.Curvy;
 using UnityEngine;
 
@@ -73,5 +74,20 @@ public static partial class LevelScenes
         trigger.lastIntroPortal = true;
         trigger.args = new CameraRotateEffect.RotateCameraArgs { disabled = true };
         return intro;
+    }
+
+    /// <summary>
+    /// A zone across the lanes distance along lane where the tutorial asks for the move of type.
+    /// </summary>
+    public static TutorialTrigger AddTutorialTrigger(GameObject chunk, CurvySpline lane, float distance, TutorialManager.TutorialTrigger type)
+    {
+        var go = Child(chunk, "Tutorial" + type, Vector3.zero);
+        go.transform.position = lane.transform.TransformPoint(lane.InterpolateByDistance(distance)) + Vector3.up;
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(3 * LaneWidth, 2f, 1f);
+        var trigger = go.AddComponent<TutorialTrigger>();
+        trigger.triggerType = type;
+        return trigger;
     }
 }

@@ -91,7 +91,12 @@ static partial class LevelScenes
         // The tutorials: the hints they show, and their manager, which shows an endless run's hints
         // (speed up, enemy growth) once each.
         Root<InputGuiderHint>();
-        Root<TutorialManager>(m => m.itemPrefabConfig = new GameElementSplineMove.TutorialItemConfig[0]);
+        Root<TutorialManager>(m =>
+        {
+            m.itemPrefabConfig = new GameElementSplineMove.TutorialItemConfig[0];
+            // A move the tutorial waits for slows the run to a stop.
+            m.curve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
+        });
         Root<BossBattleController>();
         Root<ScoreAddController>();
         Root<GameElementController>(m =>

@@ -1,4 +1,5 @@
-// The level's intro cut-scene, as a level scene holding one plays it when the level starts.
+// The level's intro cut-scenes, as a level scene holding one plays it when the level starts, and the zones
+// of a tutorial level.
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +43,25 @@ public class IntroTests : CombatTest
         Assert.Equal(0f, Player.transform.position.x, 3);
         Assert.InRange(RunnerCamera.Instance.transform.position.x, -1f, 1f);
         Assert.True(GameInput.Instance.EnableInput);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TutorialZoneSlowsTheRunUntilTheAskedMoveIsMadeThenTheRunGoesOn()
+    {
+        EnterLevel((chunk, lanes) => LevelScenes.AddTutorialTrigger(chunk, lanes[1], 15f, TutorialManager.TutorialTrigger.SideLeft));
+        var hint = InputGuiderHint.Instance;
+        for (int i = 0; i < 90 && !hint.EnableLeftHint; i++) RunFrames(1);
+        Assert.True(hint.EnableLeftHint);
+        Assert.Equal("Swipe left to move", TutorialManager.Instance.HintDesc);
+        RunFrames(30);
+        Assert.Equal(0f, Time.timeScale);
+
+        Swipe(new Vector2(300f, 100f), new Vector2(100f, 100f));
+        Assert.False(hint.EnableLeftHint);
+        Assert.Equal(1f, Time.timeScale);
+        RunFrames(30);
+        Assert.Equal(-2f, Player.transform.position.x, 1);
         AssertNoErrors();
     }
 }
