@@ -91,6 +91,7 @@ public static partial class LevelScenes
             m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
             m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
             m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
+            m.bigCoinWreck = Combat.Prefab("Fx/BigCoinWreck", go => go.AddComponent<WreckController>());
             // A tutorial's item hint: its text, the item's place and the button that closes it.
             m.tutorialHint = Child(m.gameObject, "TutorialHint", Vector3.zero);
             m.tutorialHint.SetActive(false);
@@ -172,6 +173,7 @@ public static partial class LevelScenes
         trigger.spawnPoint.enemyHP = hp;
         var config = point.AddComponent<BossEnemyConfig>();
         config.attackPatterns = new[] { new BossEnemyConfig.AttackConfig { attackPattern = attack } };
+        BossAttacks.Arm(config.attackPatterns[0], boss);
         return trigger;
     }
 
@@ -374,7 +376,7 @@ public static partial class LevelScenes
         /// <summary>
         /// The water boss: its body on its lane, the root its model drops in with, the points the
         /// camera holds on, its effects and time scales, and the sensor that starts the battle once
-        /// the player comes near. Its attack waits longer than the placeholder fight lasts.
+        /// the player comes near, and its attacks (BossAttacks).
         /// </summary>
         public static GameObject WaterBoss()
         {
@@ -389,7 +391,7 @@ public static partial class LevelScenes
                 boss.cameraHoldTime = 1f;
                 boss.tauntDuration = 1f;
                 boss.battleDitance = 15f;
-                boss.attackCoolDownTime = 60f;
+                BossAttacks.Water(boss);
                 boss.preDeadDuration = 1f;
                 boss.deadDuration = 1f;
             });
@@ -413,7 +415,7 @@ public static partial class LevelScenes
                 boss.tauntDuration = 1f;
                 boss.moveInDuration = 0.5f;
                 boss.battleDitance = 15f;
-                boss.attackCoolDownTime = 60f;
+                BossAttacks.Samurai(boss);
                 boss.hurtDuration = 1f;
                 boss.deadConfig.deadDuration = 1f;
             });
@@ -435,7 +437,7 @@ public static partial class LevelScenes
                 boss.cameraHoldTime = 1f;
                 boss.tauntDuration = 1f;
                 boss.moveInDuration = 0.5f;
-                boss.attackCoolDownTime = 60f;
+                BossAttacks.Barbarian(boss);
                 boss.hurtDuration = 1f;
                 boss.deadConfig.deadDuration = 1f;
             });

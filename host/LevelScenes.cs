@@ -178,7 +178,7 @@ static partial class LevelScenes
             goal.SetActive(false);
             // Chapter 1's boss is the water boss, the later ones the fire boss (AddCombat).
             AddBossZone(go, lanes, TrackLength - 20f, BossChapter == 1 ? EnemySpawner.EnemyType.WaterBoss : EnemySpawner.EnemyType.FireBoss,
-                attack: BossChapter == 3 ? BossAttackPattern.BladeAttack : BossAttackPattern.FallingSpear);
+                attack: BossChapter == 3 ? BossAttackPattern.HackAttack : BossAttackPattern.FallingSpear);
         }
         ExtraPoints?.Invoke(go, lanes);
         chunk.InitChunk();
