@@ -196,12 +196,7 @@ public static partial class LevelScenes
         {
             return Combat.Prefab("Element/StuckSpear", go =>
             {
-                go.tag = Tag.Block;
-                var box = go.AddComponent<BoxCollider>();
-                box.isTrigger = true;
-                box.center = new Vector3(0f, 0.5f, 0f);
-                box.size = new Vector3(1.5f, 1f, 0.5f);
-                go.AddComponent<Rigidbody>().isKinematic = true;
+                Block(go);
                 go.AddComponent<Obstacle>().canJumpOver = true;
             });
         }

@@ -34,15 +34,23 @@ public static partial class LevelScenes
     {
         var point = Combat.Point(chunk, "ObstaclePoint", lane, distance);
         point.prefab = Inactive("Obstacle");
-        point.prefab.tag = Tag.Block;
-        var box = point.prefab.AddComponent<BoxCollider>();
+        Block(point.prefab, high);
+        point.prefab.AddComponent<Obstacle>().canJumpOver = !high;
+        return point;
+    }
+
+    /// <summary>
+    /// What blocks a lane: a box a metre high on the ground, or a high one from 1 m to 2.5 m. Its own
+    /// body makes the collider its own, apart from the chunk's moving group it is put under.
+    /// </summary>
+    private static void Block(GameObject go, bool high = false)
+    {
+        go.tag = Tag.Block;
+        var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.center = new Vector3(0f, high ? 1.75f : 0.5f, 0f);
         box.size = new Vector3(1.5f, high ? 1.5f : 1f, 0.5f);
-        // Its own body makes the collider its own, apart from the chunk's moving group it is put under.
-        point.prefab.AddComponent<Rigidbody>().isKinematic = true;
-        point.prefab.AddComponent<Obstacle>().canJumpOver = !high;
-        return point;
+        go.AddComponent<Rigidbody>().isKinematic = true;
     }
 
     /// <summary>
@@ -53,12 +61,7 @@ public static partial class LevelScenes
     {
         var go = Child(chunk, "Breakable", Vector3.zero);
         go.transform.position = lane.transform.TransformPoint(lane.InterpolateByDistance(distance));
-        go.tag = Tag.Block;
-        var box = go.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.center = new Vector3(0f, 0.5f, 0f);
-        box.size = new Vector3(1.5f, 1f, 0.5f);
-        go.AddComponent<Rigidbody>().isKinematic = true;
+        Block(go);
         var segment = lane.GetComponentInChildren<CurvySplineSegment>(true).gameObject.AddComponent<LaneSegment>();
         segment.type = locks;
         go.AddComponent<GameElementExtension>().laneSwitchItems.Add(new GameElementExtension.LaneSwitchItem { overrideSegment = segment, overrideType = locks });
