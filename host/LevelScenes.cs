@@ -75,6 +75,7 @@ static partial class LevelScenes
             m.distanceHintDuration = 2f;
         });
         Root<PowerUpItemCreator>();
+        Root<InGamePowerUpShop>();
         // Its counters of every KPI (kept under its enableDebug switch) are what the results scene reads
         // and sends to the server: the level's task, the coins and the score.
         Root<TaskViewModel>(m => m.enableDebug = true);
@@ -214,6 +215,7 @@ static partial class LevelScenes
         player.locomotion = go.AddComponent<LaneLocomotion>();
         player.moveConfig.spline = spline;
         player.moveConfig.moveSpeed = 10f;
+        player.moveConfig.boostMoveSpeed = 20f;
         player.moveConfig.forwardAcceleration = 10f;
         player.moveConfig.gravitySpeed = -10f;
         player.moveConfig.switchDuration = 0.3f;

@@ -765,6 +765,7 @@ public class GamePropManager : BindableMonoBehaviour {
                 foreach (var prop in BagManager.Instance.ConsumePropList) {
                     UseProp(prop);
                 }
+                BagManager.Instance.ConsumePropList.Clear();
                 enableDelay = false;
             }
         }

@@ -1,0 +1,47 @@
+// The power-up parts of the level scenes (issue 12): placeholders of the item effects that the power-ups
+// a player takes into a level add by name: the boost (a player state, with the magnet it brings) and the
+// shield that takes one hit.
+using UnityEngine;
+
+public static partial class LevelScenes
+{
+    private static class PowerUps
+    {
+        /// <summary>
+        /// The effects ItemEffectManager keys by prefab name: the boost state, whose camera moves the level
+        /// lacks, its magnet's trigger that pulls pickups to the player, and the shield's glow.
+        /// </summary>
+        public static GameObject[] EffectPrefabs()
+        {
+            return new[]
+            {
+                Combat.Prefab("Effect/BoostPlayerStateEffect", go =>
+                {
+                    var effect = go.AddComponent<PlayerStateEffect>();
+                    effect.effectType = StateEffectType.Boost;
+                    effect.effectDuration = 5f;
+                    effect.args = new CameraRotateAroundEffect.RotateAroundArgs { disabled = true };
+                    effect.rotateArgs = new CameraRotateEffect.RotateCameraArgs { disabled = true };
+                    effect.fovArgs = new CameraFovEffect.FovEffectArgs { disabled = true };
+                }),
+                Combat.Prefab("Effect/MagnetEffect", go =>
+                {
+                    var effect = go.AddComponent<MagnetEffect>();
+                    effect.acceleration = 10f;
+                    effect.effectFx = Combat.Fx(go, "Fx");
+                    go.AddComponent<SphereCollider>().isTrigger = true;
+                    go.AddComponent<Rigidbody>().isKinematic = true;
+                }),
+                Combat.Prefab("Effect/ShieldEffect", go =>
+                {
+                    var effect = go.AddComponent<ShieldEffect>();
+                    effect.effectDuration = 10f;
+                    effect.delayBrokenTime = 0.5f;
+                    effect.invicinbleTime = 1f;
+                    effect.glowFx = Child(go, "Glow", Vector3.zero);
+                    effect.brokenFx = Combat.Fx(go, "BrokenFx");
+                }),
+            };
+        }
+    }
+}
