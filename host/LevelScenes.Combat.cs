@@ -57,7 +57,7 @@ public static partial class LevelScenes
                 item.rotationItem = Child(go, "Arrow", Vector3.zero).transform;
             });
         });
-        Object.FindObjectOfType<ItemEffectManager>().prefabs = Combat.EffectPrefabs().Concat(PowerUps.EffectPrefabs()).ToArray();
+        Object.FindObjectOfType<ItemEffectManager>().prefabs = Combat.EffectPrefabs().Concat(PowerUps.EffectPrefabs()).Append(WeaponSkillEffect()).ToArray();
         // The bow round: a few seconds of targets rushing in, the level's spawn waves, one arrow
         // every reload.
         Root<FPSModeController>(m =>

@@ -1,6 +1,8 @@
 // The skill and boost parts of the level scenes (issue 12): the points the placeholder chunk gains for
-// them, a speed pad (BoostGround) that speeds the player up while it runs over it.
+// them, a speed pad (BoostGround) that speeds the player up while it runs over it; the weapon skill that
+// kills charge and a single tap takes, with the item effect it adds.
 using FluffyUnderware.Curvy;
+using Gravity.DravoRo;
 using UnityEngine;
 
 public static partial class LevelScenes
@@ -19,5 +21,39 @@ public static partial class LevelScenes
         box.size = new Vector3(LaneWidth, 2f, length);
         point.prefab.AddComponent<BoostGround>().maxSpeed = maxSpeed;
         return point;
+    }
+
+    /// <summary>
+    /// The weapon skill of the HUD's PowerUpItemCreator: it loads when the game data give its charge
+    /// count (KillEnemyInvincibleCount, the character's passive ability), kills charge it, and a
+    /// single tap then makes the player invincible for its duration.
+    /// </summary>
+    private static void WeaponSkills(PowerUpItemCreator creator)
+    {
+        creator.weaponSkillConfigs = new[]
+        {
+            new PowerUpItemCreator.WeaponConfigData
+            {
+                creatorType = PowerUpItemCreator.CreateTargetType.InvincibleItem,
+                conditionType = PowerUpItemCreator.ConditionType.KillEnemy,
+                dataType = ModifyDataType.KillEnemyInvincibleCount,
+                duration = 5f,
+                iconName = "Icon_Invincible",
+            },
+        };
+    }
+
+    /// <summary>The invincible player state the weapon skill adds (ItemEffectManager keys it by name).</summary>
+    private static GameObject WeaponSkillEffect()
+    {
+        return Combat.Prefab("Effect/InvinciblePlayerStateEffect", go =>
+        {
+            var effect = go.AddComponent<PlayerStateEffect>();
+            effect.effectType = StateEffectType.Invincible;
+            effect.effectDuration = 5f;
+            effect.args = new CameraRotateAroundEffect.RotateAroundArgs { disabled = true };
+            effect.rotateArgs = new CameraRotateEffect.RotateCameraArgs { disabled = true };
+            effect.fovArgs = new CameraFovEffect.FovEffectArgs { disabled = true };
+        });
     }
 }

@@ -74,7 +74,7 @@ static partial class LevelScenes
             m.hintDistanceSpan = 500;
             m.distanceHintDuration = 2f;
         });
-        Root<PowerUpItemCreator>();
+        Root<PowerUpItemCreator>(WeaponSkills);
         Root<InGamePowerUpShop>();
         // Its counters of every KPI (kept under its enableDebug switch) are what the results scene reads
         // and sends to the server: the level's task, the coins and the score.

@@ -1,6 +1,8 @@
 // The player's skills and boost in a story level (issue 12), through the level's own parts: the character
 // skill taken from its HUD button, whose attack sweeps the lanes ahead and then recharges, and a speed pad
-// whose boost speeds the player up and breaks the enemy in its way.
+// whose boost speeds the player up and breaks the enemy in its way; the weapon skill that kills charge and a
+// single tap takes.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -64,6 +66,42 @@ public class SkillTests : CombatTest
         Assert.False(box.activeSelf);
         RunFrames(10);
         Assert.InRange(Player.MoveSpeed, 10f, 17f);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void KillsChargeTheWeaponSkillThatATapTakesMakingThePlayerInvincible()
+    {
+        // Zhuge's passive: two kills charge the weapon skill. Two enemies for the auto attack, then a
+        // dash enemy whose rush hits the player.
+        LevelScenes.TrackLength = 150f;
+        GameObject level = null;
+        EnterLevel((chunk, lanes) =>
+        {
+            level = chunk;
+            LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 25f);
+            LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 40f);
+            LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 75f, EnemySpawner.EnemyType.DashEnemy, 100f);
+        });
+        var enemy = level.GetComponentsInChildren<AttackEnemy>().OrderBy(x => x.transform.position.z).Last();
+        var creator = PowerUpItemCreator.Instance;
+        var effects = ItemEffectManager.Instance;
+        Assert.True(creator.EnableWeaponView);
+        // A tap (a finger down and up in one place) takes nothing until kills charge the skill.
+        Swipe(new Vector2(300, 300), new Vector2(300, 300));
+        Assert.False(effects.HasEffect("InvinciblePlayerStateEffect"));
+        for (int i = 0; i < 150 && creator.ConditionRatio > 0f; i++) RunFrames(1);
+        Assert.Equal(2f, TaskViewModel.Instance.FirstTaskModel.CurrentDoneProgress);
+
+        Swipe(new Vector2(300, 300), new Vector2(300, 300));
+        Assert.True(effects.HasEffect("InvinciblePlayerStateEffect"));
+        Assert.Equal(1f, creator.ConditionRatio);
+        var hp = Player.attributeConfig.HP;
+        GameObject hit = null;
+        enemy.attackBox.DamageEvent += target => hit = target;
+        for (int i = 0; i < 200 && !hit; i++) RunFrames(1);
+        Assert.Same(Player.gameObject, hit);
+        Assert.Equal(hp, Player.attributeConfig.HP);
         AssertNoErrors();
     }
 }
