@@ -1,10 +1,27 @@
 // The power-up parts of the level scenes (issue 12): placeholders of the item effects that the power-ups
 // a player takes into a level add by name: the boost (a player state, with the magnet it brings) and the
-// shield that takes one hit.
+// shield that takes one hit; and the pickups on a lane that give such an effect.
+using FluffyUnderware.Curvy;
 using UnityEngine;
 
 public static partial class LevelScenes
 {
+    /// <summary>
+    /// A point of the chunk distance along the lane where the level brings in a pickup that gives the
+    /// item effect of type.
+    /// </summary>
+    public static GameElementPoint AddEffectItem(GameObject chunk, CurvySpline lane, float distance, EffectType type)
+    {
+        var point = Combat.Point(chunk, "EffectItemPoint", lane, distance);
+        point.transform.position += Vector3.up * 0.5f;
+        point.prefab = Inactive(type + "Item");
+        point.prefab.tag = Tag.Collectable;
+        point.prefab.AddComponent<SphereCollider>().isTrigger = true;
+        point.prefab.AddComponent<Rigidbody>().isKinematic = true;
+        point.prefab.AddComponent<CollectableEffectItem>().itemType = type;
+        return point;
+    }
+
     private static class PowerUps
     {
         /// <summary>

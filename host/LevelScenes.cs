@@ -74,6 +74,12 @@ static partial class LevelScenes
             m.hintDistanceSpan = 500;
             m.distanceHintDuration = 2f;
         });
+        // The HUD's fever meter, which kills and effect pickups fill.
+        Root<FeverTimeViewModel>(m =>
+        {
+            m.conditionValue = 100f;
+            m.viewDataScale = 1f;
+        });
         Root<PowerUpItemCreator>(WeaponSkills);
         Root<InGamePowerUpShop>();
         // Its counters of every KPI (kept under its enableDebug switch) are what the results scene reads

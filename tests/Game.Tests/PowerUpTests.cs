@@ -1,6 +1,6 @@
 // The power-ups a player buys and takes into a level (issue 12), through the game's own screens: the boost
 // bought and taken on the endless screen, which the run uses as it begins; the shield bought in the bag and
-// used from its button in a story run, which takes the first hit.
+// used from its button in a story run, which takes the first hit; and an effect pickup on the lane.
 using System.Linq;
 using Gravity.DataBinding;
 using Gravity.DravoRo;
@@ -69,6 +69,18 @@ public class PowerUpTests : CombatTest
         Assert.Equal(hp, Player.attributeConfig.HP);
         RunFrames(40);
         Assert.False(effects.HasEffect("ShieldEffect"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void EffectItemOnTheLaneIsCollectedIntoItsEffect()
+    {
+        EnterLevel((chunk, lanes) => LevelScenes.AddEffectItem(chunk, lanes[1], 15f, EffectType.ShieldEffect));
+        var item = Object.FindObjectOfType<CollectableEffectItem>();
+        var effects = ItemEffectManager.Instance;
+        for (int i = 0; i < 90 && !effects.HasEffect("ShieldEffect"); i++) RunFrames(1);
+        Assert.True(effects.HasEffect("ShieldEffect"));
+        Assert.False(item.gameObject.activeInHierarchy);
         AssertNoErrors();
     }
 }
