@@ -25,22 +25,14 @@ public static partial class LevelScenes
     private static class PowerUps
     {
         /// <summary>
-        /// The effects ItemEffectManager keys by prefab name: the boost state, whose camera moves the level
-        /// lacks, its magnet's trigger that pulls pickups to the player, and the shield's glow.
+        /// The effects ItemEffectManager keys by prefab name: the boost state, its magnet's trigger that
+        /// pulls pickups to the player, and the shield's glow.
         /// </summary>
         public static GameObject[] EffectPrefabs()
         {
             return new[]
             {
-                Combat.Prefab("Effect/BoostPlayerStateEffect", go =>
-                {
-                    var effect = go.AddComponent<PlayerStateEffect>();
-                    effect.effectType = StateEffectType.Boost;
-                    effect.effectDuration = 5f;
-                    effect.args = new CameraRotateAroundEffect.RotateAroundArgs { disabled = true };
-                    effect.rotateArgs = new CameraRotateEffect.RotateCameraArgs { disabled = true };
-                    effect.fovArgs = new CameraFovEffect.FovEffectArgs { disabled = true };
-                }),
+                PlayerState("BoostPlayerStateEffect", StateEffectType.Boost),
                 Combat.Prefab("Effect/MagnetEffect", go =>
                 {
                     var effect = go.AddComponent<MagnetEffect>();
@@ -59,6 +51,20 @@ public static partial class LevelScenes
                     effect.brokenFx = Combat.Fx(go, "BrokenFx");
                 }),
             };
+        }
+
+        /// <summary>A player state of type for 5 s, named name, whose camera moves the level lacks.</summary>
+        public static GameObject PlayerState(string name, StateEffectType type)
+        {
+            return Combat.Prefab("Effect/" + name, go =>
+            {
+                var effect = go.AddComponent<PlayerStateEffect>();
+                effect.effectType = type;
+                effect.effectDuration = 5f;
+                effect.args = new CameraRotateAroundEffect.RotateAroundArgs { disabled = true };
+                effect.rotateArgs = new CameraRotateEffect.RotateCameraArgs { disabled = true };
+                effect.fovArgs = new CameraFovEffect.FovEffectArgs { disabled = true };
+            });
         }
     }
 }

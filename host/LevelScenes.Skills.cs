@@ -46,14 +46,6 @@ public static partial class LevelScenes
     /// <summary>The invincible player state the weapon skill adds (ItemEffectManager keys it by name).</summary>
     private static GameObject WeaponSkillEffect()
     {
-        return Combat.Prefab("Effect/InvinciblePlayerStateEffect", go =>
-        {
-            var effect = go.AddComponent<PlayerStateEffect>();
-            effect.effectType = StateEffectType.Invincible;
-            effect.effectDuration = 5f;
-            effect.args = new CameraRotateAroundEffect.RotateAroundArgs { disabled = true };
-            effect.rotateArgs = new CameraRotateEffect.RotateCameraArgs { disabled = true };
-            effect.fovArgs = new CameraFovEffect.FovEffectArgs { disabled = true };
-        });
+        return PowerUps.PlayerState("InvinciblePlayerStateEffect", StateEffectType.Invincible);
     }
 }
