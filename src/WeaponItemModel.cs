@@ -351,8 +351,8 @@ public class WeaponItemModel : BindableObject, IDataModifier, IComparable, IColl
     public CurrencyType EvolveCurrencyCostType {
         get {
             // Evolve costs are indexed from the weapon's initial star level: a weapon that starts
-            // at 2 stars and is now at 3 reads CostColumn[1]. At MaxStarLevel the index may run
-            // past the table.
+            // at 2 stars and is now at 3 reads CostColumn[1]. The table holds an entry up to
+            // MaxStarLevel.
             int currentlv = this.StarLevel - this.InitStarLevel;
             return NestWeaponEvolveItemData.CostColumn[currentlv].Currency;
         }

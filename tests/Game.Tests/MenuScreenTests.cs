@@ -113,6 +113,38 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void EvolvingTheWeaponToItsTopStarShowsTheEvolveButtonsCost()
+    {
+        Server.AddGold(1500);
+        Server.AddRuble(20);
+        for (int i = 0; i < 35; i++) Server.AddItem(GameDataSet.Instance.GetFragmentItemData("Fragment_Weapon"));
+        Press(MainMenu.ArmorCommand);
+        Press(Source<WeaponViewModel>("WeaponViewModel").OpenEvolveCommand);
+        var evolve = Source<WeaponEvolveViewModel>("WeaponEvolveViewModel");
+
+        for (int i = 0; i < 3; i++) Press(evolve.EvolveCommand);
+
+        Assert.True(evolve.IsMaxStarLevel);
+        Assert.Equal(evolve.EvolveBtnCostIconName + " 20", evolve.EvolveBtnDesc);
+    }
+
+    [Fact]
+    public void ABoughtCharactersWeaponComesWithHimAndIsUpgraded()
+    {
+        Server.AddGold(5200);
+        ClientService.Instance.ServerService.BuyItem(ItemType.Character, "MC_ZWJ", 0);
+        ClientService.Instance.ServerService.SelectCharacter("MC_ZWJ", false);
+        RunFrames(2);
+        Press(MainMenu.ArmorCommand);
+        var weapon = Source<WeaponViewModel>("WeaponViewModel");
+        Assert.Equal("Weapon_ZWJ", weapon.SelectItem.ItemID);
+
+        Press(weapon.UpgradeCommand);
+
+        Assert.Equal(2, weapon.Level);
+    }
+
+    [Fact]
     public void FeedingThePetItsFoodRaisesItsLevel()
     {
         var data = GameDataSet.Instance;
@@ -130,6 +162,20 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AnUnpaidTopLevelForThePetIsToldInAToast()
+    {
+        Server.AddItem(GameDataSet.Instance.GetPetItemData("Pet_1"));
+        ClientService.Instance.ServerService.GetInventoryData();
+        RunFrames(1);
+        Press(MainMenu.PetCommand);
+
+        // The payment plug-in answers unpaid.
+        Press(Source<ChoosePetViewModel>("PetViewModel").FinalUpgradeCommand);
+
+        Assert.Equal("The payment failed", InstanceManager.Instance.toast.GeneralText);
+    }
+
+    [Fact]
     public void OpeningTheFreePetGachaboxBringsThePet()
     {
         Press(MainMenu.PetCommand);
@@ -141,6 +187,19 @@ public class MenuScreenTests : EngineTest, IDisposable
 
         Assert.Contains(BagManager.Instance.OwnedPetItemList, x => x.ItemID == "Pet_1");
         Assert.False(box.IsFree);
+    }
+
+    [Fact]
+    public void TheFreeTimedChestOpensAndStartsTheNextCountdown()
+    {
+        Press(MainMenu.TimerDropsCommand);
+        var free = Source<TimeGachaboxModel>("FreeSlot");
+
+        Press(free.ClaimCommnad);
+
+        // Its special draw is five diamonds.
+        Assert.Equal(5, PlayerCharacter.Instance.Diamond);
+        Assert.True(free.IsCountdown);
     }
 
     [Fact]
@@ -156,6 +215,7 @@ public class MenuScreenTests : EngineTest, IDisposable
         RunFrames(2);
         Press(MainMenu.MissionCommand);
         var missions = Source<MissionViewModel>("MissionViewModel");
+        Assert.All(missions.DailyMissionsItemList, x => Assert.Contains(x.ItemValue.ToString(), x.ItemDesc));
         long gold = PlayerCharacter.Instance.Gold;
 
         Press(missions.GetAllAwardCommand);
@@ -221,15 +281,24 @@ public class MenuScreenTests : EngineTest, IDisposable
         RunFrames(2);
         Press(MainMenu.VIPCommand);
         var vip = Source<VIPViewModel>("VIPViewModel");
+        // The panel opens on the player's tier.
         Assert.Equal(1, vip.CurrentVIPLevel);
+        Assert.True(vip.CanGetAward);
         long gold = PlayerCharacter.Instance.Gold;
 
-        Press(vip.VipATabCommand);
         Press(vip.ClaimDailyCommand);
 
         Assert.Equal(gold + 100, PlayerCharacter.Instance.Gold);
-        Assert.True(vip.VipItemModelList[0].IsGetDialyAward);
+        Assert.True(vip.VipItemModelList[1].IsGetDialyAward);
         Assert.True(IsOpen("CollectRewardMessageBox"));
+    }
+
+    [Fact]
+    public void TheAvatarScreenMarksThePlayersIconAsCurrent()
+    {
+        Press(MainMenu.AvatarCommand);
+
+        Assert.True(Source<PlayerChangeAvaterViewModel>("PlayerInfoViewModel").ItemModelList[0].IsSelect);
     }
 
     [Fact]

@@ -131,7 +131,8 @@ namespace Gravity.DravoRo
         /// its first level and an entry with no count for each power-up (the shop's power-up
         /// entries stand on them); has full hearts and pays full shop prices; has the first level
         /// of the first chapter open; and has one gachabox slot of each kind, the free and
-        /// purchase slots holding their boxes, the normal slots waiting for collected ones.
+        /// purchase slots holding their boxes, the normal slots waiting for collected ones. The
+        /// free box is ready to open: its claim starts the next free countdown.
         /// </summary>
         private NewUserData CreateNewUser()
         {
@@ -178,6 +179,10 @@ namespace Gravity.DravoRo
                 else if (slot == TimeGachaboxSlot.PurchaseBSlot)
                 {
                     slotState.GachaboxType = TimeGachaboxType.PurchaseGachaboxB;
+                }
+                else if (slot == TimeGachaboxSlot.FreeSlot)
+                {
+                    slotState.State = GachaboxOpenState.Complete;
                 }
                 data.state.GachaboxSlotStates.Add(slotState.ItemID, slotState);
             }

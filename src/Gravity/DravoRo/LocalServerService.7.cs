@@ -294,6 +294,7 @@ namespace Gravity.DravoRo
 
             inventory.AddCharacter(characterItemData);
             objectiveManager.PostEvent(KPIType.GetRoleCount, 1);
+            AddWeaponItem(gameData.GetWeaponItemData(characterItemData.DefaultWeaponID));
             return;
         }
 

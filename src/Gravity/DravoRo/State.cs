@@ -12,7 +12,8 @@ namespace Gravity.DravoRo
     {
         /// <summary>
         /// VIP missions are keyed by their VIP level, which is also their MissionID and the key of
-        /// their VipData; one for each of the VIP screen's six tabs.
+        /// their VipData; one for each of the VIP screen's six tabs, from VIP 0 (no VIP yet) on, as
+        /// the screen takes a tier's place in its list for its VIP level.
         /// </summary>
         private const int VipLevelCount = 6;
 
@@ -26,7 +27,7 @@ namespace Gravity.DravoRo
 
             // No other code adds VIP missions, so they are seeded here; a loaded save fills in
             // their saved progress over these.
-            for (int vipLevel = 1; vipLevel <= VipLevelCount; vipLevel++)
+            for (int vipLevel = 0; vipLevel < VipLevelCount; vipLevel++)
             {
                 VipMissions.Add(vipLevel, new MissionMessage() { MissionID = vipLevel });
             }
