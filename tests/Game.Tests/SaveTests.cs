@@ -1,8 +1,12 @@
-// The save file's format: SaveHelper writes it encrypted and signed, and refuses it once changed.
+// The save file's format: SaveHelper writes it encrypted and signed, and refuses it once changed;
+// the game starts on a refused part as on a missing one.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Gravity.DravoRo;
 using Newtonsoft.Json.Converters;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class SaveTests : EngineTest
@@ -23,5 +27,38 @@ public class SaveTests : EngineTest
         bytes[bytes.Length / 2] ^= 1;
         File.WriteAllBytes(path, bytes);
         Assert.Null(SaveHelper.Load<Dictionary<string, long>>(path, encryption));
+    }
+
+    [Fact]
+    public void AStartOnADamagedSaveBeginsItsPartsAnewAndWritesThemBackValid()
+    {
+        Program.Start();
+        RunFrames(10);
+        ClientService.Instance.ServerService.ClaimDailyReward();
+        RunFrames(1);
+        EngineHost.Quit();
+        ResetEngine();
+        foreach (var file in new[] { "player.dat", "inventory.dat", "state.dat" })
+        {
+            byte[] bytes = File.ReadAllBytes(Path.Combine(DataDir, file));
+            bytes[bytes.Length / 2] ^= 1;
+            File.WriteAllBytes(Path.Combine(DataDir, file), bytes);
+        }
+
+        Program.Start();
+        RunFrames(10);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, PlayerCharacter.Instance.Gold);
+        EngineHost.Quit();
+        ResetEngine();
+
+        var console = Console.Error;
+        var errors = new StringWriter();
+        Console.SetError(errors);
+        Program.Start();
+        RunFrames(10);
+        EngineHost.Quit();
+        Console.SetError(console);
+        Assert.Equal("", errors.ToString());
     }
 }

@@ -49,27 +49,27 @@ namespace Gravity.DravoRo
         }
 
         /// <summary>
-        /// True when there was no save and a new user was made; the new user is written by the
-        /// next Shutdown.
+        /// True when a new user's part was made: there was no save, or a part of it is missing or
+        /// was refused by SaveHelper (damaged); the new parts are written by the next Shutdown.
         /// </summary>
         public bool Load()
         {
-            bool create = !File.Exists(GetPath(PlayerFile));
+            bool saved = File.Exists(GetPath(PlayerFile));
+            player = saved ? SaveHelper.Load<Player>(GetPath(PlayerFile), encryptionService) : null;
+            inventory = saved ? SaveHelper.Load<Inventory>(GetPath(InventoryFile), encryptionService) : null;
+            state = saved ? SaveHelper.Load<State>(GetPath(StateFile), encryptionService) : null;
+
+            playerChanged = player == null;
+            inventoryChanged = inventory == null;
+            stateChanged = state == null;
+            bool create = playerChanged || inventoryChanged || stateChanged;
             if (create)
             {
                 NewUserData data = CreateNewUser();
-                player = data.player;
-                inventory = data.inventory;
-                state = data.state;
+                player = player ?? data.player;
+                inventory = inventory ?? data.inventory;
+                state = state ?? data.state;
             }
-            else
-            {
-                player = SaveHelper.Load<Player>(GetPath(PlayerFile), encryptionService);
-                inventory = SaveHelper.Load<Inventory>(GetPath(InventoryFile), encryptionService);
-                state = SaveHelper.Load<State>(GetPath(StateFile), encryptionService);
-            }
-
-            playerChanged = inventoryChanged = stateChanged = create;
             return create;
         }
 
