@@ -47,6 +47,13 @@ public static class Scenes
             Root<TutorialGuideManagerZMCYB>(m => m.mask = Child(m, "Mask"));
         Root<MainMenuCameraGroupManager>();
         Root<MainMenuEffectManager>();
+        // The dressing room's effects, one for each accessory part, played as an accessory is put on.
+        Root<EffectManager>(m => m.effectItems = Array.ConvertAll(
+            new[] { EffectManager.Body, EffectManager.Head, EffectManager.Bag, EffectManager.Shoes }, name =>
+            {
+                var fx = Child(m, name);
+                return new EffectManager.EffectItem { name = name, fx = fx, fxParticle = fx.AddComponent<ParticleSystem>() };
+            }));
         Root<GameMainMenuModelManager>();
         Root<CameraEffectManager>(m => m.cameraPivot = Child(m, "CameraPivot", true).transform);
         Previews();

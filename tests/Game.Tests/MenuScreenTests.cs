@@ -99,6 +99,27 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void EquippingABoughtHatPlaysItsEffectAndUpdatesThePickUpValues()
+    {
+        Server.AddGold(500);
+        Press(MainMenu.AvatarCommand);
+        var avatar = Source<CustomizationViewModel>("CustomizationViewModel");
+        Press(avatar.HeadAccessoryCommand);
+        Press(avatar.AccessoryItemList.Single(x => x.ItemID == "Head_1").SelectCommand);
+        Press(avatar.BuyCommand);
+        // The pick-ups' values, made stale here, are worked out again with the hat on.
+        var pickUps = BagManager.Instance.ShopPickUpItemList;
+        var values = pickUps.Select(x => x.CurrentValue).ToArray();
+        foreach (var pickUp in pickUps) pickUp.CurrentValue = -1;
+
+        Press(avatar.EquipCommand);
+
+        Assert.True(BagManager.Instance.AccessoryItemDic["Head_1"].IsEquiped);
+        Assert.True(EffectManager.Instance.effectItems.Single(x => x.name == EffectManager.Head).fx.activeSelf);
+        Assert.Equal(values, pickUps.Select(x => x.CurrentValue));
+    }
+
+    [Fact]
     public void UpgradingTheWeaponRaisesItsLevel()
     {
         Server.AddGold(1000);
