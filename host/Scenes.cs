@@ -54,6 +54,7 @@ public static class Scenes
                 var fx = Child(m, name);
                 return new EffectManager.EffectItem { name = name, fx = fx, fxParticle = fx.AddComponent<ParticleSystem>() };
             }));
+        Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
         Root<GameMainMenuModelManager>();
         Root<CameraEffectManager>(m => m.cameraPivot = Child(m, "CameraPivot", true).transform);
         Previews();

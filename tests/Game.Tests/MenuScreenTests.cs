@@ -99,6 +99,19 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AMenuButtonPlaysItsClickSound()
+    {
+        var log = new StringWriter();
+        var output = Console.Out;
+        Console.SetOut(log);
+        try { Press(MainMenu.RoleCommand); }
+        finally { Console.SetOut(output); }
+
+        Assert.DoesNotContain("Can not find GameAudioManager instance", log.ToString());
+        Assert.True(GameAudioManager.GetInstance().transform.Find("Confirm_Click").GetComponent<AudioSource>().enabled);
+    }
+
+    [Fact]
     public void EquippingABoughtHatPlaysItsEffectAndUpdatesThePickUpValues()
     {
         Server.AddGold(500);
