@@ -58,7 +58,41 @@ public static class Scenes
         Root<GameMainMenuModelManager>();
         Root<CameraEffectManager>(m => m.cameraPivot = Child(m, "CameraPivot", true).transform);
         Previews();
-        Root<RedPointManager>();
+        // The badges: each category that items are added under feeds its node, and a node the ones above it.
+        Root<RedPointManager>(m =>
+        {
+            var feeds = new Dictionary<BaseNodeType, ObserverType>
+            {
+                { BaseNodeType.DailyMissionItem, ObserverType.MissionIcon },
+                { BaseNodeType.ActivityScoreItem, ObserverType.MissionIcon },
+                { BaseNodeType.AchievementMissionItem, ObserverType.AchievementIcon },
+                { BaseNodeType.AchievementScoreItem, ObserverType.AchievementIcon },
+                { BaseNodeType.VIPDailyReward, ObserverType.VIPIcon },
+                { BaseNodeType.DailyRewardItem, ObserverType.DailyRewardIcon },
+                { BaseNodeType.TimeGachaboxItem, ObserverType.TimeGachaboxIcon },
+                { BaseNodeType.LadderMission, ObserverType.EndlessRankIcon },
+                { BaseNodeType.StoryLevelTreasureA, ObserverType.StoryLevelTreasureA },
+                { BaseNodeType.StoryLevelTreasureB, ObserverType.StoryLevelTreasureB },
+                { BaseNodeType.StoryLevelTreasureC, ObserverType.StoryLevelTreasureC },
+                { BaseNodeType.EvolutionItem, ObserverType.EvolutionIcon },
+                { BaseNodeType.RuneItem, ObserverType.RuneIcon },
+                { BaseNodeType.MailItem, ObserverType.MailIcon },
+            };
+            var next = new Dictionary<ObserverType, ObserverType>
+            {
+                { ObserverType.StoryLevelTreasureA, ObserverType.StoryLevelTabA },
+                { ObserverType.StoryLevelTreasureB, ObserverType.StoryLevelTabB },
+                { ObserverType.StoryLevelTreasureC, ObserverType.StoryLevelTabC },
+                { ObserverType.StoryLevelTabA, ObserverType.StoryLevelIcon },
+                { ObserverType.StoryLevelTabB, ObserverType.StoryLevelIcon },
+                { ObserverType.StoryLevelTabC, ObserverType.StoryLevelIcon },
+                { ObserverType.EndlessRankIcon, ObserverType.EndlessIcon },
+            };
+            m.itemArray = feeds.Select(x => new RedPointManager.RedNodeItem
+                { category = x.Key, observerNodes = new[] { x.Value } }).ToArray();
+            m.observerArray = feeds.Values.Concat(next.Values).Distinct().Select(x => new RedPointManager.RedNodeObserverItem
+                { observer = x, nextNodeItems = next.ContainsKey(x) ? new[] { next[x] } : new ObserverType[0] }).ToArray();
+        });
         Root<PlayerViewModel>(); Root<FightingViewModel>(); Root<AdvertisementViewModel>(); Root<WeaponEvolveViewModel>();
         Root<RunesViewModel>(); Root<ChoosePetViewModel>(); Root<LuckDrawViewModel>(); Root<CustomizationViewModel>();
         Root<ImprintViewModel>(); Root<GrothUpViewModel>(); Root<SkillUnlockViewModel>(); Root<LevelBeginViewModel>();

@@ -228,6 +228,28 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AClaimableStarTreasureShowsItsBadgesUntilItIsClaimed()
+    {
+        // Level 1 cleared with three stars, the target of chapter 1's first star treasure.
+        var end = new StoryLevelEndMessage { isClearLevel = true };
+        end.valueDictionary[KPIType.KillEnemy] = 15;
+        ClientService.Instance.ServerService.StartStoryLevel(1);
+        ClientService.Instance.ServerService.EndStoryLevel(end);
+        RunFrames(2);
+        Press(MainMenu.StoryNodeCommand);
+        var levels = InstanceManager.Instance.levelNode;
+        Assert.True(RedPointManager.Instance.StoryLevelIcon);
+        Assert.True(levels.ShowRedPoint);
+
+        Press(levels.OpenDropsCommand);
+        Press(Source<StarTreasureViewModel>("StarTreasureViewModel").StarTreasureItemList.First().ClaimRewardCommand);
+
+        Assert.False(RedPointManager.Instance.StoryLevelTreasureA);
+        Assert.False(RedPointManager.Instance.StoryLevelIcon);
+        Assert.False(levels.ShowRedPoint);
+    }
+
+    [Fact]
     public void StartingAStoryLevelFromTheLevelBoxSpendsAHeartAndAsksForTheLevelsScene()
     {
         Press(MainMenu.StoryNodeCommand);
