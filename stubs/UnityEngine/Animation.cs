@@ -2,7 +2,8 @@
 // (Play, CrossFade). GetCurrentAnimatorStateInfo answers that state: its tagHash is the hash of the state's
 // name (no controller data tells the tags), and its normalizedTime runs from the time played, a state
 // lasting one second, advanced by the game time while the animator is active and enabled and by
-// Update(deltaTime). Until a state is played, a layer is in the untagged state (tagHash 0).
+// Update(deltaTime). Until a state is played, a layer is in the untagged state (tagHash 0). A controller
+// that the host gives transitions moves layer 0 along them, as Unity's animator controller does.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -58,9 +59,32 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (layerIndex == 0) Transit();
             if (!m_Layers.TryGetValue(layerIndex, out var l)) return new AnimatorStateInfo();
-            float time = l.start + l.updated + (isActiveAndEnabled ? Time.time - l.playedAt : 0f);
-            return new AnimatorStateInfo { m_TagHash = StringToHash(l.state), m_NormalizedTime = time };
+            return new AnimatorStateInfo { m_TagHash = StringToHash(l.state), m_NormalizedTime = StateTime(l) };
+        }
+
+        private float StateTime(Layer l)
+        {
+            return l.start + l.updated + (isActiveAndEnabled ? Time.time - l.playedAt : 0f);
+        }
+
+        // Layer 0 leaves its state where the controller has a transition: on a trigger set, which that
+        // uses up, or once the state has played through.
+        private void Transit()
+        {
+            if (m_Controller == null) return;
+            while (true)
+            {
+                m_Layers.TryGetValue(0, out var l);
+                string state = l == null ? "" : l.state;
+                string trigger = m_Parameters.Keys.FirstOrDefault(
+                    name => m_Parameters[name] is true && m_Controller.transitions.ContainsKey((state, name)));
+                if (trigger != null) m_Parameters[trigger] = false;
+                else if (l != null && StateTime(l) >= 1f && m_Controller.transitions.ContainsKey((state, ""))) trigger = "";
+                else return;
+                Play(m_Controller.transitions[(state, trigger)], 0, 0f);
+            }
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
@@ -73,7 +97,7 @@ namespace UnityEngine
             foreach (var l in m_Layers.Values) l.updated += deltaTime;
         }
 
-        public void SetTrigger(string name) { m_Parameters[name] = true; }
+        public void SetTrigger(string name) { m_Parameters[name] = true; Transit(); }
         public void ResetTrigger(string name) { m_Parameters[name] = false; }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public void SetFloat(string name, float value) { m_Parameters[name] = value; }
@@ -110,8 +134,12 @@ namespace UnityEngine
     {
     }
 
+    // An animator controller asset's transitions, which the host gives: from a state ("" before any is
+    // played) on a trigger to another state, or on the trigger "" once the state has played through.
     public class RuntimeAnimatorController : Object
     {
+        public readonly Dictionary<(string state, string trigger), string> transitions =
+            new Dictionary<(string state, string trigger), string>();
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
