@@ -55,7 +55,10 @@ public static class Scenes
                 return new EffectManager.EffectItem { name = name, fx = fx, fxParticle = fx.AddComponent<ParticleSystem>() };
             }));
         Root<GameAudioManager>(m => m.loopBgm = m.gameObject.AddComponent<AudioSource>());
-        Root<GameMainMenuModelManager>();
+        // The timed chests' models, each a model group that the chest's opening switches on.
+        Root<GameMainMenuModelManager>(m => m.mainMenuModels =
+            new[] { "NormalTimeGachabox", "MiddleTimeGachabox", "AdvanceTimeGachabox" }
+            .Select(name => new GameMainMenuModelManager.ModelItem { name = name, root = Chest(m, name) }).ToList());
         Root<CameraEffectManager>(m => m.cameraPivot = Child(m, "CameraPivot", true).transform);
         Previews();
         // The badges: each category that items are added under feeds its node, and a node the ones above it.
@@ -103,9 +106,10 @@ public static class Scenes
         Root<QuickPaymentViewModel>(); Root<TextPopUpViewModel>();
         Root<TimeGachaboxViewModel>(m =>
         {
-            m.normalController = Child(m, "NormalTimeGachabox").AddComponent<TimeGachaboxController>();
-            m.middleController = Child(m, "MiddleTimeGachabox").AddComponent<TimeGachaboxController>();
-            m.advancecontroller = Child(m, "AdvanceTimeGachabox").AddComponent<TimeGachaboxController>();
+            var models = GameMainMenuModelManager.GetInstance();
+            m.normalController = models.GetItemModel("NormalTimeGachabox").GetComponent<TimeGachaboxController>();
+            m.middleController = models.GetItemModel("MiddleTimeGachabox").GetComponent<TimeGachaboxController>();
+            m.advancecontroller = models.GetItemModel("AdvanceTimeGachabox").GetComponent<TimeGachaboxController>();
         });
         Root<InstanceManager>(m =>
         {
@@ -266,6 +270,39 @@ public static class Scenes
             m.weaponModelObjs.centerPoint = Child(m.weaponModelObjs.rootPoint, "Center", true).transform;
             m.accessoryModelObjs.rootPoint = Child(m, "Accessory", true).transform;
         });
+    }
+
+    /// <summary>
+    /// A timed chest's placeholder model, off until its model group is switched on. Its animator's
+    /// controller: a tap (Click) opens the closed chest (Start) or the open one again (Click), each
+    /// running out into Idle; its reward pops up on Show and hides on Reset. Each enable closes it.
+    /// </summary>
+    private static GameObject Chest(Component models, string name)
+    {
+        var chest = Child(models, name).AddComponent<TimeGachaboxController>();
+        chest.itemAnimator = Animated(chest.gameObject, "Closed",
+            ("Closed", "Click", "Start"), ("Start", "", "Idle"), ("Idle", "Click", "Click"), ("Click", "", "Idle"));
+        chest.stateController = chest.gameObject.AddComponent<AnimatorStateController>();
+        var reward = Child(chest, "Reward", true);
+        chest.rewardAnimator = Animated(reward, "Hidden", ("Hidden", "Show", "Pop"), ("Pop", "Reset", "Hidden"));
+        chest.rewardStateController = reward.AddComponent<AnimatorStateController>();
+        return chest.gameObject;
+    }
+
+    /// <summary>
+    /// An animator whose controller has these transitions (the trigger "" leaves a state played through),
+    /// entering its first state on each enable.
+    /// </summary>
+    private static Animator Animated(GameObject go, string entry, params (string from, string trigger, string to)[] transitions)
+    {
+        var animator = go.AddComponent<Animator>();
+        animator.runtimeAnimatorController = new RuntimeAnimatorController();
+        foreach (var t in transitions)
+            animator.runtimeAnimatorController.transitions[(t.from, t.trigger)] = t.to;
+        var enter = go.AddComponent<AnimationPlayHelper>();
+        enter.animator = animator;
+        enter.animationStateName = entry;
+        return animator;
     }
 
     /// <summary>A character builder whose parts load under its own object.</summary>

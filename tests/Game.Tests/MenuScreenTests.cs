@@ -250,6 +250,31 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AChestPaidOpenShowsEachRewardAsItOpensAndThenCloses()
+    {
+        Server.AddRuble(20);
+        Press(MainMenu.TimerDropsCommand);
+        Press(Source<TimeGachaboxModel>("PurchaseASlot").ClaimCommnad);
+        Assert.True(IsOpen("TimeGachaBoxMessageBox"));
+        var chest = Source<TimeGachaboxViewModel>("TimeGachaboxViewModel");
+        var reward = Source<RewardItemModel>("TimeGachaboxReward");
+
+        // Each tap opens the chest on its next reward (three drawn and a special one); the tap after the last closes it.
+        var shown = new List<string>();
+        for (int i = 0; i < 4; i++)
+        {
+            Press(chest.ClickOpenCommand);
+            RunFrames(90);
+            shown.Add(reward.ItemID);
+        }
+        Press(chest.ClickOpenCommand);
+
+        Assert.Contains("DiamondOne", shown);
+        Assert.All(shown, id => Assert.False(string.IsNullOrEmpty(id)));
+        Assert.False(IsOpen("TimeGachaBoxMessageBox"));
+    }
+
+    [Fact]
     public void StartingAStoryLevelFromTheLevelBoxSpendsAHeartAndAsksForTheLevelsScene()
     {
         Press(MainMenu.StoryNodeCommand);
