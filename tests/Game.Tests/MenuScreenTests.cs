@@ -99,6 +99,40 @@ public class MenuScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AMenuButtonPlaysItsClickSound()
+    {
+        var log = new StringWriter();
+        var output = Console.Out;
+        Console.SetOut(log);
+        try { Press(MainMenu.RoleCommand); }
+        finally { Console.SetOut(output); }
+
+        Assert.DoesNotContain("Can not find GameAudioManager instance", log.ToString());
+        Assert.True(GameAudioManager.GetInstance().transform.Find("Confirm_Click").GetComponent<AudioSource>().enabled);
+    }
+
+    [Fact]
+    public void EquippingABoughtHatPlaysItsEffectAndUpdatesThePickUpValues()
+    {
+        Server.AddGold(500);
+        Press(MainMenu.AvatarCommand);
+        var avatar = Source<CustomizationViewModel>("CustomizationViewModel");
+        Press(avatar.HeadAccessoryCommand);
+        Press(avatar.AccessoryItemList.Single(x => x.ItemID == "Head_1").SelectCommand);
+        Press(avatar.BuyCommand);
+        // The pick-ups' values, made stale here, are worked out again with the hat on.
+        var pickUps = BagManager.Instance.ShopPickUpItemList;
+        var values = pickUps.Select(x => x.CurrentValue).ToArray();
+        foreach (var pickUp in pickUps) pickUp.CurrentValue = -1;
+
+        Press(avatar.EquipCommand);
+
+        Assert.True(BagManager.Instance.AccessoryItemDic["Head_1"].IsEquiped);
+        Assert.True(EffectManager.Instance.effectItems.Single(x => x.name == EffectManager.Head).fx.activeSelf);
+        Assert.Equal(values, pickUps.Select(x => x.CurrentValue));
+    }
+
+    [Fact]
     public void UpgradingTheWeaponRaisesItsLevel()
     {
         Server.AddGold(1000);
@@ -251,6 +285,53 @@ public class MenuScreenTests : EngineTest, IDisposable
         Assert.Equal(0, PlayerCharacter.Instance.Diamond);
         Assert.True(IsOpen("CollectRewardMessageBox"));
         Assert.False(IsOpen("MaskMessageBox"));
+    }
+
+    [Fact]
+    public void AClaimableStarTreasureShowsItsBadgesUntilItIsClaimed()
+    {
+        // Level 1 cleared with three stars, the target of chapter 1's first star treasure.
+        var end = new StoryLevelEndMessage { isClearLevel = true };
+        end.valueDictionary[KPIType.KillEnemy] = 15;
+        ClientService.Instance.ServerService.StartStoryLevel(1);
+        ClientService.Instance.ServerService.EndStoryLevel(end);
+        RunFrames(2);
+        Press(MainMenu.StoryNodeCommand);
+        var levels = InstanceManager.Instance.levelNode;
+        Assert.True(RedPointManager.Instance.StoryLevelIcon);
+        Assert.True(levels.ShowRedPoint);
+
+        Press(levels.OpenDropsCommand);
+        Press(Source<StarTreasureViewModel>("StarTreasureViewModel").StarTreasureItemList.First().ClaimRewardCommand);
+
+        Assert.False(RedPointManager.Instance.StoryLevelTreasureA);
+        Assert.False(RedPointManager.Instance.StoryLevelIcon);
+        Assert.False(levels.ShowRedPoint);
+    }
+
+    [Fact]
+    public void AChestPaidOpenShowsEachRewardAsItOpensAndThenCloses()
+    {
+        Server.AddRuble(20);
+        Press(MainMenu.TimerDropsCommand);
+        Press(Source<TimeGachaboxModel>("PurchaseASlot").ClaimCommnad);
+        Assert.True(IsOpen("TimeGachaBoxMessageBox"));
+        var chest = Source<TimeGachaboxViewModel>("TimeGachaboxViewModel");
+        var reward = Source<RewardItemModel>("TimeGachaboxReward");
+
+        // Each tap opens the chest on its next reward (three drawn and a special one); the tap after the last closes it.
+        var shown = new List<string>();
+        for (int i = 0; i < 4; i++)
+        {
+            Press(chest.ClickOpenCommand);
+            RunFrames(90);
+            shown.Add(reward.ItemID);
+        }
+        Press(chest.ClickOpenCommand);
+
+        Assert.Contains("DiamondOne", shown);
+        Assert.All(shown, id => Assert.False(string.IsNullOrEmpty(id)));
+        Assert.False(IsOpen("TimeGachaBoxMessageBox"));
     }
 
     [Fact]
