@@ -14,7 +14,13 @@ public static class Scenes
 
     private static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
     {
-        { First, () => new GameObject("LocalServerController").AddComponent<LocalServerController>() },
+        { First, () =>
+            {
+                new GameObject("LocalServerController").AddComponent<LocalServerController>();
+                // The guide is kept from the start on: the start and the cartoon read and save the player's stages with it.
+                Root<TutorialGuideManagerZMCYB>(m => m.mask = Child(m, "Mask"));
+            }
+        },
         { "SceneLoader", () =>
             {
                 var loader = new GameObject("SceneLoader");
@@ -23,6 +29,7 @@ public static class Scenes
             }
         },
         { "MainMenu", MainMenu },
+        { "StartCartoon", StartCartoon },
     };
 
     public static void Build(string name)
@@ -40,11 +47,9 @@ public static class Scenes
     /// </summary>
     private static void MainMenu()
     {
-        // The binding register and the guide are kept from the first load on.
+        // The binding register is kept from the first load on.
         if (BindingManager.Instance == null)
             UnityEngine.Object.DontDestroyOnLoad(Root<BindingManager>().gameObject);
-        if (TutorialGuideManagerZMCYB.Instance == null)
-            Root<TutorialGuideManagerZMCYB>(m => m.mask = Child(m, "Mask"));
         Root<MainMenuCameraGroupManager>();
         Root<MainMenuEffectManager>();
         Root<GameMainMenuModelManager>();
@@ -127,6 +132,26 @@ public static class Scenes
                 Child(m, panel);
         });
         Root<ScreenManagerInitState>();
+    }
+
+    /// <summary>
+    /// The new player's opening cartoon (the code names no scene for it): the story's placeholder panels, which the
+    /// splash controller pushes one after the other as screen states, then its info panel with the start menu and
+    /// character; the cartoon's skips. The screen manager comes first, since the first panel is pushed as the
+    /// controller wakes.
+    /// </summary>
+    private static void StartCartoon()
+    {
+        var panels = new[] { "StoryPanel1", "StoryPanel2", "StoryPanel3" };
+        Root<BindingManager>();
+        Root<ScreenManagerEx>(m => { foreach (var panel in panels.Append("InfoPanel")) Child(m, panel); });
+        Root<SplashSceneController>(m =>
+        {
+            m.startUp = Child(m, "StartUp");
+            m.character = Child(m, "Character");
+            m.actions = panels.Select(panel => new SplashSceneController.Action { duration = 1f, stringValue = panel }).ToArray();
+        });
+        Root<StartCartoonViewModel>();
     }
 
     /// <summary>

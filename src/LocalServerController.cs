@@ -1,3 +1,4 @@
+using System.Collections;
 using Gravity.DravoRo;
 using Gravity.Platform;
 using UnityEngine;
@@ -7,7 +8,7 @@ using UnityEngine;
 /// scenes, makes sure the ServiceProviderManager sits on it before the server starts (InitIAP subscribes
 /// to it once), starts LocalServer (which loads the tables that the screens' data holders are built
 /// from), creates GameDataManager so those holders hear the server's first pushes, begins the offline game (offline nothing else calls BeginGame) and goes on to the
-/// main menu. It drives the server every frame and shuts it down on quit, which saves the game.
+/// main menu, through the opening cartoon for a new player. It drives the server every frame and shuts it down on quit, which saves the game.
 /// </summary>
 public class LocalServerController : MonoBehaviour
 {
@@ -25,10 +26,13 @@ public class LocalServerController : MonoBehaviour
         GameDataManager.GetInstance();
     }
 
-    void Start()
+    IEnumerator Start()
     {
         LocalServerService.Instance.BeginGame();
-        SceneLoaderManager.LoadScene("MainMenu");
+        // The guide asks for the player's stages as it starts, which the server answers this frame: then a new player,
+        // whose PlayCartoon stage is not saved, sees the opening cartoon first.
+        yield return null;
+        SceneLoaderManager.LoadScene(TutorialGuideManagerZMCYB.Instance.CheckConditionStageStateComplete(ConditionTutorialStage.PlayCartoon) ? "MainMenu" : "StartCartoon");
     }
 
     void Update()

@@ -30,8 +30,7 @@ public abstract class CombatTest : EngineTest, IDisposable
     {
         if (!UnityEngine.Object.FindObjectOfType<GameDataManager>())
         {
-            Program.Start();
-            RunFrames(10);
+            StartGame();
         }
         // What the main menu logs is not the level's.
         errors.GetStringBuilder().Clear();

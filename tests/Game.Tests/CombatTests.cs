@@ -47,8 +47,7 @@ public class CombatTests : CombatTest
     [Fact]
     public void PetFollowsThePlayerAlongTheRunAndAcrossALane()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         EquipPet("Pet_1");
         EnterLevel();
         var pet = Object.FindObjectOfType<PetMoveController>();
@@ -67,8 +66,7 @@ public class CombatTests : CombatTest
     [Fact]
     public void PetsPowerUpDoublesACoinForItsDurationThenStops()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         EquipPet("Pet_1");
         // The fox's skill, every 20 s for 20 s, doubles the coins it meets: one at 30 s, one at 45 s.
         LevelScenes.TrackLength = 500f;

@@ -73,6 +73,21 @@ public abstract class EngineTest : IDisposable
         for (int i = 0; i < count; i++) EngineHost.Frame();
     }
 
+    /// <summary>
+    /// Starts the game on to the main menu: a new player's first start shows the opening cartoon, which its skip leaves.
+    /// </summary>
+    protected static void StartGame()
+    {
+        Program.Start();
+        RunFrames(10);
+        var cartoon = UnityEngine.Object.FindObjectOfType<StartCartoonViewModel>();
+        if (cartoon)
+        {
+            cartoon.SkipCommand.Execute();
+            RunFrames(10);
+        }
+    }
+
     public void Dispose()
     {
         ResetEngine();

@@ -21,8 +21,7 @@ public class LevelTests : EngineTest
     /// </summary>
     private PlayerController StartStoryLevel()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         var node = GameStateManager.Instance.LevelNodeList.First(n => n.NestLevelData.LevelID == 1);
         GameDataManager.GetInstance().statisticData.levelModel = GameLevelModeType.StoryMode;
         GameStateManager.Instance.SelectedLevelNode = node;
@@ -159,8 +158,7 @@ public class LevelTests : EngineTest
     /// <summary>An endless run, started as the endless screen starts it; what is logged as an error is kept.</summary>
     private PlayerController StartEndlessLevel()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         GameDataManager.GetInstance().statisticData.levelModel = GameLevelModeType.EndlessMode;
         ClientService.Instance.ServerService.StartEndlessLevel();
         RunFrames(1);

@@ -19,8 +19,7 @@ public class MenuScreenTests : EngineTest, IDisposable
     public MenuScreenTests()
     {
         Console.SetError(errors);
-        Program.Start();
-        RunFrames(10);
+        StartGame();
     }
 
     void IDisposable.Dispose()

@@ -144,8 +144,7 @@ public class ObstacleTests : CombatTest
     [Fact]
     public void BoostKnocksAwayAndSmashesWhatIsInItsWayAndShowsTheBrokenRoadsRoad()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         LocalServerService.Instance.AddGold(200);
         InstanceManager.Instance.mainMenu.EndlessCommand.Execute();
         RunFrames(3);

@@ -12,8 +12,7 @@ public class PowerUpTests : CombatTest
     [Fact]
     public void BoostTakenOnTheEndlessScreenBoostsThePlayerAsTheRunBeginsAndIsUsedUp()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         LocalServerService.Instance.AddGold(200);
         var boost = BagManager.Instance.PowerUpItemDic["PowerUp_0"];
         InstanceManager.Instance.mainMenu.EndlessCommand.Execute();
@@ -48,8 +47,7 @@ public class PowerUpTests : CombatTest
     [Fact]
     public void ShieldUsedFromItsButtonInTheRunTakesTheFirstHitThenIsGone()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         LocalServerService.Instance.AddGold(300);
         var shield = BagManager.Instance.PowerUpItemDic["PowerUp_1"];
         shield.BuyCommand.Execute();

@@ -23,8 +23,7 @@ public class ScreenTests : EngineTest
     [Fact]
     public void AStartEndsOnTheMainMenuPanelShowingThePlayersGoldAndHearts()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         Assert.Equal("MainMenuPanel", ScreenManagerEx.Instance.GetPeekStateName());
 
         // A header view bound to the player's data that the main menu registers.

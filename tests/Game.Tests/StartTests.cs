@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Gravity.DravoRo;
 using Plugins;
 using UnityEngine;
@@ -7,17 +9,60 @@ using Xunit;
 
 public class StartTests : EngineTest
 {
-    private static void StartGame()
-    {
-        Program.Start();
-        RunFrames(10);
-    }
-
     [Fact]
     public void HostRunsTheGivenFramesAndExits()
     {
         Assert.Equal(0, Program.Main(new[] { "10" }));
+        Assert.Equal("StartCartoon", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void NewPlayersFirstStartShowsTheCartoonWhoseSkipReachesTheMainMenuAndASecondStartGoesStraightThere()
+    {
+        var console = Console.Error;
+        var errors = new StringWriter();
+        Console.SetError(errors);
+        Program.Start();
+        RunFrames(10);
+        Assert.Equal("StartCartoon", SceneManager.GetActiveScene().name);
+        var splash = UnityEngine.Object.FindObjectOfType<SplashSceneController>();
+        // Continue waits for the story's last panel.
+        splash.ContinueCommand.Execute();
+        Assert.Equal("StoryPanel1", ScreenManagerEx.Instance.GetPeekStateName());
+        RunFrames(90);
+        Assert.Equal("StoryPanel3", ScreenManagerEx.Instance.GetPeekStateName());
+        splash.ContinueCommand.Execute();
+        Assert.Equal("InfoPanel", ScreenManagerEx.Instance.GetPeekStateName());
+        Assert.True(splash.startUp.activeSelf && splash.character.activeSelf);
+
+        UnityEngine.Object.FindObjectOfType<StartCartoonViewModel>().SkipCommand.Execute();
+        RunFrames(10);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        EngineHost.Quit();
+        ResetEngine();
+        Program.Start();
+        RunFrames(10);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Console.SetError(console);
+        Assert.Equal("", errors.ToString());
+    }
+
+    [Fact]
+    public void TwentyTapsOfTheCartoonsTutorialSkipLeaveEveryGuideStageDoneAndEveryFeatureUnlockedAfterARestart()
+    {
+        Program.Start();
+        RunFrames(10);
+        var cartoon = UnityEngine.Object.FindObjectOfType<StartCartoonViewModel>();
+        for (int i = 0; i < 20; i++) cartoon.SkipTutorialCommand.Execute();
+        Assert.False(cartoon.SkipTutorialCommand.CanExecute());
+        RunFrames(1);
+        EngineHost.Quit();
+        ResetEngine();
+        StartGame();
+        var guide = TutorialGuideManagerZMCYB.Instance;
+        Assert.False(guide.CheckTutorialEnabled());
+        foreach (GuideStageType stage in Enum.GetValues(typeof(GuideStageType))) Assert.True(guide.CheckSatgeStateComplete(stage));
+        foreach (ConditionTutorialStage stage in Enum.GetValues(typeof(ConditionTutorialStage))) Assert.True(stage == ConditionTutorialStage.None || guide.CheckIsUnlocked(stage));
     }
 
     [Fact]

@@ -26,8 +26,7 @@ public class ToolTests : EngineTest
     [Fact]
     public void ViewModelTesterRunsAScreensCommandByName()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         var tester = new GameObject("ViewModelTester").AddComponent<ViewModelTester>();
         RunFrames(1);
 
