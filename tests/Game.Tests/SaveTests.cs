@@ -32,8 +32,7 @@ public class SaveTests : EngineTest
     [Fact]
     public void AStartOnADamagedSaveBeginsItsPartsAnewAndWritesThemBackValid()
     {
-        Program.Start();
-        RunFrames(10);
+        StartGame();
         ClientService.Instance.ServerService.ClaimDailyReward();
         RunFrames(1);
         EngineHost.Quit();
@@ -47,7 +46,8 @@ public class SaveTests : EngineTest
 
         Program.Start();
         RunFrames(10);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        // A new player's start: the opening cartoon comes first.
+        Assert.Equal("StartCartoon", SceneManager.GetActiveScene().name);
         Assert.Equal(0, PlayerCharacter.Instance.Gold);
         EngineHost.Quit();
         ResetEngine();
