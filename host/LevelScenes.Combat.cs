@@ -70,7 +70,8 @@ public static partial class LevelScenes
             m.viewOutPoint = 0.5f;
             m.maxDetectDistance = 40f;
             m.virtualTargetDistance = 30f;
-            m.targetLayer = ~0;
+            // Taps aim at the targets' layer only.
+            m.targetLayer = 1 << Combat.FpsTargetLayer;
             m.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill, damagePoint = 1f };
             m.attackTimeScale = m.gameObject.AddComponent<TimeScaleController>();
             m.arrow = Combat.Prefab("Fx/Arrow", go =>
@@ -80,6 +81,7 @@ public static partial class LevelScenes
                 arrow.velocity = 40f;
                 arrow.targetTags = new[] { Tag.Enemy };
                 arrow.damage = new DamageArgs { attackType = GenericAttackType.PlayerSkill, damagePoint = 1f };
+                arrow.modelPoint = Child(go, "Model", Vector3.zero).transform;
                 go.AddComponent<SphereCollider>().isTrigger = true;
                 go.AddComponent<Rigidbody>().isKinematic = true;
             });
@@ -88,7 +90,8 @@ public static partial class LevelScenes
         Root<GameElementSplineMove>(m =>
         {
             m.trailCamera = Child(m.gameObject, "TrailCamera", Vector3.zero).AddComponent<Camera>();
-            m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
+            // A bow-round kill's trail takes the third curve.
+            m.xAxisCurve = new[] { AnimationCurve.EaseInOut(0f, 0f, 1f, 0f), AnimationCurve.EaseInOut(0f, 0f, 1f, 0f), AnimationCurve.EaseInOut(0f, 0f, 1f, 0f) };
             m.trailFxPrefab = Combat.Prefab("Fx/EnergyTrail", go => go.AddComponent<SplineMoveItem>());
             m.goldModel = Combat.Prefab("Fx/GoldModel", go => { });
             m.bigCoinWreck = Combat.Prefab("Fx/BigCoinWreck", go => go.AddComponent<WreckController>());
@@ -529,10 +532,14 @@ public static partial class LevelScenes
             return model;
         }
 
+        /// <summary>The layer of the colliders that answer the bow round's aim.</summary>
+        public const int FpsTargetLayer = 8;
+
         /// <summary>The body and model of a bow-round target, and the collider that answers the aim.</summary>
         static void FpsTarget(GameObject go, GameObject raycaster)
         {
             EnemyBody(go);
+            raycaster.layer = FpsTargetLayer;
             var box = raycaster.AddComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = new Vector3(1.5f, 2f, 1.5f);

@@ -94,6 +94,18 @@ static partial class LevelScenes
             // The revive choice waits 5 s (in the paid levels).
             m.counterDuration = 5f;
         });
+        // The bundle a revive short of diamonds offers (in game, it hands its purchase straight back), and
+        // the dialogs the level opens.
+        var pop = Root<PopManager>(m =>
+        {
+            m.popItemObject = m.gameObject;
+            Scenes.Bundle<BigDiamondBundleViewModel>(m, PackageCategoryFlag.BigDiamondBundle).inGame = true;
+        });
+        Root<MessageBoxManager>(m =>
+        {
+            foreach (var bundle in pop.GetComponents<BaseBundleViewModel>())
+                Child(m.gameObject, bundle.messageboxName, Vector3.zero).SetActive(false);
+        });
         var effects = Root<ItemEffectManager>();
         // The tutorials: the hints they show, and their manager, which shows an endless run's hints
         // (speed up, enemy growth) once each.
@@ -397,6 +409,8 @@ static partial class LevelScenes
         var effects = rig.AddComponent<CameraEffectManager>();
         effects.cameraPivot = pivot.transform;
         effects.mainCamera = camera.AddComponent<UnityEngine.Camera>();
+        // The field of view the effects restore when they end.
+        effects.originalFov = effects.mainCamera.fieldOfView;
         rig.SetActive(true);
         // The HUD: its pause button and the targets that pickups and kills fly to, and the input its
         // buttons take.
@@ -407,7 +421,11 @@ static partial class LevelScenes
             gui.pauseButton = Child(gui.gameObject, "PauseButton", Vector3.zero);
             gui.startIntroEnabeTargets = new GameObject[0];
             gui.scoreTarget = gui.goldTarget = gui.hpTarget = gui.energyTarget = gui.treasureTarget = gui.taskTarget = gui.fpsTarget = gui.effectRoot = gui.transform;
+            // The effect a tap of the bow round plays where the screen is touched.
+            gui.screenFx = Combat.Fx(gui.gameObject, "ScreenFx");
         });
+        // The HUD's toasts, such as the bow round's reload.
+        Root<InstanceManager>(m => m.toast = Root<ToastViewModel>());
     }
 
     #endregion

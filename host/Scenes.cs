@@ -271,11 +271,12 @@ public static class Scenes
         return prefab;
     }
 
-    private static void Bundle<T>(PopManager manager, PackageCategoryFlag category) where T : BaseBundleViewModel
+    internal static T Bundle<T>(PopManager manager, PackageCategoryFlag category) where T : BaseBundleViewModel
     {
         var bundle = manager.gameObject.AddComponent<T>();
         bundle.packageCategory = category;
         bundle.messageboxName = typeof(T).Name.Replace("ViewModel", "MessageBox");
+        return bundle;
     }
 
     /// <summary>

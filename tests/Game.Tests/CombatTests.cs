@@ -41,6 +41,7 @@ public class CombatTests : CombatTest
         RunFrames(100);
         Assert.False(enemy.gameObject.activeInHierarchy);
         Assert.True(Player.Hsm.In("IdleState"));
+        Assert.Equal(60f, Camera.main.fieldOfView);
         AssertNoErrors();
     }
 
@@ -146,6 +147,24 @@ public class CombatTests : CombatTest
         RunFrames(30);
         Assert.True(Player.Hsm.In("IdleState"));
         Assert.True(Player.transform.position.z > z + 3f);
+        Assert.Equal(60f, Camera.main.fieldOfView);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BowRoundTapShootsAnArrowThatHitsTheTargetAndATapWhileReloadingShowsTheToast()
+    {
+        EnterLevel((chunk, lanes) => LevelScenes.AddFpsTrigger(chunk, lanes[1], 15f));
+        FpsEnemy enemy = null;
+        for (int i = 0; i < 150 && !enemy; i++, RunFrames(1)) enemy = Object.FindObjectOfType<FpsEnemy>();
+        var aim = Camera.main.WorldToScreenPoint(enemy.raycaster.transform.position);
+
+        Swipe(aim, aim);
+        Assert.NotNull(Object.FindObjectOfType<Arrow>());
+        Swipe(aim, aim);
+        Assert.Equal(FPSModeController.ReloadingDesc, InstanceManager.Instance.toast.GeneralText);
+        for (int i = 0; i < 60 && !enemy.IsDead; i++) RunFrames(1);
+        Assert.True(enemy.IsDead);
         AssertNoErrors();
     }
 }

@@ -191,6 +191,25 @@ public class LevelTests : EngineTest
     }
 
     [Fact]
+    public void EndlessReviveWithoutDiamondsOffersTheDiamondBundleWhichUnpaidEndsTheRunOnItsResults()
+    {
+        var player = StartEndlessLevel();
+        Hazard(player);
+        RunUntil(() => GamePropManager.Instance.OverPropPanelEnable, 90);
+        Assert.Equal(0, GamePropManager.Instance.Diamond);
+
+        GamePropManager.Instance.ReviveCommand.Execute();
+        RunFrames(2);
+        var bundle = PopManager.Instance.GetBaseBundleViewModel(PackageCategoryFlag.BigDiamondBundle);
+        Assert.True(MessageBoxManager.Instance.transform.Find(bundle.messageboxName).gameObject.activeSelf);
+        bundle.ClaimCommand.Execute();
+        RunUntil(() => SceneManager.GetActiveScene().name == "EndlessStatistic", 300);
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.Equal("", errors.ToString());
+        EngineHost.Quit();
+    }
+
+    [Fact]
     public void EndlessRunShowsItsEnemyGrowthTutorialOnceAndGoesOnWhenItIsClosed()
     {
         var player = StartEndlessLevel();
