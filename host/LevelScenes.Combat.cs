@@ -23,12 +23,14 @@ public static partial class LevelScenes
         Root<EnemySpawner>(s =>
         {
             s.enemyPool = s.gameObject.AddComponent<ObjectPool>();
+            // The enemies a level places on its track keep the class's pool size (10), as many as a
+            // stretch of track holds; a level has one boss, and a bow round as many targets as its points.
             s.configs = new[]
             {
-                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.NormalAttack, prefab = Combat.GroundEnemy(), preloadNumber = 2 },
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.NormalAttack, prefab = Combat.GroundEnemy() },
                 // The data do not tell which type lists the counter enemy; the placeholder level
                 // lists it as the big dash enemy.
-                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.BigDashEnemy, prefab = Combat.CounterEnemy(), preloadNumber = 1 },
+                new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.BigDashEnemy, prefab = Combat.CounterEnemy() },
                 new EnemySpawner.EnemyConfig { type = EnemySpawner.EnemyType.WaterBoss, prefab = Combat.WaterBoss(), preloadNumber = 1 },
                 // The data do not tell which type lists the samurai or the barbarian; the placeholder
                 // level lists its chapter's boss as the fire boss: the samurai in chapter 2, the

@@ -13,7 +13,7 @@ public static partial class LevelScenes
     /// <summary>The helpers of the enemy kinds, apart from the level's own.</summary>
     private static class Enemies
     {
-        /// <summary>The spawner's configs of these enemies, one of each in the pool.</summary>
+        /// <summary>The spawner's configs of these enemies, with the class's pool size.</summary>
         public static IEnumerable<EnemySpawner.EnemyConfig> Configs()
         {
             var bullets = Inactive("EnemyBullets");
@@ -47,7 +47,7 @@ public static partial class LevelScenes
                 [EnemySpawner.EnemyType.FlyingEnemy] = Flying(bullets),
             };
             foreach (var pair in prefabs)
-                yield return new EnemySpawner.EnemyConfig { type = pair.Key, prefab = pair.Value, preloadNumber = 1 };
+                yield return new EnemySpawner.EnemyConfig { type = pair.Key, prefab = pair.Value };
         }
 
         /// <summary>

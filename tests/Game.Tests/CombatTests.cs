@@ -23,6 +23,17 @@ public class CombatTests : CombatTest
     }
 
     [Fact]
+    public void EveryEnemyPlacedWithinReachAppears()
+    {
+        EnterLevel((chunk, lanes) =>
+        {
+            for (int i = 0; i < 3; i++) LevelScenes.AddEnemySpawnPoint(chunk, lanes[2 * (i % 2)], 30f + 5f * i);
+        });
+        Assert.Equal(3, Object.FindObjectOfType<Chunk>().GetComponentsInChildren<AttackEnemy>().Length);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void CounterAnsweredWithTheHintedSwipeBringsTheEnemyDown()
     {
         EnterLevel((chunk, lanes) => LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 30f, EnemySpawner.EnemyType.BigDashEnemy));
