@@ -1,18 +1,18 @@
 // The bosses' attacks (issue 12): what each boss's attack patterns use, on its placeholder (Combat.WaterBoss,
 // Samurai, Barbarian) and on the boss zone's attack config: the bullets, spears, waves, summons and hit
 // boxes they throw, the points they leave from and the hints they show, as blank placeholders with the
-// parts their code reaches. A boss attacks once its cool down has passed, which lasts longer than the
-// placeholder fight unless a test shortens it.
+// parts their code reaches. A boss attacks once its cool down has passed, which the placeholder fight
+// outlasts.
 using System.Linq;
 using UnityEngine;
 
 public static partial class LevelScenes
 {
     /// <summary>
-    /// The test's hook, left alone by the program: the seconds a boss waits before each attack. A test that
-    /// sets it resets it.
+    /// The seconds a boss waits before each attack: 2, so that the boss attacks during the placeholder
+    /// fight; a test may shorten it, and resets it.
     /// </summary>
-    public static float BossAttackCoolDown = 60f;
+    public static float BossAttackCoolDown = 2f;
 
     /// <summary>The helpers of the bosses' attacks, apart from the level's own.</summary>
     private static class BossAttacks

@@ -7,6 +7,8 @@ using Xunit;
 
 public class BossTests : CombatTest, IDisposable
 {
+    private readonly float coolDown = LevelScenes.BossAttackCoolDown;
+
     public BossTests()
     {
         LevelScenes.BossAttackCoolDown = 0.5f;
@@ -14,7 +16,7 @@ public class BossTests : CombatTest, IDisposable
 
     public new void Dispose()
     {
-        LevelScenes.BossAttackCoolDown = 60f;
+        LevelScenes.BossAttackCoolDown = coolDown;
         base.Dispose();
     }
 

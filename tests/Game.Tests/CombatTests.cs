@@ -1,6 +1,7 @@
 // Combat in a story level (issue 12), through the level's own parts and the player's input: the auto
-// attack on an enemy ahead, a counter answered as its hint shows, a pet following the run, the pet's
-// power-up on coins, a boss fight from its zone to its death, and a bow round from its trigger and back.
+// attack on an enemy ahead, every placed enemy appearing, a counter answered as its hint shows, a pet
+// following the run, the pet's power-up on coins, a boss fight from its zone to its death, the shipped
+// boss's attack, and a bow round from its trigger and back, its taps shooting.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -136,6 +137,20 @@ public class CombatTests : CombatTest
         Assert.Equal(1f, TaskViewModel.Instance.FirstTaskModel.CurrentDoneProgress);
         RunFrames(90);
         Assert.False(battle.BossBattleStart);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ShippedWaterBossAttacksDuringItsFightAndMeetsThePlayersCounter()
+    {
+        EnterLevel(null, 3);
+        var hp = Player.attributeConfig.HP;
+        BossEnemy boss = null;
+        for (int i = 0; i < 450 && Player.attributeConfig.HP == hp; i++, RunFrames(1)) boss = boss ? boss : Object.FindObjectOfType<BossEnemy>();
+        Assert.Equal(hp - 1, Player.attributeConfig.HP);
+        Assert.False(boss.IsDead);
+        for (int i = 0; i < 150 && !Player.Hsm.In("BossCounterState"); i++) RunFrames(1);
+        Assert.True(Player.Hsm.In("BossCounterState"));
         AssertNoErrors();
     }
 
