@@ -41,6 +41,9 @@ public abstract class EngineTest : IDisposable
         EngineHost.Reset();
         ForgetNetworkHandlers();
         ForgetClientHandlers();
+        // The offline server lives as long as the process too: a story level a test leaves unfinished
+        // stays started in it (and revives for free), which a fresh process's server has not.
+        typeof(LocalServerService).GetField("storyLevelStarted", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(LocalServerService.Instance, false);
     }
 
     /// <summary>
