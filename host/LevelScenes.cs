@@ -94,17 +94,19 @@ static partial class LevelScenes
             // The revive choice waits 5 s (in the paid levels).
             m.counterDuration = 5f;
         });
-        // The bundle a revive short of diamonds offers (in game, it hands its purchase straight back), and
-        // the dialogs the level opens.
+        // The bundle a revive short of diamonds offers (in game, it hands its purchase straight back), the
+        // questionnaire's board, whose reward cards add to the run's totals, and the dialogs they open.
         var pop = Root<PopManager>(m =>
         {
             m.popItemObject = m.gameObject;
             Scenes.Bundle<BigDiamondBundleViewModel>(m, PackageCategoryFlag.BigDiamondBundle).inGame = true;
         });
+        Root<PutQuestionViewModel>();
         Root<MessageBoxManager>(m =>
         {
             foreach (var bundle in pop.GetComponents<BaseBundleViewModel>())
                 Child(m.gameObject, bundle.messageboxName, Vector3.zero).SetActive(false);
+            Child(m.gameObject, "QuestionMessagebox", Vector3.zero).SetActive(false);
         });
         var effects = Root<ItemEffectManager>();
         // The tutorials: the hints they show, and their manager, which shows an endless run's hints

@@ -144,6 +144,51 @@ public class LevelTests : EngineTest
         Assert.Equal("Defeat 0/5 enemies", results.TargetDesc);
     }
 
+    [Fact]
+    public void QuestionPointsStopTheRunForTheQuestionnaireAWrongAnswerRunsOnARightOnesCardCountsItsGold()
+    {
+        LevelScenes.ExtraPoints = (chunk, lanes) =>
+        {
+            LevelScenes.AddQuestionTrigger(chunk, lanes[1], 10f);
+            LevelScenes.AddQuestionTrigger(chunk, lanes[1], 20f);
+        };
+        PlayerController player;
+        try { player = StartStoryLevel(); } finally { LevelScenes.ExtraPoints = null; }
+        var board = PutQuestionViewModel.Instance;
+        var box = MessageBoxManager.Instance.transform.Find("QuestionMessagebox").gameObject;
+        // Every question of the data is answered B.
+        RunUntil(() => box.activeSelf, 60);
+        var z = player.transform.position.z;
+        board.AnswerItems.First(a => a.ItemAnswer != Answer.B).SelectedCommand.Execute();
+        RunFrames(10);
+        Assert.Equal(z, player.transform.position.z);
+        RunUntil(() => !box.activeSelf, 60);
+
+        RunUntil(() => box.activeSelf, 60);
+        board.AnswerItems.First(a => a.ItemAnswer == Answer.B).SelectedCommand.Execute();
+        RunUntil(() => board.AnswerSuccess, 60);
+        var claimed = PutQuestionResult.NoQuestion;
+        Action<PutQuestionResult, QuestionRewardReplyMessage> onClaim = (result, message) => claimed = result;
+        ClientService.Instance.ReplyClaimQuestionRewardEvent += onClaim;
+        var card = board.RewardItemList[0];
+        card.ClickCommand.Execute();
+        RunFrames(1);
+        ClientService.Instance.ReplyClaimQuestionRewardEvent -= onClaim;
+        Assert.Equal(PutQuestionResult.Success, claimed);
+        // The card flies to the gold, and the other cards show.
+        RunUntil(() => board.SelectFinish, 60);
+        card.FlyFinishCommand.Execute();
+        Assert.Equal(card.Count, GameData.Instance.GoldNumber);
+        board.ExitCommand.Execute();
+        z = player.transform.position.z;
+        RunFrames(10);
+        Assert.False(box.activeSelf);
+        Assert.True(player.transform.position.z > z + 2f);
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.Equal("", errors.ToString());
+        EngineHost.Quit();
+    }
+
     /// <summary>A zone 5 m ahead of the player that takes all its HP.</summary>
     private static GameObject Hazard(PlayerController player)
     {
