@@ -1,6 +1,7 @@
 // Combat in a story level (issue 12), through the level's own parts and the player's input: the auto
-// attack on an enemy ahead, a counter answered as its hint shows, a pet following the run, the pet's
-// power-up on coins, a boss fight from its zone to its death, and a bow round from its trigger and back.
+// attack on an enemy ahead, every placed enemy appearing, a counter answered as its hint shows, a pet
+// following the run, the pet's power-up on coins, a boss fight from its zone to its death, the shipped
+// boss's attack, and a bow round from its trigger and back, its taps shooting.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,17 @@ public class CombatTests : CombatTest
     }
 
     [Fact]
+    public void EveryEnemyPlacedWithinReachAppears()
+    {
+        EnterLevel((chunk, lanes) =>
+        {
+            for (int i = 0; i < 3; i++) LevelScenes.AddEnemySpawnPoint(chunk, lanes[2 * (i % 2)], 30f + 5f * i);
+        });
+        Assert.Equal(3, Object.FindObjectOfType<Chunk>().GetComponentsInChildren<AttackEnemy>().Length);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void CounterAnsweredWithTheHintedSwipeBringsTheEnemyDown()
     {
         EnterLevel((chunk, lanes) => LevelScenes.AddEnemySpawnPoint(chunk, lanes[1], 30f, EnemySpawner.EnemyType.BigDashEnemy));
@@ -41,6 +53,7 @@ public class CombatTests : CombatTest
         RunFrames(100);
         Assert.False(enemy.gameObject.activeInHierarchy);
         Assert.True(Player.Hsm.In("IdleState"));
+        Assert.Equal(60f, Camera.main.fieldOfView);
         AssertNoErrors();
     }
 
@@ -126,6 +139,20 @@ public class CombatTests : CombatTest
     }
 
     [Fact]
+    public void ShippedWaterBossAttacksDuringItsFightAndMeetsThePlayersCounter()
+    {
+        EnterLevel(null, 3);
+        var hp = Player.attributeConfig.HP;
+        BossEnemy boss = null;
+        for (int i = 0; i < 450 && Player.attributeConfig.HP == hp; i++, RunFrames(1)) boss = boss ? boss : Object.FindObjectOfType<BossEnemy>();
+        Assert.Equal(hp - 1, Player.attributeConfig.HP);
+        Assert.False(boss.IsDead);
+        for (int i = 0; i < 150 && !Player.Hsm.In("BossCounterState"); i++) RunFrames(1);
+        Assert.True(Player.Hsm.In("BossCounterState"));
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void FpsTriggerTurnsTheRunIntoABowRoundAndBack()
     {
         EnterLevel((chunk, lanes) => LevelScenes.AddFpsTrigger(chunk, lanes[1], 15f));
@@ -144,6 +171,24 @@ public class CombatTests : CombatTest
         RunFrames(30);
         Assert.True(Player.Hsm.In("IdleState"));
         Assert.True(Player.transform.position.z > z + 3f);
+        Assert.Equal(60f, Camera.main.fieldOfView);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BowRoundTapShootsAnArrowThatHitsTheTargetAndATapWhileReloadingShowsTheToast()
+    {
+        EnterLevel((chunk, lanes) => LevelScenes.AddFpsTrigger(chunk, lanes[1], 15f));
+        FpsEnemy enemy = null;
+        for (int i = 0; i < 150 && !enemy; i++, RunFrames(1)) enemy = Object.FindObjectOfType<FpsEnemy>();
+        var aim = Camera.main.WorldToScreenPoint(enemy.raycaster.transform.position);
+
+        Swipe(aim, aim);
+        Assert.NotNull(Object.FindObjectOfType<Arrow>());
+        Swipe(aim, aim);
+        Assert.Equal(FPSModeController.ReloadingDesc, InstanceManager.Instance.toast.GeneralText);
+        for (int i = 0; i < 60 && !enemy.IsDead; i++) RunFrames(1);
+        Assert.True(enemy.IsDead);
         AssertNoErrors();
     }
 }
