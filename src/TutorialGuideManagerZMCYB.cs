@@ -59,6 +59,9 @@ public class TutorialGuideManagerZMCYB : MonoBehaviour
         var clientService = ClientService.Instance;
         clientService.ReplyGetTutorialStateEvent += OnReplyGetTutorialStateEvent;
         clientService.ReplyGetTriggerTutorialStateEvent += OnReplyGetTriggerTutorialStateEvent;
+        // A stage set by other code (the cartoon's tutorial skip) is the guide's too.
+        clientService.ReplySetTutorialStateEvent += OnReplyGetTutorialStateEvent;
+        clientService.ReplySetTriggerTutorialStateEvent += OnReplySetTriggerTutorialStateEvent;
         clientService.ServerService.GetTutorialState();
         clientService.ServerService.GetTriggerTutorialState();
     }
@@ -71,6 +74,8 @@ public class TutorialGuideManagerZMCYB : MonoBehaviour
         }
         ClientService.Instance.ReplyGetTutorialStateEvent -= OnReplyGetTutorialStateEvent;
         ClientService.Instance.ReplyGetTriggerTutorialStateEvent -= OnReplyGetTriggerTutorialStateEvent;
+        ClientService.Instance.ReplySetTutorialStateEvent -= OnReplyGetTutorialStateEvent;
+        ClientService.Instance.ReplySetTriggerTutorialStateEvent -= OnReplySetTriggerTutorialStateEvent;
     }
 
     public bool IsTutorialViewEnabled
@@ -197,6 +202,11 @@ public class TutorialGuideManagerZMCYB : MonoBehaviour
     }
 
     private void OnReplyGetTriggerTutorialStateEvent(uint state)
+    {
+        triggerState = state;
+    }
+
+    private void OnReplySetTriggerTutorialStateEvent(TutorialResult result, uint state)
     {
         triggerState = state;
     }

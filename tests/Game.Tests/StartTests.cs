@@ -56,6 +56,9 @@ public class StartTests : EngineTest
         for (int i = 0; i < 20; i++) cartoon.SkipTutorialCommand.Execute();
         Assert.False(cartoon.SkipTutorialCommand.CanExecute());
         RunFrames(1);
+        // The guide counts them done in this session too, so that none is saved again over the skip
+        // (the first endless run saves its stage when the guide does not count it done).
+        Assert.True(TutorialGuideManagerZMCYB.Instance.CheckConditionStageStateComplete(ConditionTutorialStage.FirstPlayEndless));
         EngineHost.Quit();
         ResetEngine();
         StartGame();
