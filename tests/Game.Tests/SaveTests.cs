@@ -30,30 +30,37 @@ public class SaveTests : EngineTest
     }
 
     [Fact]
-    public void AStartOnADamagedSaveBeginsItsPartsAnewAndWritesThemBackValid()
+    public void AStartOnADamagedSaveBeginsItAnewAndWritesItBackValid()
     {
         StartGame();
-        ClientService.Instance.ServerService.ClaimDailyReward();
+        LocalServerService.Instance.AddGold(5200);
+        ClientService.Instance.ServerService.BuyItem(ItemType.Character, "MC_ZWJ", 0);
+        ClientService.Instance.ServerService.SelectCharacter("MC_ZWJ", false);
         RunFrames(1);
         EngineHost.Quit();
         ResetEngine();
-        foreach (var file in new[] { "player.dat", "inventory.dat", "state.dat" })
-        {
-            byte[] bytes = File.ReadAllBytes(Path.Combine(DataDir, file));
-            bytes[bytes.Length / 2] ^= 1;
-            File.WriteAllBytes(Path.Combine(DataDir, file), bytes);
-        }
-
-        Program.Start();
-        RunFrames(10);
-        // A new player's start: the opening cartoon comes first.
-        Assert.Equal("StartCartoon", SceneManager.GetActiveScene().name);
-        Assert.Equal(0, PlayerCharacter.Instance.Gold);
-        EngineHost.Quit();
-        ResetEngine();
+        // The kept player.dat selects a character that only the refused inventory held.
+        string inventory = Path.Combine(DataDir, "inventory.dat");
+        byte[] bytes = File.ReadAllBytes(inventory);
+        bytes[bytes.Length / 2] ^= 1;
+        File.WriteAllBytes(inventory, bytes);
 
         var console = Console.Error;
         var errors = new StringWriter();
+        Console.SetError(errors);
+        Program.Start();
+        RunFrames(10);
+        // A new player's start: the opening cartoon comes first, then the main menu.
+        Assert.Equal("StartCartoon", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, PlayerCharacter.Instance.Gold);
+        UnityEngine.Object.FindObjectOfType<StartCartoonViewModel>().SkipCommand.Execute();
+        RunFrames(10);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("Exception", errors.ToString());
+        EngineHost.Quit();
+        ResetEngine();
+
+        errors = new StringWriter();
         Console.SetError(errors);
         Program.Start();
         RunFrames(10);

@@ -49,8 +49,9 @@ namespace Gravity.DravoRo
         }
 
         /// <summary>
-        /// True when a new user's part was made: there was no save, or a part of it is missing or
-        /// was refused by SaveHelper (damaged); the new parts are written by the next Shutdown.
+        /// True when a new user was made: there was no save, or a part of it is missing or was
+        /// refused by SaveHelper (damaged). The parts refer to each other, so the whole save then
+        /// starts as the new user's, and the next Shutdown writes all three parts.
         /// </summary>
         public bool Load()
         {
@@ -59,16 +60,14 @@ namespace Gravity.DravoRo
             inventory = saved ? SaveHelper.Load<Inventory>(GetPath(InventoryFile), encryptionService) : null;
             state = saved ? SaveHelper.Load<State>(GetPath(StateFile), encryptionService) : null;
 
-            playerChanged = player == null;
-            inventoryChanged = inventory == null;
-            stateChanged = state == null;
-            bool create = playerChanged || inventoryChanged || stateChanged;
+            bool create = player == null || inventory == null || state == null;
+            playerChanged = inventoryChanged = stateChanged = create;
             if (create)
             {
                 NewUserData data = CreateNewUser();
-                player = player ?? data.player;
-                inventory = inventory ?? data.inventory;
-                state = state ?? data.state;
+                player = data.player;
+                inventory = data.inventory;
+                state = data.state;
             }
             return create;
         }
