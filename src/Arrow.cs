@@ -68,7 +68,7 @@ public class Arrow : MonoBehaviour
 
         // Near a live target it snaps straight at it; otherwise it blends from the launch
         // direction over the aim timer.
-        if (direction.z < minDistance && targetTransform)
+        if ((targetPos + aimOffset - localPosition).z < minDistance && targetTransform)
         {
             transform.forward = direction;
         }
