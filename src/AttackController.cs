@@ -315,6 +315,7 @@ public class AttackController : MonoBehaviour, IBulletContainer
         }
 
         int validNum = 0;
+        BulletIndicator sightTarget = null;
         for (int i = 0; i < validTargetList.Count; i++)
         {
             if (validTargetList[i] == null)
@@ -349,6 +350,7 @@ public class AttackController : MonoBehaviour, IBulletContainer
             }else
             {
                 validTargetList[i].inEyeSight = true;
+                sightTarget = validTargetList[i];
                 validNum++;
             }
 
@@ -362,8 +364,8 @@ public class AttackController : MonoBehaviour, IBulletContainer
         pendingList.Clear();
 
         // A lone boss element counts as no target while the boss controller marks targets invalid.
-        // The check tests validTargetList[0], which need not be the entry counted as in sight.
-        if(validNum == 1 && validTargetList[0].slicableTarget is IBossBattleElement && BossBattleController.Instance.targetInvalid)
+        // The check tests the entry counted as in sight.
+        if(validNum == 1 && sightTarget.slicableTarget is IBossBattleElement && BossBattleController.Instance.targetInvalid)
         {
             return false;
         }
