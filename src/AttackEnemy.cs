@@ -1940,7 +1940,7 @@ public class AttackEnemy : MonoBehaviour, IEnemy, IEnemyGroup, IDamageable, IMov
                 owner.jumpAttackConfig.yScale;
             // Per-frame height delta; originalY is not reset on enter, so a later jump starts from
             // the last sampled height.
-            owner.jumpMovement = originalY - height;
+            owner.jumpMovement = height - originalY;
             originalY = height;
 
             bool doDamage = timer.Exceed(owner.normalAttackConfig.attackDelayTime);
