@@ -157,6 +157,10 @@ public class AutoAnimate : MonoBehaviour, IPointerClickHandler
         // 顺序
         else
         {
+            if (triggerIndex >= triggerNames.Length)
+            {
+                triggerIndex = 0;
+            }
             trigger = triggerNames[triggerIndex];
 
             // Wraps back to the first trigger after the last one.
