@@ -24,7 +24,11 @@ public class AutoDisplayPackage : MonoBehaviour
         RemoveItemConfig();
 
         currentItemIndex = 0;
-        // Throws if every configured package is owned or the config is empty.
+        // Nothing to show if every configured package is owned or the config is empty.
+        if (packageItemList.Count < 1)
+        {
+            return;
+        }
         currentItem = packageItemList[currentItemIndex];
         currentItem.InitItemUnity();
         iconImage.sprite = currentItem.itemSprite;
