@@ -71,8 +71,8 @@ public class BagManager : BindableObject, IDataModifier
 
     /// <summary>
     /// Previews the pick-up values if the selected accessory replaced the current one: each bonus
-    /// of the selected item is added on top of the equipped totals, and the current item's bonus at
-    /// the same index is subtracted. Example: CurrentValue 10, selected +5, current +3 gives
+    /// of the selected item is added on top of the equipped totals, and each bonus of the current
+    /// item is subtracted from its own pick-up. Example: CurrentValue 10, selected +5, current +3 gives
     /// NextValue 12.
     /// </summary>
     public void RefreshPickUpExtraValue(AccessoryItemModel currentItemModel, AccessoryItemModel selectedItemModel)
@@ -92,15 +92,18 @@ public class BagManager : BindableObject, IDataModifier
             // Each bonus ItemID must be a key in shopPickUpItemDic, or the indexer throws.
             pickUpItemModel = shopPickUpItemDic[info.ItemID];
             pickUpItemModel.NextValue = pickUpItemModel.CurrentValue + info.ExtraValue;
-
-            if (currentItemModel != null)
-            {
-                // Pairs bonuses by index, so the current item's ExtraList must be at least as long
-                // as the selected one's or this throws.
-                info = currentItemModel.NestAccessoryData.ExtraList[i];
-                pickUpItemModel.NextValue -= info.ExtraValue;
-            }
             pickUpItemModel.UpdateCurrentValue();
+        }
+
+        if (currentItemModel != null)
+        {
+            // Each bonus of the current item is taken off the pick-up it belongs to.
+            foreach (ExtraInfo currentInfo in currentItemModel.NestAccessoryData.ExtraList)
+            {
+                pickUpItemModel = shopPickUpItemDic[currentInfo.ItemID];
+                pickUpItemModel.NextValue -= currentInfo.ExtraValue;
+                pickUpItemModel.UpdateCurrentValue();
+            }
         }
     }
 
@@ -1328,7 +1331,7 @@ public class BagManager : BindableObject, IDataModifier
             slotPetItem = null;
             return;
         }
-        // An unknown ID only logs; newPetItem stays null and the code below then dereferences it.
+        // An unknown ID only logs and clears the slot, as an empty ID does.
         if (!petItemDic.TryGetValue(newPetId, out newPetItem))
         {
             Debug.LogWarningFormat("invalid pet id: {0}", newPetId);
@@ -1343,6 +1346,7 @@ public class BagManager : BindableObject, IDataModifier
             slotPetItem.IsEquiped = false;
         }
         slotPetItem = newPetItem;
+        if (slotPetItem == null) return;
 
         //添加新的宠物数据
         gameDataManager.AddModifierManualRefresh(slotPetItem);
