@@ -293,6 +293,12 @@ public class BaseCharacterSkill : BaseSkill
 	{
 		if (this.SkillStateProperty != BaseCharacterSkill.SkillState.CoolingState && this.SkillStateProperty != BaseCharacterSkill.SkillState.None && this.SkillStateProperty != BaseCharacterSkill.SkillState.SkillEndState)
 		{
+			if (this.SkillStateProperty == BaseCharacterSkill.SkillState.PrepareState)
+			{
+				GamePropManager.Instance.gameResumeViewModel.lockPause = false;
+				GameGUIInstance.Instance.pauseButton.SetActive(true);
+				TimeController.GetInstance().SetTimeScale(TimeScaleTag, 1f);
+			}
 			PlayerController.Instance.TakeCharacterSkill(true);
 			// End is set before Cooling so that OnCharacterSkillEnd still runs when the skill is
 			// cancelled.
