@@ -108,6 +108,9 @@ public class BaseItemModel : BindableObject
             case ItemType.Fragment:
                 currentCount = bagManager.GetFragmentItemCount(this.ItemID);
                 break;
+            case ItemType.Accessory:
+                currentCount = bagManager.GetAccessoryItemCount(this.ItemID);
+                break;
             case ItemType.Gachabox:
                 break;
             case ItemType.Package:
