@@ -311,9 +311,8 @@ public abstract class BaseSkill : BindableMonoBehaviour, IParaModifiable
 
 	public virtual void RefeshSkill()
 	{
-		// The field is written directly so the setter skips its remaining-count update, and
-		// CurrentRemainCount keeps its old value.
-		this.currentUseTimes = 0;
+		// The property setter also restores CurrentRemainCount for use-limited skills.
+		this.CurrentUseTimes = 0;
 		this.CurrentTimer = this.coolDownTime;
 		this.CheckIfSkillCoolDown();
 		this.EnableSkillFx = true;
