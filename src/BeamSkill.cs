@@ -163,9 +163,8 @@ public class BeamSkill : BaseCharacterSkill
 				this.inverse = !this.inverse;
 			}
 		}
-		// The sweep direction is read from the normal root even when the magnet root is the one in
-		// use.
-		Vector3 forward = this.renderRoot[0].transform.forward;
+		// The sweep direction is read from whichever root is currently in use.
+		Vector3 forward = this.currentRoot[0].transform.forward;
 		if (this.State != BeamSkill.BeamSkillState.None)
 		{
 			foreach (GameObject gameObject3 in this.currentRoot)
