@@ -134,9 +134,9 @@ public class BoostGround : MonoBehaviour,IRecyclableInstance, IDynamicGroupEleme
 
     public void ActiveInstance()
     {
-        // Only hadAttacked is reset here; hasUpdatedToTask stays set, so a reused pad no longer
-        // counts toward the KPI.
+        // hadAttacked and hasUpdatedToTask are reset here, so a reused pad counts toward the KPI again.
         hadAttacked = false;
+        hasUpdatedToTask = false;
         this.gameObject.SetActive(true);
 
         if (animators == null)
