@@ -1497,6 +1497,7 @@ public class BossBarbarian : MonoBehaviour, IEnemy, ISupportCounter, IDamageable
 
         public override void OnEnter()
         {
+            timer = new Timer(owner.spikeAttackConfig.relaxDuration);
             timer.Reset();
         }
 
@@ -1690,6 +1691,7 @@ public class BossBarbarian : MonoBehaviour, IEnemy, ISupportCounter, IDamageable
 
         public override void OnEnter()
         {
+            timer = new Timer(owner.bladeAttackConfig.relaxDuration);
             timer.Reset();
         }
 
@@ -1949,6 +1951,7 @@ public class BossBarbarian : MonoBehaviour, IEnemy, ISupportCounter, IDamageable
 
         public override void OnEnter()
         {
+            timer = new Timer(owner.escapeTime);
             timer.Reset();
             owner.locomotion.Speed = owner.escapeSpeed;
         }
