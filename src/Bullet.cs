@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Bullet : MonoBehaviour, IDynamicGroupElement
@@ -178,6 +179,7 @@ public class Bullet : MonoBehaviour, IDynamicGroupElement
             // Splash damage hits every damageable in the radius, which may include the collider
             // that was touched.
             var target = Physics.OverlapSphere(transform.position, explosionRadius, targetMask);
+            var damaged = new HashSet<IDamageable>();
 
             foreach (var slicable in target)
             {
@@ -186,7 +188,7 @@ public class Bullet : MonoBehaviour, IDynamicGroupElement
                 var damageable = slicable.attachedRigidbody
                     ? slicable.attachedRigidbody.GetComponent<IDamageable>()
                     : slicable.GetComponent<IDamageable>();
-                if (damageable == null)
+                if (damageable == null || !damaged.Add(damageable))
                     continue;
 
                 damageable.Damage(damageArgs);
@@ -268,6 +270,8 @@ public class Bullet : MonoBehaviour, IDynamicGroupElement
         velocity = v;
         owner = controller;
         indicator = target;
+        enableDown = false;
+        vituralTarget = false;
         if (indicator != null)
         {
             // This overload clears x and pitches only upward, so the bullet stays in its lane;
