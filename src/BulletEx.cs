@@ -73,9 +73,9 @@ public class BulletEx : MonoBehaviour, IDynamicGroupElement, IDamageable, IEnemy
         
         if (useSpeedCurve)
         {
-            // Ratio runs curveDuration over elapsed time, clamped to one until timer exceeds
+            // Ratio runs elapsed time over curveDuration, clamped to one once timer exceeds
             // curveDuration.
-            var normalizedTime = Mathf.Clamp01(curveDuration / timer);
+            var normalizedTime = Mathf.Clamp01(timer / curveDuration);
             locomotion.Speed = speedCurve.Evaluate(normalizedTime) * moveSpeed;
         }
         else
@@ -154,6 +154,7 @@ public class BulletEx : MonoBehaviour, IDynamicGroupElement, IDamageable, IEnemy
         {
             // Big bullets are held at x zero, centred across lanes, plus their offset.
             nextPosition.x = 0;
+            nextPosition.z -= bigBulletOffset.z;
         }
         transform.position = isBigBullet ? nextPosition + offset + bigBulletOffset : nextPosition + offset;
     }
@@ -172,6 +173,7 @@ public class BulletEx : MonoBehaviour, IDynamicGroupElement, IDamageable, IEnemy
 
         // Reset after recycling so a reused bullet starts its lifetime from zero.
         timer = 0;
+        lerpTimer = 0;
     }
 
     public bool Damage(DamageArgs args)
