@@ -10,11 +10,11 @@ using Gravity;
 public class CanvasPrinterController : BindableMonoBehaviour
 {
     /// <summary>
-    /// Instance builds one object through a private constructor, apart from any copy Unity places
-    /// on a GameObject; its Start only runs on a scene copy.
+    /// Instance returns the copy Unity places on a GameObject, once its Start has run.
     /// </summary>
     private CanvasPrinterController() { }
-    public static CanvasPrinterController Instance { get { return Nested.instance; } }
+    private static CanvasPrinterController sceneInstance;
+    public static CanvasPrinterController Instance { get { return sceneInstance; } }
     private class Nested
     {
         internal static readonly CanvasPrinterController instance = new CanvasPrinterController();
@@ -34,6 +34,7 @@ public class CanvasPrinterController : BindableMonoBehaviour
     {
         gsm = GameStateManager.Instance;
         LoadMetadata();
+        sceneInstance = this;
         // Metadata is parsed before subscribing, so object created events always find the
         // dictionary filled.
         canvasPrinter.ObjectCreated += new CanvasPrinter.ObjectDelegate(canvasPrinter_ObjectCreated);
@@ -46,6 +47,10 @@ public class CanvasPrinterController : BindableMonoBehaviour
         // compare equal.
         canvasPrinter.ObjectCreated -= new CanvasPrinter.ObjectDelegate(canvasPrinter_ObjectCreated);
         canvasPrinter.ObjectDestroyed -= new CanvasPrinter.ObjectDelegate(canvasPrinter_ObjectDestroyed);    
+        if (sceneInstance == this)
+        {
+            sceneInstance = null;
+        }
     }
 
     void canvasPrinter_ObjectCreated(CanvasPrinter.ObjectEventArgs args)
