@@ -86,6 +86,10 @@ public class CharacterBuilder : MonoBehaviour
 		var mesh = combinedNode.GetComponent<SkinnedMeshRenderer>();
 		if( mesh != null )
 		{
+			if( mesh.sharedMesh != null )
+			{
+				GameObject.Destroy( mesh.sharedMesh );
+			}
 			// DestroyImmediate removes the renderer within this frame, so a Combine right after
 			// this call gets a fresh component.
 			GameObject.DestroyImmediate( mesh );
@@ -130,8 +134,11 @@ public class CharacterBuilder : MonoBehaviour
 			}
 
 			var instance = item.Value;
-			// Assumes the part has a live model; an entry emptied by RemoveModel or RemoveUnused
-			// would fail here.
+			// An entry emptied by RemoveModel or RemoveUnused has no live model and is skipped.
+			if( instance.model == null || instance.loadedModelName == null )
+			{
+				continue;
+			}
 			var smr = instance.model.GetComponentInChildren<SkinnedMeshRenderer>();
 			if( smr == null )
 			{
@@ -288,6 +295,11 @@ public class CharacterBuilder : MonoBehaviour
 		// this method resumes only when every load is done.
 		AsyncController.Instance.Add( waitAll );
 		yield return StartCoroutine( waitAll );
+
+		if( isCombined )
+		{
+			ClearCombined();
+		}
 
 		// Unused parts are removed only after loading, so the old look stays visible while the new
 		// assets load.
@@ -648,6 +660,11 @@ public class CharacterBuilder : MonoBehaviour
 
 		// 어짜피 hierarchy 기본 material만 가지고 있게 된다
 		var instance = GetInstance( ce.elementType ); // 생성된 인스턴스가 있나
+		if( instance == null || instance.model == null )
+		{
+			Debug.LogWarning( "Model is not loaded" );
+			return;
+		}
 
 		// model에 있는 Material component를 얻고
 		var materialData = instance.model.GetComponentInChildren<MaterialData>();
@@ -733,6 +750,7 @@ public class CharacterBuilder : MonoBehaviour
 			}
 
 			materialData.Apply( defaultMaterial );
+			loadedMaterialName = null;
 		}
 	}
 
