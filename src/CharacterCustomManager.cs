@@ -498,7 +498,7 @@ public class CharacterCustomManager : MonoBehaviour
         var bagData = BagManager.Instance;
         // The animation triggers are reapplied because ChangeAnimation acts on whichever builder
         // is now current.
-        ChangeAnimation(bagData.CurrentWeaponItem.IsDoubleHand);
+        ChangeAnimation(bagData.CurrentWeaponItem != null && bagData.CurrentWeaponItem.IsDoubleHand);
     }
 
 
@@ -566,7 +566,7 @@ public class CharacterCustomManager : MonoBehaviour
     {
         var bagData = BagManager.Instance;
         RebuildCharacterModel();
-ChangeAnimation(bagData.CurrentWeaponItem.IsDoubleHand);
+ChangeAnimation(bagData.CurrentWeaponItem != null && bagData.CurrentWeaponItem.IsDoubleHand);
         // The first pet goes to the right point and the second to the left. A missing pet removes
         // any model left in its point.
         if (bagData.CurrentPetItem!=null)
