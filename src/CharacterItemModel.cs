@@ -780,6 +780,25 @@ public class CharacterItemModel : BindableObject, IComparable, IGrowthUpItemMode
         // Keeps the active skill's level in step with the owned character; its Value, ExtraValue
         // and their Next values all read by this level.
         ActiveSkill.Level = msg.Level;
+        NotifyPropertyChanged("Level");
+        NotifyPropertyChanged("IsLevelMax");
+        NotifyPropertyChanged("HP");
+        NotifyPropertyChanged("IsHPMax");
+        NotifyPropertyChanged("NextHP");
+        NotifyPropertyChanged("FightingCapacity");
+        NotifyPropertyChanged("UpgradeCostType");
+        NotifyPropertyChanged("UpgradeLevelCost");
+        NotifyPropertyChanged("AssetName");
+        NotifyPropertyChanged("IsOwnItem");
+        NotifyPropertyChanged("PowerUpDuration");
+        NotifyPropertyChanged("IsPowerUpDurationMax");
+        NotifyPropertyChanged("NextPowerUpDuration");
+        NotifyPropertyChanged("SkillAttackScale");
+        NotifyPropertyChanged("NextSkillAttackScale");
+        NotifyPropertyChanged("IsSkillAttackScaleMax");
+        NotifyPropertyChanged("CoolDownTime");
+        NotifyPropertyChanged("NextCoolDownTime");
+        NotifyPropertyChanged("IsCoolDownTimeMax");
     }
 
     void nestCharacterItemMsg_PropertyChanged(object obj, string propertyName)
@@ -789,6 +808,9 @@ public class CharacterItemModel : BindableObject, IComparable, IGrowthUpItemMode
         // the UI will show a stale value.
         if(propertyName == "Level")
         {
+            // The skill level follows the character level so that cooldown and attack-scale
+            // columns are read at the same index as HP and cost.
+            ActiveSkill.Level = Level;
             NotifyPropertyChanged("Level");
             NotifyPropertyChanged("IsLevelMax");
             NotifyPropertyChanged("Attack");
@@ -800,6 +822,15 @@ public class CharacterItemModel : BindableObject, IComparable, IGrowthUpItemMode
             NotifyPropertyChanged("FightingCapacity");
             NotifyPropertyChanged("UpgradeCostType");
             NotifyPropertyChanged("UpgradeLevelCost");
+            NotifyPropertyChanged("PowerUpDuration");
+            NotifyPropertyChanged("IsPowerUpDurationMax");
+            NotifyPropertyChanged("NextPowerUpDuration");
+            NotifyPropertyChanged("SkillAttackScale");
+            NotifyPropertyChanged("NextSkillAttackScale");
+            NotifyPropertyChanged("IsSkillAttackScaleMax");
+            NotifyPropertyChanged("CoolDownTime");
+            NotifyPropertyChanged("NextCoolDownTime");
+            NotifyPropertyChanged("IsCoolDownTimeMax");
             UpdatePropValue();
 
             // The manager instance is checked first so a level change raised while no manager
@@ -808,10 +839,6 @@ public class CharacterItemModel : BindableObject, IComparable, IGrowthUpItemMode
             {
                 GameDataManager.GetInstance().Refresh();
             }
-
-            // The skill level follows the character level so that cooldown and attack-scale
-            // columns are read at the same index as HP and cost.
-            ActiveSkill.Level = Level;
             
         }
         else if(propertyName == "IsNew")
