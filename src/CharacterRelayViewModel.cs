@@ -188,6 +188,7 @@ public class CharacterRelayViewModel : BindableMonoBehaviour
             if (selectedItem != null)
             {
                 selectedItem.IsSelect = true;
+                NotifyPropertyChanged("BuyCharacterCost");
             }
 
             // Safe to call with null, in which case the command state keeps its previous value.
