@@ -1502,7 +1502,7 @@ public class ChoosePetViewModel : BindableMonoBehaviour, ISelectCondition, IView
         ClientService client = ClientService.Instance;
         if (client != null)
         {
-            client.ReplyBuyItemEvent += OnReplyBuyItemEvent;
+            client.ReplyBuyItemEvent -= OnReplyBuyItemEvent;
         }
         UpdateSelectCommandState();
         UpdatePetFoodState();
