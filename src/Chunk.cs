@@ -177,8 +177,8 @@ public class Chunk : MonoBehaviour
             recyclableElement.Kill();
         }
 
-        // The list is never cleared here; each Init adds more entries, so earlier effects are
-        // handed back again on every recycle.
+        // The list is cleared after the effects are handed back, so each Init starts with only
+        // its own entries.
         foreach (var effect in effectList)
         {
             if (effect == null)
@@ -187,6 +187,7 @@ public class Chunk : MonoBehaviour
             }
             GameElementController.Instance.pool.SetFreeObject(effect);
         }
+        effectList.Clear();
     }
 
     public void ActiveRecycleResource()
@@ -271,10 +272,9 @@ public class Chunk : MonoBehaviour
     /// </summary>
     public void SetPosition(Vector3 position, Quaternion rotation)
     {
-        Vector3 l2wRotation = startNode.rotation.eulerAngles;
-        l2wRotation = -l2wRotation;
+        Quaternion l2wRotation = Quaternion.Inverse(transform.rotation) * startNode.rotation;
 
-        transform.rotation = Quaternion.Euler(l2wRotation) * rotation;
+        transform.rotation = rotation * Quaternion.Inverse(l2wRotation);
         Vector3 rePosition = transform.position - startNode.position;
         transform.position = position + rePosition;
     }
