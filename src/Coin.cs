@@ -61,9 +61,9 @@ public class Coin : MonoBehaviour {
                 ParticlePool.Instance.CreateFx(this.collectFxPrefab, this.transform.position, this.transform.rotation);
             }
 
-			// Destroy takes effect at the end of the frame, so the gold update below still runs on
+			// The coin is returned to the spawner's pool; the gold update below still runs on
 			// this object.
-			Destroy(this.gameObject);
+			this.Kill();
             if (GameData.Instance)
             {
                 GameData.Instance.GoldNumber += GameData.CalculateFloatGold(this.value);
