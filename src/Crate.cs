@@ -581,7 +581,9 @@ public class Crate : MonoBehaviour, IDamageable, IRecyclableInstance, IMultipleE
 		{
 			// Surviving hits play the hurt flicker on layer 1; the final hit uses layer 0 in the
 			// branch below.
-			hurtFlicker.Play("Hurt", 1);
+			isDead = false;
+			if (hurtFlicker)
+				hurtFlicker.Play("Hurt", 1);
 			return true;
 		}
 
