@@ -27,6 +27,7 @@ public class CustomizationViewModel : BindableMonoBehaviour, IViewTestHandler
 	private AccessoryType accessoryType = AccessoryType.None;
 	private AccessoryItemModel selectedItem;
 	private AccessoryItemModel equipItem;
+	private AccessoryItemModel previousEquipItem;
 	private SelectCommandState commandState;
 	private ICollectionView collectionView;
 	private ICollectionView equipView;
@@ -581,8 +582,9 @@ public class CustomizationViewModel : BindableMonoBehaviour, IViewTestHandler
 		if (equipItem == selectedItem)
 			return;
 
-		// equipItem is set optimistically before the server replies. A failed reply leaves it
-		// pointing at the selected item.
+		// equipItem is set optimistically before the server replies. A failed reply restores its
+		// previous value.
+		previousEquipItem = equipItem;
 		equipItem = selectedItem;
 		ClientService.Instance.ServerService.SelectAccessory(selectedItem.ItemID);
 	}
@@ -937,6 +939,7 @@ public class CustomizationViewModel : BindableMonoBehaviour, IViewTestHandler
 				instMgr.toast.ShowGeneralText(GameDataSet.Instance.GetSelectionResultHintText(result));
 			}
 
+			equipItem = previousEquipItem;
 			return;
 		}
 
