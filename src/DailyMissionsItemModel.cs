@@ -43,6 +43,12 @@ public class DailyMissionsItemModel
         // This subscription lets server pushes of State and CurrentValue refresh the bound UI.
         nestMissionMsg.PropertyChanged += nestMissionMsg_PropertyChanged;
 
+        //红点系统状态
+        if (IsDone && !IsGetAward)
+        {
+            RedPointUtility.AddItem(BaseNodeType.DailyMissionItem, this);
+        }
+
         InitAwardListData();
         // Re-sorts the shared list so that rows keep the CompareTo order as items are created.
         GameStateManager.Instance.DailyMissionsItemModelList.Sort();
