@@ -26,7 +26,7 @@ public class DailyRewardItemModel:BindableObject
             nestRewardItemModel = new RewardItemModel();
             // Round picks the reward for the current week; if that week has no entry the first
             // reward is used.
-            if (Round < data.Rewards.Count && data.Rewards[Round] != null)
+            if (PlayerCharacter.Instance != null && Round < data.Rewards.Count && data.Rewards[Round] != null)
             {
                 // The reward model is built once; later changes to Round update AwardValue but not
                 // the icon or name.
