@@ -176,12 +176,12 @@ public class ElasticBullet : MonoBehaviour, IDynamicGroupElement, IDamageable, I
         {
             currentSpeed = 0;
         }
-        else if (offset.y < minHeight)
+        else if (offset.y < minHeight && currentSpeed <= 0)
         {
             // Landing plays the ground effect and sets an upward speed of maxUpSpeed. Forward
             // motion is held at zero until the scale fade-in finishes.
-            FadeState = ScaleFade.FadeIn;
             currentSpeed = maxUpSpeed;
+            FadeState = ScaleFade.FadeIn;
             Gameplay.ParticleSystemPlayHelper.PlayFx(groundedFx, true);
         }
 
