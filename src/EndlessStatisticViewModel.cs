@@ -137,6 +137,7 @@ public class EndlessStatisticViewModel : BindableMonoBehaviour
         }
         else
         {
+            CloseNetworkMessageBox();
             NextPanel();
         }
     }
@@ -858,9 +859,9 @@ public class EndlessStatisticViewModel : BindableMonoBehaviour
         InitRoleAvater(roleType);
         CharacterCustomManager.GetInstance().InitAllModels();
 
-        // The coin multiplier is cast to int before scaling by 100, so any fractional part is
-        // dropped, e.g. 1.5 becomes 100, not 150.
-        CoinScale = (int)(gameDataManager.statisticData.coinScale) * 100;
+        // The coin multiplier is cast to int, so any fractional part is
+        // dropped, e.g. 1.5 becomes 1.
+        CoinScale = (int)(gameDataManager.statisticData.coinScale);
         ScoreScale = (int)(gameDataManager.statisticData.scoreScale);
 
         TreasureBoxCount = gameDataManager.statisticData.treasureBoxCount;
