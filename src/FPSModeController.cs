@@ -723,6 +723,7 @@ public class FPSModeController : Gravity.DataBinding.BindableMonoBehaviour, IHsm
         GameGUIInstance.Instance.SetEnableFpsModeTargets(false);
         Progress = 0;
         currentKilledEnemy = 0;
+        Stage = TargetStage.None;
         RemainProgress = 1;
         lastWaveEnemy = false;
         ReloadDesc = PrepareDesc;
