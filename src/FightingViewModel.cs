@@ -43,9 +43,9 @@ public class FightingViewModel : BindableMonoBehaviour
     IEnumerator CoinScroll(long target)
     {
         int duration = coinFrameCount;
-        // Integer division drops the remainder; target 125 over 60 frames steps by 2, and the
-        // final assignment snaps to 125.
-        long coinStep = target / (long)duration;
+        // Integer division drops the remainder; a change of 125 over 60 frames steps by 2, and the
+        // final assignment snaps to the target.
+        long coinStep = (target - TotalFighting) / (long)duration;
 
         while (duration > 0)
         {
