@@ -715,8 +715,8 @@ public class FlyingEnemy : MonoBehaviour, IEnemy, IDamageable, IAnimationOffset,
     {
         if (other.CompareTag("Player"))
         {
-            if (hsm.CurrentStateName == "IdleState")
-                hsm.ChangeState("MoveState");
+            if (hsm.CurrentStateName == "IdleState" && canMove)
+                hsm.ChangeState("ForwardState");
         }
     }
 
