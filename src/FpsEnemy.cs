@@ -416,12 +416,12 @@ public class FpsEnemy : MonoBehaviour, IEnemy, IDynamicGroupElement, IDamageable
         if (isDead)
             return;
 
-        // isDead is set here, so Damage and later triggers are ignored while DeadState plays.
+        // isDead is set here, so Damage and later triggers are ignored while EscapeState plays.
         isDead = true;
 
         targetSensor.SetEnable(false);
 
-        hsm.ChangeState(FpsEnemyStateName.DeadState);
+        hsm.ChangeState(FpsEnemyStateName.EscapeState);
 
         aimHint.SetActive(false);
 
