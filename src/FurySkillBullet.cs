@@ -27,8 +27,7 @@ public class FurySkillBullet : MonoBehaviour, IDynamicGroupElement
 
         if (timer > lifeTime)
         {
-            // lerpTimer is not reset by Kill or Init, so a reused bullet keeps its ramp already
-            // finished.
+            // lerpTimer is reset by Init, so a reused bullet runs its speed ramp again.
             Kill();
         }
     }
@@ -62,6 +61,7 @@ public class FurySkillBullet : MonoBehaviour, IDynamicGroupElement
         transform.position = position;
         transform.rotation = locomotion.GetCurrentRotationWithoutSmooth();
         offset = Vector3.zero;
+        lerpTimer = 0;
         // The vertical gap between the spawn point and the spline is kept as a fixed offset, so
         // the bullet keeps its launch height.
         offset.y = position.y - locomotion.WorldPosition.y;
