@@ -513,8 +513,11 @@ public class GameData : BindableMonoBehaviour
             gdm.statisticData.dogFoodCount = DogFoodCount;
 			gdm.statisticData.score = Convert.ToInt64(Score);
 			gdm.statisticData.coinCount = Convert.ToInt64(GoldNumber);
-            tvm.UpdateData(gdm.statisticData.score, KPIType.Score);
-            tvm.UpdateData(gdm.statisticData.coinCount, KPIType.Coin);
+            if (tvm)
+            {
+                tvm.UpdateData(gdm.statisticData.score, KPIType.Score);
+                tvm.UpdateData(gdm.statisticData.coinCount, KPIType.Coin);
+            }
             gdm.statisticData.exprienceCount = Mathf.RoundToInt(Exp);
             gdm.statisticData.treasureBoxCount = treasureCount;
 			// The statistics store the combined multiplier, matching the sum used by the score and
