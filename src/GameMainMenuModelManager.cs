@@ -3,9 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Holds named anchor points, each with a root object and the models loaded under it. Only one load
-/// target is remembered at a time, so two loads started before either finishes both land on the
-/// anchor named last.
+/// Holds named anchor points, each with a root object and the models loaded under it. Each load
+/// keeps its own anchor name and layer until its callback runs.
 /// </summary>
 public class GameMainMenuModelManager : MonoBehaviour {
 
@@ -139,8 +138,8 @@ public class GameMainMenuModelManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The anchor name and layer go into shared fields that the callback reads later. A second call
-	/// before the load completes overwrites them for both loads.
+	/// The anchor name and layer are captured per load and written into the shared fields just
+	/// before the callback reads them.
 	/// </summary>
 	public void LoadModel(string name, string modelPath, int layer = 0)
 	{
@@ -153,7 +152,7 @@ public class GameMainMenuModelManager : MonoBehaviour {
 
 		string path = modelPath;
 		this.layer = layer;
-		StartCoroutine(LoadModelPrefabAsync(path, UpdateModel));
+		StartCoroutine(LoadModelPrefabAsync(path, prefab => { modelPoint = name; this.layer = layer; UpdateModel(prefab); }));
 	}
 
 	public void LoadGetModel(string name,string modelPath,int layer =0)
@@ -166,7 +165,7 @@ public class GameMainMenuModelManager : MonoBehaviour {
 
 		string path = modelPath;
 		this.layer = layer;
-		StartCoroutine(LoadModelPrefabAsync(path, UpdateGetModel));
+		StartCoroutine(LoadModelPrefabAsync(path, prefab => { modelPoint = name; this.layer = layer; UpdateGetModel(prefab); }));
 	}
 
 	public void SetModelAnimatorTrigger(string name, string triggerName)
