@@ -43,6 +43,8 @@ public class GameResumeViewModel : BindableMonoBehaviour {
 						enterWithPauseState = false;
 						EnableDownCount = false;
 						EnableInputMask = false;
+						if(EnableDownCountWithoutGO)
+							DownCountWithoutGO = savedDownCountWithoutGO;
 					}
 					else
 					{
@@ -82,6 +84,7 @@ public class GameResumeViewModel : BindableMonoBehaviour {
 	}
 
 	bool downCountWithoutGO = false;
+	int savedDownCountWithoutGO = 0;
 	public bool EnableDownCountWithoutGO{
 		get{return downCountWithoutGO;}
 		set{SetProperty(ref downCountWithoutGO,value);}
@@ -251,8 +254,8 @@ public class GameResumeViewModel : BindableMonoBehaviour {
     }
     void UpdateDownCountWithoutGO()
     {
-        // Also stops while pauseTimer is set locally or while GamePropManager.pauseTimer is set.
-        if(!EnableDownCountWithoutGO || pauseTimer)
+        // Also stops while pauseTimer is set locally, while the pause flow is active, or while GamePropManager.pauseTimer is set.
+        if(!EnableDownCountWithoutGO || pauseTimer || !pauseCanExcute)
             return;
         // check if player use time slow powerup, if so pause this count down
         if(GamePropManager.Instance.pauseTimer)
@@ -311,6 +314,8 @@ public class GameResumeViewModel : BindableMonoBehaviour {
                     enterWithPauseState = false;
                     EnableDownCount = false;
                     EnableInputMask = false;
+                    if(EnableDownCountWithoutGO)
+                        DownCountWithoutGO = savedDownCountWithoutGO;
                 }
             }
         }
@@ -423,6 +428,8 @@ public class GameResumeViewModel : BindableMonoBehaviour {
 		if(!enterWithPauseState)
 			LevelStateMachine.GetInstance().ChangeState("PauseState");
         
+		if(EnableDownCountWithoutGO)
+			savedDownCountWithoutGO = downCount;
 		PausePanelEnable = true;
 		resumeButtonClicked = false;
 		pauseCanExcute = false;
