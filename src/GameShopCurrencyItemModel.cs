@@ -185,6 +185,10 @@ public class GameShopCurrencyItemModel : GameShopItemModel
     {
         get
         {
+            if (nestedCurrencyItemData.CurrencyType == CurrencyType.Diamond)
+            {
+                return base.Discount;
+            }
             // Rate scaled to tenths. Example: 0.8 gives 8.
             return PlayerCharacter.Instance.PlayerMsg.PaymentState.CoinSaleDiscount * 10.0f;
         }
