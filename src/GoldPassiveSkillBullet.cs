@@ -192,10 +192,10 @@ public class GoldPassiveSkillBullet : MonoBehaviour, IDynamicGroupElement
             foreach (var col in cols)
             {
                 IDamageable damagable = col.attachedRigidbody ? col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
-                // This returns from the whole handler at the first collider without IDamageable,
-                // so later colliders, the kill and the delayed-kill logic are all skipped.
+                // Colliders without IDamageable are skipped and the remaining colliders are still
+                // processed.
                 if (damagable == null)
-                    return;
+                    continue;
 
                 damagable.Damage(damageArgs);
             }
