@@ -357,7 +357,7 @@ namespace Gravity.DravoRo
 				weapon = inventory.WeaponItems[weaponItemID];
 			}
 
-			weapon.StarLevel = weaponItemUpgradeData.MaxLevel;
+			weapon.Level = weaponItemUpgradeData.MaxLevel;
 		}
 
 		private void RestorePetLevel(string petItemID)
@@ -768,6 +768,7 @@ namespace Gravity.DravoRo
 				else
 				{
 					clientService.RaiseReplySelectPetEvent(SelectionResult.AlreadySelected);
+					return;
 				}
 			}
 			else
@@ -779,6 +780,7 @@ namespace Gravity.DravoRo
 				else
 				{
 					clientService.RaiseReplySelectPetEvent(SelectionResult.AlreadySelected);
+					return;
 				}
 			}
 
