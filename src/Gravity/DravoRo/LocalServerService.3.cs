@@ -245,9 +245,10 @@ namespace Gravity.DravoRo
                 LevelState levelState = state.GetLevelState(startedStoryLevelID);
                 LevelChapterState levelChapterState = state.GetLevelChapterState(levelData.ChapterID);
 
-                if (starNumber > levelState.LastStarLevel)
+                bool firstClear = levelState.BestStarLevel == LevelStarNumber.None;
+                if (starNumber > levelState.BestStarLevel)
                 {
-                    levelChapterState.LevelChapterStarNumber -= (int)levelState.LastStarLevel;
+                    levelChapterState.LevelChapterStarNumber -= (int)levelState.BestStarLevel;
                     levelChapterState.LevelChapterStarNumber += (int)starNumber;
                 }
 
@@ -289,7 +290,7 @@ namespace Gravity.DravoRo
                     AddItem(reward.GetItemRef(), reward.Amount);
                 }
 
-                if (levelData.FirstClearRewards != null)
+                if (firstClear && levelData.FirstClearRewards != null)
                 {
                     foreach (var reward in levelData.FirstClearRewards)
                     {
@@ -307,7 +308,7 @@ namespace Gravity.DravoRo
 
                 replyMessage.FixedRewards.AddRange(rewardList);
                 replyMessage.FixedRewards.AddRange(levelData.FixedRewards);
-                if (levelData.FirstClearRewards != null)
+                if (firstClear && levelData.FirstClearRewards != null)
                 {
                     replyMessage.FixedRewards.AddRange(levelData.FirstClearRewards);
                 }
@@ -862,9 +863,11 @@ namespace Gravity.DravoRo
             lastLadderGroup = player.CurrentLadderGroup;
 
             SavePlayer();
+            SaveInventory();
             SaveState();
 
             SyncPlayer();
+            SyncInventory();
             SyncState();
 
             RewardReplyMessage message = new RewardReplyMessage();
