@@ -107,9 +107,8 @@ namespace Gravity.DravoRo
                 // TotalExp is capped at data.MaxExp, while item.Exp holds only the exp within the
                 // current level.
                 item.TotalExp = Math.Min(item.TotalExp + expProvide, data.MaxExp);
-                // This posts the new level, not the number of levels gained as in the final branch
-                // below.
-                objectiveManager.PostEvent(KPIType.AnyPetUpgradeCount, level);
+                // This posts the number of levels gained, as in the final branch below.
+                objectiveManager.PostEvent(KPIType.AnyPetUpgradeCount, level - currentLevel);
             }
             else
             {
