@@ -376,8 +376,24 @@ namespace Gravity.DravoRo {
                 // becomes 5 and the top branch runs.
                 int level = Mathf.Min( am.Level + 1, data.MaxLevel );
                 if ( level >= data.MaxLevel ) {
-                    if ( am.Level < data.MaxLevel )
+                    if ( am.Level < data.MaxLevel ) {
+                        int lastScore = data.ActivityScores.GetValue( am.Level );
+                        AddAchievementValue( lastScore );
+
+                        AchievementRewardData lastRewardData = gameData.GetAchievementRewardData( data.RewardIDList[am.Level] );
+                        if ( lastRewardData != null ) {
+                            AddItem( lastRewardData.RewardData.GetItemRef(), lastRewardData.RewardData.Amount );
+
+                            Reward lastReward = lastRewardData.RewardData;
+                            if ( rewardDict.ContainsKey( lastReward.ItemID ) ) {
+                                rewardDict[lastReward.ItemID].Amount += lastReward.Amount;
+                            } else {
+                                rewardDict.Add( lastReward.ItemID, new Reward( lastReward.ItemType, lastReward.ItemID, lastReward.Amount ) );
+                            }
+                        }
+
                         am.Level = data.MaxLevel;
+                    }
 
                     am.State = MissionState.Claimed;
                 } else {
