@@ -66,7 +66,7 @@ namespace Gravity
         {
 	        foreach (var kv in newHandlers.handlers)
 	        {
-		        handlers.Add(kv.Key, kv.Value);
+		        handlers[kv.Key] = kv.Value;
 	        }
         }
 
