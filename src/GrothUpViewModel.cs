@@ -21,6 +21,8 @@ public class GrothUpViewModel : BindableMonoBehaviour
 
     private bool propEnable = false;
 
+    private bool addedBagManagerSource = false;
+
     public bool isDebug = false;
 
     public Rect windowRect = new Rect(20f, 20f, 220f, 300f);
@@ -126,6 +128,7 @@ public class GrothUpViewModel : BindableMonoBehaviour
             if (BagManager.Instance != null && BindingMgr.GetSource("GameBagManager") == null)
             {
                 BindingMgr.AddSource(BagManager.Instance, "GameBagManager");
+                this.addedBagManagerSource = true;
             }
         }
 
@@ -137,12 +140,13 @@ public class GrothUpViewModel : BindableMonoBehaviour
         var BindingMgr = Gravity.DataBinding.BindingManager.Instance;
         if (BindingMgr != null)
         {
-            // The bag manager is removed here even when another screen registered it, so that
-            // screen loses the "GameBagManager" source too.
+            // The bag manager is removed here only when this view model registered it, so another
+            // screen keeps the "GameBagManager" source.
             BindingMgr.RemoveSource(this);
-            if (BagManager.Instance != null)
+            if (this.addedBagManagerSource && BagManager.Instance != null)
             {
                 BindingMgr.RemoveSource(BagManager.Instance);
+                this.addedBagManagerSource = false;
             }
         }
 
