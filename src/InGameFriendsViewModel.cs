@@ -89,9 +89,8 @@ public class InGameFriendsViewModel : BindableMonoBehaviour
     public string Icon
     {
         get {
-            // Checks the icon field, not CurrentFriend.Icon, so the fallback name is returned
-            // whenever that field is empty, whatever the friend holds.
-            if (string.IsNullOrEmpty(this.icon))
+            // Returns the fallback name when the current friend has no icon of its own.
+            if (this.CurrentFriend == null || string.IsNullOrEmpty(this.CurrentFriend.Icon))
             {
                 return "Icon_juese_touxiang_1";
             }
@@ -250,6 +249,8 @@ public class InGameFriendsViewModel : BindableMonoBehaviour
                     this.hsm.ChangeState("MoveOutState", true);
                 }
                 else {
+                    this.ScoreNeed = this.CurrentFriend.Score - this.currentScore;
+                    this.NotifyAllPropertiesChanged();
                     this.hsm.ChangeState("NormalState", true);
                 }
                 
