@@ -607,6 +607,7 @@ public class ItemEffectManager : BindableMonoBehaviour
                 continue;
 
             RemoveEffect(cancelableEffectItem);
+            updateList.Remove(cancelableEffectItem);
         }
 
         cancelableEffectList.Clear();
@@ -685,6 +686,7 @@ public class ItemEffectManager : BindableMonoBehaviour
                 var removedEffect = removeList[i];
 
                 updateList.Remove(removedEffect);
+                effectFxList.Remove(removedEffect.effectFx);
 
                 if (CurrentDisplayEffect.SourceModel == removedEffect.Model)
                 {
