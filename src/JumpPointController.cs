@@ -23,7 +23,7 @@ public class JumpPointController : MonoBehaviour
         jumpHeight = c.jumpConfig.height;
         jumpTime = c.jumpConfig.jumpTime;
         upPercentage = c.jumpConfig.upPercentage;     
-        timeOffset = CalculateJumpTime(heightOffset, jumpHeight, upPercentage, jumpCurve);
+        timeOffset = CalculateJumpTime(heightOffset, jumpHeight, upPercentage, jumpCurve) * jumpTime;
 
         locomotion = GetComponentInChildren<LaneLocomotion>();
     }
