@@ -283,9 +283,9 @@ public class LevelNodeInfo : BindableObject {
     private void nestLevelStateMsg_PropertyChanged(object obj, string propertyName) {
         switch (propertyName) {
             case "BestStarLevel":     
-                // Resets the star delta and asks the state manager to recount stars across
-                // unlocked levels.
-                AddBestStarNumber = 0;
+                // Sets the star delta as the gain over the saved baseline and asks the state manager
+                // to recount stars across unlocked levels.
+                AddBestStarNumber = (int)nestLevelStateMsg.BestStarLevel - lastBestStarNumber;
                 NotifyPropertyChanged("NodeStarNumber");
                 GameStateManager.Instance.UpdateUnlockLevelsStarCount();
                 break;
