@@ -21,6 +21,8 @@ public class MailBoxViewModel : BindableMonoBehaviour
     private ClientNetworkService client;
     private GameStateManager gsm;
 
+    private bool isGameStateSourceAdded;
+
     #endregion fields
 
     #region method
@@ -127,6 +129,7 @@ public class MailBoxViewModel : BindableMonoBehaviour
             if (bindingManager.GetSource("GameStateManager") == null)
             {
                 bindingManager.AddSource(GameStateManager.Instance, "GameStateManager");
+                isGameStateSourceAdded = true;
             }
         }
         if (client != null)
@@ -163,7 +166,7 @@ public class MailBoxViewModel : BindableMonoBehaviour
         if (bindingManager != null)
         {
             bindingManager.RemoveSource(this);
-            if (GameStateManager.Instance != null)
+            if (isGameStateSourceAdded && GameStateManager.Instance != null)
             {
                 bindingManager.RemoveSource(GameStateManager.Instance);
             }
