@@ -51,6 +51,7 @@ public class MoveTerrain : MonoBehaviour,IDynamicGroupElement,IRecyclableInstanc
         if( !init )
             return;
         movePivot.position = startPoint.position;
+        enableMove = false;
     }
 
     public void DeActiveInstance()
