@@ -575,10 +575,11 @@ public class NavagationEnemy : MonoBehaviour, IEnemy, INavagationOwner, ISupport
 
 		/// <summary>
 		/// While running, an idle-variation trigger fires every idleAnimationChangeTime seconds.
-		/// The timer is never updated here, so it advances only if Timer tracks time by itself.
+		/// The timer is advanced each frame here.
 		/// </summary>
 		public override void Update ()
 		{
+			timer.Update ();
 			if (timer.IsEnd) {
 				timer.Reset ();
 				string animationName = RandomAnimationConfig.GetRandomAnimationConfig (owner.idleAnimationConfig).animationTriggerName;
