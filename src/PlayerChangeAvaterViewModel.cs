@@ -18,6 +18,7 @@ public class PlayerChangeAvaterViewModel : BindableMonoBehaviour
     private PlayerAvaterItemModel currentAvater = null;
     private ObservableList<PlayerAvaterItemModel> itemModelList;
     private string newName;
+    private bool addedPlayerInfoSource = false;
 
     public PlayerChangeAvaterViewModel()
     {
@@ -113,6 +114,7 @@ public class PlayerChangeAvaterViewModel : BindableMonoBehaviour
             if (null == bindingManager.GetSource("PlayerInfo"))
             {
                 bindingManager.AddSource(PlayerCharacter.Instance, "PlayerInfo");
+                this.addedPlayerInfoSource = true;
             }
         }
 
@@ -128,8 +130,8 @@ public class PlayerChangeAvaterViewModel : BindableMonoBehaviour
         if (null != bindingManager)
         {
             bindingManager.RemoveSource(this);
-            // Removes the PlayerCharacter source even if another screen added it.
-            if (null != PlayerCharacter.Instance)
+            // Removes the PlayerCharacter source only if this dialog added it.
+            if (this.addedPlayerInfoSource && null != PlayerCharacter.Instance)
             {
                 bindingManager.RemoveSource(PlayerCharacter.Instance);
             }
