@@ -4717,7 +4717,7 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
             {
                 // With HP left, the player is only relocated for obstacles that send it backward
                 // or supply their own revive spline. Otherwise the run continues.
-                if (reviveDirection < 0 || obstacle.overridedReviveSpline)
+                if (reviveDirection < 0 || (obstacle && obstacle.overridedReviveSpline))
                 {
                     hsm.ChangeState(typeof(RevivingState).Name, true);
                 }
@@ -5358,7 +5358,8 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
             MoveType = PlayerMoveType.Normal;
             hsm.ChangeState(typeof(WaittingReviveState).Name, true);
             // If GamePropManager.Instance is absent, manager is null here.
-            manager.OverPropPanelEnable = true;
+            if (manager != null)
+                manager.OverPropPanelEnable = true;
             LevelStateMachine.GetInstance().ChangeState("PauseState");
         }
         else
@@ -5764,8 +5765,9 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
             return true;
         }
 
-        // CharacterSkill is dereferenced without a null check here.
-        skillManager.CharacterSkill.CancelSkill();
+        // CharacterSkill is cancelled when one is equipped.
+        if (skillManager.CharacterSkill)
+            skillManager.CharacterSkill.CancelSkill();
         animator.Play("Null", 3, 0f);
         if (ItemEffectManager.Instance)
         {
@@ -5789,9 +5791,9 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
         if (IsDead || hsm.In(typeof(SpecialMoveState).Name))
             return;
 
-        hsm.ChangeState(typeof(SpecialMoveState).Name, true);
-
         isBossBattleAcceleration = bossBattleAcceleration;
+
+        hsm.ChangeState(typeof(SpecialMoveState).Name, true);
 
         moveConfig.accelerationZoneSpeed = maxSpeed;
 
