@@ -22,6 +22,9 @@ public class PlayerDetailInfoViewModel : BindableMonoBehaviour
     private bool isEmptyForRole = false;
     private bool isEmptyForEquipment = false;
     private bool isEmptyForPet = false;
+    private bool addedBagSource = false;
+    private bool addedGameStateSource = false;
+    private bool addedPlayerSource = false;
 
     /// <summary>
     /// Seconds to wait before turning on the character camera after entering the panel.
@@ -177,16 +180,19 @@ public class PlayerDetailInfoViewModel : BindableMonoBehaviour
             if (null != BagManager.Instance && null == bindingManager.GetSource("GameBagManager"))
             {
                 bindingManager.AddSource(BagManager.Instance, "GameBagManager");
+                this.addedBagSource = true;
             }
 
             if (null == bindingManager.GetSource("GameStateManager"))
             {
                 bindingManager.AddSource(GameStateManager.Instance, "GameStateManager");
+                this.addedGameStateSource = true;
             }
 
             if (null == bindingManager.GetSource("PlayerInfo"))
             {
                 bindingManager.AddSource(PlayerCharacter.Instance, "PlayerInfo");
+                this.addedPlayerSource = true;
             }
         }
 
@@ -204,18 +210,18 @@ public class PlayerDetailInfoViewModel : BindableMonoBehaviour
         {
             bindingManager.RemoveSource(this);
 
-            // Removes shared sources even when another screen registered them first.
-            if (null != BagManager.Instance)
+            // Removes only the shared sources this screen registered.
+            if (this.addedBagSource && null != BagManager.Instance)
             {
                 bindingManager.RemoveSource(BagManager.Instance);
             }
 
-            if (null != GameStateManager.Instance)
+            if (this.addedGameStateSource && null != GameStateManager.Instance)
             {
                 bindingManager.RemoveSource(GameStateManager.Instance);
             }
 
-            if (null != PlayerCharacter.Instance)
+            if (this.addedPlayerSource && null != PlayerCharacter.Instance)
             {
                 bindingManager.RemoveSource(PlayerCharacter.Instance);
             }
