@@ -132,9 +132,9 @@ public class PlayerStateEffect : BaseEffect, IEffectCombinable
                 // Boost brings a hidden magnet lasting the same boosted duration; it is removed
                 // with the boost unless it was stacked onto a separate magnet.
                 magnetEffect = ItemEffectManager.Instance.AddEffect("MagnetEffect", EffectDisplayType.None, false);
-                magnetEffect.effectFx.gameObject.SetActive(false);
                 if (magnetEffect != null)
                 {
+                    magnetEffect.effectFx.gameObject.SetActive(false);
                     (magnetEffect as IParaModifiable).ModifyDuration(EffectDuration);
                 }
 
@@ -214,9 +214,9 @@ public class PlayerStateEffect : BaseEffect, IEffectCombinable
         }
         UpdateGaintScale();
 
-        // Non-giant states end their camera effect once elapsed time passes the camera manager's
-        // resumeTime.
-        if (effectType != StateEffectType.Gaint && cameraEffectEnabled && EffectDuration - CurrentTimer < CameraEffectManager.GetInstance().resumeTime)
+        // Non-giant states start the camera's return once the time left drops under the camera
+        // manager's resumeTime, the length of the return blend.
+        if (effectType != StateEffectType.Gaint && cameraEffectEnabled && CurrentTimer < CameraEffectManager.GetInstance().resumeTime)
         {
             ApplyEndcameraEffect();
         }
@@ -250,6 +250,10 @@ public class PlayerStateEffect : BaseEffect, IEffectCombinable
 
         PlayerController.Instance.transform.localScale = Vector3.one;
         GameInput.Instance.EnableInput = true;
+        if (FadeStateProperty == FadeState.FadeIn)
+        {
+            FadeStateProperty = FadeState.Hold;
+        }
 
         if (effectType == StateEffectType.Boost)
         {
