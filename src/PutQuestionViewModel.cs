@@ -198,6 +198,10 @@ public class PutQuestionViewModel : BindableMonoBehaviour
             {
                 // Stays in ClaimExtra after the timer ends; only the next claim reply moves the
                 // state on, so this block reruns every frame until then.
+                if (null != extraSelectedItem && extraSelectedItem != selectedItem)
+                {
+                    extraSelectedItem.FlyEvent.SetTrigger();
+                }
                 extraSelectedItem = selectedItem;
                 EnableMask = false;
             }
@@ -278,9 +282,11 @@ public class PutQuestionViewModel : BindableMonoBehaviour
             
         }
 
-        // The mask is raised even on a failed reply; in ClaimExtra the timer path lowers it again,
-        // while a failure outside that path leaves it up.
-        EnableMask = true;
+        // The mask is raised only on a successful reply; the timer path lowers it again.
+        if (result == PutQuestionResult.Success)
+        {
+            EnableMask = true;
+        }
     }
 
     
@@ -293,6 +299,9 @@ public class PutQuestionViewModel : BindableMonoBehaviour
         }
         itemData = GameDataSet.Instance.GetQuestionItemData(replyMsg.Group, replyMsg.QuestionItemID);
         answerItems.Clear();
+        rewardItemList.Clear();
+        remainRewardItems.Clear();
+        extraSelectedItem = null;
         List<QuestionItemData.AnswerItemData> sortedAnswerItems = RandomAnswerItemList(itemData.AnswerItems);
         AnswerItemModel itemModel = null;
         foreach (QuestionItemData.AnswerItemData answerItem in sortedAnswerItems)
