@@ -331,6 +331,11 @@ public class RedPointManager : BindableMonoBehaviour
     /// </summary>
     public void AddItem(BaseNodeType category, object item)
     {
+        if (redNodeDic == null)
+        {
+            Awake();
+        }
+
         RedNodeItem nodeItem = null;
         if (!redNodeDic.TryGetValue(category, out nodeItem))
         {
@@ -359,6 +364,11 @@ public class RedPointManager : BindableMonoBehaviour
     /// </summary>
     public void RemoveItem(BaseNodeType category, object item)
     {
+        if (redNodeDic == null)
+        {
+            return;
+        }
+
         RedNodeItem nodeItem = null;
         if (!redNodeDic.TryGetValue(category, out nodeItem))
         {
