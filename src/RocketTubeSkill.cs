@@ -81,7 +81,7 @@ public class RocketTubeSkill : BaseCharacterSkill, IAnimationEventReceiver
 	{
 		attackBox.SetEnable(false);
 		float duration = 0;
-		if (!GameData.Instance.DataSource.CheckHasAbility(ModifyDataType.SkillShieldDuration, ref duration))
+		if (GameData.Instance.DataSource.CheckHasAbility(ModifyDataType.SkillShieldDuration, ref duration))
 		{
 			var effect = ItemEffectManager.Instance.AddEffect(EffectType.ShieldEffect.ToString(), EffectDisplayType.Collected, false);
 			IParaModifiable modifiable = effect as IParaModifiable;
