@@ -143,9 +143,13 @@ public class RunnerCamera : MonoBehaviour
             InertialFollowTarget();
             return;
         }
-        // targetComponent is read without a null check; a target without ICameraTarget fails here.
-        // Follow pauses in the dead and waiting-revive states.
-        if (target == null || this.targetComponent.TargetState == "CounterDeadState" || this.targetComponent.TargetState == "WaittingReviveState")
+        // targetComponent is fetched from the target when it was not set through SetTarget.
+        if (target != null && this.targetComponent == null)
+        {
+            this.targetComponent = target.GetComponent<ICameraTarget>();
+        }
+        // Follow pauses without ICameraTarget and in the dead and waiting-revive states.
+        if (target == null || this.targetComponent == null || this.targetComponent.TargetState == "CounterDeadState" || this.targetComponent.TargetState == "WaittingReviveState")
         {
             return;
         }
