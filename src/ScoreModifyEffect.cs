@@ -41,7 +41,7 @@ public class ScoreModifyEffect : BaseEffect, IDataModifier, IParaModifiable, IEf
             }
             if (modifyType == ModifyDataType.CoinScale)
             {
-                return ModifyDataType.CoinUpgradeExtraDuration;
+                return ModifyDataType.CoinScaletExtraDuration;
             }
             return base.ExtraDurationType;
         }
