@@ -211,7 +211,10 @@ public class SequenceSimulator : MonoBehaviour
 
         // gameGUI here comes only from GameGUIInstance; the UI stays hidden until
         // EndIntroSequence.
-        gameGUI.SetActive(false);
+        if (gameGUI != null)
+        {
+            gameGUI.SetActive(false);
+        }
         eventSystem.gameObject.SetActive(false);
 
         //禁用EnableInput
@@ -231,6 +234,12 @@ public class SequenceSimulator : MonoBehaviour
         if(!waitPlayerInit)
         {
             waitPlayerInit = true;
+
+            if (gameGUI == null && GameGUIInstance.Instance != null)
+            {
+                gameGUI = GameGUIInstance.Instance.uiCamera.gameObject;
+                gameGUI.SetActive(false);
+            }
 
             PreparePlayer();
             // The second portal target comes from the chunk manager's entry node.
