@@ -234,6 +234,6 @@ public class SignInViewModel : BindableMonoBehaviour
 
         // Queues the panel with priority 1 unless already signed in today or the tutorial is
         // running.
-        MessageBoxManager.Instance.PendingOpen("VIPPanel", new MessageBoxManager.MessageBoxArgs(), 1);
+        MessageBoxManager.Instance.PendingOpen("SignInPanel", new MessageBoxManager.MessageBoxArgs(), 1);
     }
 }
