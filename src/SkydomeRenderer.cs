@@ -32,7 +32,19 @@ public class SkydomeRenderer : MonoBehaviour
 		Matrix4x4 matrix = Matrix4x4.TRS(position, this.rotation, Vector3.one * this.scale);
 		// DrawMesh lasts one frame, so it is queued on every cull, for this camera only, without
 		// casting or receiving shadows.
-		Graphics.DrawMesh(this.skydomeMesh, matrix, this.skydomeMaterial, (int)this.layer, this.camera, 0, null, false, false);
+		Graphics.DrawMesh(this.skydomeMesh, matrix, this.skydomeMaterial, SkydomeRenderer.LayerIndex(this.layer), this.camera, 0, null, false, false);
+	}
+
+	private static int LayerIndex(int mask)
+	{
+		uint bits = (uint)mask;
+		int index = 0;
+		while (bits > 1u && (bits & 1u) == 0u)
+		{
+			bits >>= 1;
+			index++;
+		}
+		return index;
 	}
 
 	public Mesh skydomeMesh;
