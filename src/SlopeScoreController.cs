@@ -69,6 +69,9 @@ public class SlopeScoreController : MonoBehaviour
 
     public void OnExitSlope(Collider other)
     {
+        if (CurrentController && CurrentController != this)
+            return;
+
         enterSlope = false;
         CurrentController = null;
 
