@@ -30,6 +30,7 @@ public class SpearShake : MonoBehaviour
     private int shakeCount;
 
     float currentFactor;
+    float startFactor;
 
     Quaternion startRotation;
     Quaternion targetRotation;
@@ -53,9 +54,8 @@ public class SpearShake : MonoBehaviour
 
         transform.localRotation = Quaternion.Lerp(startRotation, targetRotation, frequencyTimer.NormalizedTime);
 
-        // currentFactor is overwritten every frame, so the distance-based amplitude from
-        // StartShake(position, distance) only affects the first swing.
-        currentFactor = Mathf.Lerp(shakeFactor, 0, timer.NormalizedTime);
+        // The amplitude decays from the distance-based start factor to 0 over duration.
+        currentFactor = Mathf.Lerp(startFactor, 0, timer.NormalizedTime);
 
         if (frequencyTimer.IsEnd)
         {
@@ -81,7 +81,7 @@ public class SpearShake : MonoBehaviour
 
         timer.Reset();
         frequencyTimer.Reset();
-        currentFactor = shakeFactor;
+        currentFactor = startFactor;
 
         targetRotation = Quaternion.Euler(0, 0, -currentFactor);
         startRotation = Quaternion.Euler(0, 0, currentFactor);
@@ -91,7 +91,7 @@ public class SpearShake : MonoBehaviour
     {
         // Farther ground gives less shake: distanceRange.x maps to shakeFactor and distanceRange.y
         // maps to 0.
-        currentFactor = Utils.MathUtility.Remap(groundDistance, distanceRange.x, distanceRange.y, shakeFactor, 0);
+        startFactor = Utils.MathUtility.Remap(groundDistance, distanceRange.x, distanceRange.y, shakeFactor, 0);
 
         // The pivot moves to the hit point while the model keeps its world position, so it rocks
         // around the ground contact.
