@@ -137,6 +137,7 @@ public class SplineMoveItem : MonoBehaviour
 
 
             base.transform.gameObject.SetActive(true);
+            this.enabled = true;
 
 
             var particle = GetComponent<ParticleSystem>();
