@@ -48,14 +48,13 @@ public class PageNodeInfo : Gravity.DataBinding.BindableObject
     {
         get
         {
-            // The getter ignores the stored currentState: it is derived from the global unlock
-            // progress on every read, so a Select set through IsSelect is raised as a change but
-            // never read back here.
+            // Lock is derived from the global unlock progress on every read; an unlocked chapter
+            // reads Select while IsSelect is true, otherwise Normal.
             if (!IsUnlock)
             {
                 return Gravity.DravoRo.SelectState.Lock;
             }
-            return Gravity.DravoRo.SelectState.Normal;
+            return isSelect ? Gravity.DravoRo.SelectState.Select : Gravity.DravoRo.SelectState.Normal;
         }
         set
         {
@@ -163,11 +162,10 @@ public class PageNodeInfo : Gravity.DataBinding.BindableObject
 
         set
         {
-            // CurrentState is pushed to Select only when the value actually changes to true;
-            // deselecting leaves the derived Lock or Normal state.
-            if (SetProperty(ref isSelect, value) && value)
+            // CurrentState is derived from isSelect, so every change raises it again.
+            if (SetProperty(ref isSelect, value))
             {
-                CurrentState = Gravity.DravoRo.SelectState.Select;
+                NotifyPropertyChanged("CurrentState");
             }
         }
     }
