@@ -83,10 +83,10 @@ public class TargetLockBullet : MonoBehaviour, IDynamicGroupElement
             foreach (var col in cols)
             {
                 IDamageable damagable = col.attachedRigidbody ? col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
-                // This returns from the whole handler at the first collider without IDamageable,
-                // so remaining colliders and the Kill below are skipped.
+                // This skips only the collider without IDamageable,
+                // so remaining colliders and the Kill below still run.
                 if (damagable == null)
-                    return;
+                    continue;
 
                 damagable.Damage(damageArgs);
             }
