@@ -104,9 +104,9 @@ public class TargetLockMissile : MonoBehaviour, IDynamicGroupElement
         indicator = target;
         transform.forward = randomForward.normalized;
         startForward = transform.forward;
-        // target.slicableTarget is read without a null check; with no target, SetVirtualTarget
+        // target.slicableTarget is read only when present; with no target, SetVirtualTarget
         // must supply the position.
-        if(target != null)
+        if(target != null && target.slicableTarget != null)
             targetPosition = target.slicableTarget.CurrentPosition;
     }
 
