@@ -225,6 +225,8 @@ public class TaskViewModel : BindableMonoBehaviour
             instance.RemoveSource((object)this);
         if (!this.ignoreTask && this.thirdTaskModel != null)
             this.thirdTaskModel.PropertyChanged -= new Action<object, string>(this.ThirdTaskModelPropertyChanged);
+        if (!this.ignoreTask && this.firstTaskModel != null)
+            this.firstTaskModel.PropertyChanged -= new Action<object, string>(this.LadderTaskModelPropertyChanged);
         this.currentTaskModelContainer.Clear();
         this.firstTaskModel = (GameTaskModel)null;
         this.secondTaskModel = (GameTaskModel)null;
