@@ -211,6 +211,7 @@ public class TimeGachaboxModel : BindableObject
             NotifyPropertyChanged("OpenState");
 
             NotifyPropertyChanged("GachaboxState");
+            NotifyPropertyChanged("TutorialCondition");
             NotifyPropertyChanged("IsViewAds");
             // Red point visibility depends on State, so it is recomputed on every state change.
             CheckRedPoint();
