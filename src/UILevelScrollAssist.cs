@@ -223,6 +223,7 @@ public class UILevelScrollAssist : MonoBehaviour
         JudgeUseAnimator();
         if (useAnimator)
         {
+            StartCoroutine(InitScroll());
         }
 
         else
