@@ -120,7 +120,7 @@ public class VipItemModel
              string topdes = GameDataSet.GetHintText("InfoCost_Text");
              // Needs packageItemModel, which is set only when InitData finds the package in the
              // bag.
-             return string.Format(topdes, packageItemModel.NestedShopItemData.IntPrice);
+             return string.Format(topdes, packageItemModel == null ? 0 : packageItemModel.NestedShopItemData.IntPrice);
          }
      }
 
@@ -129,7 +129,7 @@ public class VipItemModel
          get
          {
              string price = GameDataSet.GetHintText("NormalBuyButton_Text");
-             return string.Format(price, packageItemModel.NestedShopItemData.IntPrice);
+             return string.Format(price, packageItemModel == null ? 0 : packageItemModel.NestedShopItemData.IntPrice);
          }
      }
 
@@ -154,7 +154,7 @@ public class VipItemModel
 
      public bool AlreadyBuyPackage
      {
-         get { return packageItemModel.IsOwnPackage; }
+         get { return packageItemModel != null && packageItemModel.IsOwnPackage; }
      }
 
      public int ShopItemID { get { return nestVipData.ShopPackageID; } }
@@ -202,6 +202,7 @@ public class VipItemModel
     private void InitVipItemAwardData()
     {
         RewardItemModel tempModel = null;
+        if (packageItemModel != null)
         foreach (RewardItemModel model in packageItemModel.RewardList)
         {
             tempModel = new RewardItemModel();
