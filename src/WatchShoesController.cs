@@ -30,7 +30,7 @@ public class WatchShoesController : MonoBehaviour
 
         // Hides the shoes as soon as a transition out of the tagged state begins, rather than when
         // it ends. The previous frame's tag is used for this check.
-        if (previousStateTagHash == RelaxTagHash && animator.IsInTransition(layer))
+        if (previousStateTagHash == RelaxTagHash && (animator.IsInTransition(layer) || tagHash != RelaxTagHash))
         {
             OnEndWatchShoes();
         }
