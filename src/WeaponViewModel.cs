@@ -451,11 +451,16 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
         CameraEffectManager.GetInstance().StopEffect("MoveToTargetEffect");
         CameraEffectManager.GetInstance().StartEffect("MoveToTargetEffect", cameraManager.enterGrowthMenuArgs);
         GameMainMenuModelManager.GetInstance().ActiveModelGroup("CharacterModel", true);
-        // If the bag has no current weapon, selectItem keeps whatever it held, and after ExitPanel
-        // that is null, so the next line would throw.
+        // If the bag has no current weapon, selectItem keeps whatever it held, and when that is
+        // null the first weapon in the list is selected instead.
         if (this.bgm.CurrentWeaponItem != null)
         {
             this.selectItem = this.bgm.CurrentWeaponItem;
+            this.selectItem.IsSelect = true;
+        }
+        else if (this.selectItem == null && this.weaponItemList.Count > 0)
+        {
+            this.selectItem = this.weaponItemList[0];
             this.selectItem.IsSelect = true;
         }
         // Only MaxLevel or Upgrade is chosen here. Buy is never set on entry, because the equipped
