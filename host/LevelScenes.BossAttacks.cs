@@ -18,7 +18,7 @@ public static partial class LevelScenes
     private static class BossAttacks
     {
         /// <summary>
-        /// The boss zone's attack, of three waves (three spears a wave) half a second apart, with the
+        /// The boss zone's attack, of three waves (three spears a wave) a fifth of a second apart, with the
         /// bullet the attack fires (the samurai's falling spear, the others' boss bullet) and what it
         /// summons (the samurai a ground enemy, the water boss a spear stuck in the lane).
         /// </summary>
@@ -27,7 +27,7 @@ public static partial class LevelScenes
             bool samurai = boss == EnemySpawner.EnemyType.FireBoss && BossChapter != 3;
             attack.attackWaveMin = attack.attackCountMin = 3;
             attack.attackWaveMax = attack.attackCountMax = 4;
-            attack.bossWaveWaitTime = 0.5f;
+            attack.bossWaveWaitTime = 0.2f;
             attack.bulletPrefab = samurai ? FallingSpear() : Bullet();
             attack.summonPrefab = new[] { samurai ? Resources.Load<GameObject>("Enemy/NormalAttack") : StuckSpear() };
             attack.enemyInfo = new EnemySpawner.EnemyInfo { hp = 1f };

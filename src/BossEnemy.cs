@@ -559,6 +559,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 
 		public override void OnEnter() {
 
+			timer = new Timer(owner.jumpAttackConfig.jumpAttackWaitTime);
 			timer.Reset();
 		}
 
@@ -748,6 +749,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 
 		public override void OnEnter() {
 
+			timer = new Timer(owner.summonAttackConfig.summonAttackWaitTime);
 			timer.Reset();
 		}
 
@@ -1027,6 +1029,7 @@ public class BossEnemy : MonoBehaviour, IEnemy, ISupportCounter, IDamageable, IB
 
 		public override void OnEnter() {
 
+			timer = new Timer(owner.escapeTime);
 			timer.Reset();
 			owner.locomotion.Speed = owner.escapeSpeed;
 		}

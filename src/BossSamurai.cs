@@ -857,6 +857,7 @@ public class BossSamurai : MonoBehaviour,  IEnemy, ISupportCounter, IDamageable,
 
         public override void OnEnter()
         {
+            timer = new Timer(owner.fallingSpearConfig.jumpAttackWaitTime);
             timer.Reset();
         }
 
@@ -1114,6 +1115,7 @@ public class BossSamurai : MonoBehaviour,  IEnemy, ISupportCounter, IDamageable,
 
         public override void OnEnter()
         {
+            timer = new Timer(owner.summonAttackConfig.summonAttackWaitTime);
             timer.Reset();
         }
 
@@ -1405,6 +1407,7 @@ public class BossSamurai : MonoBehaviour,  IEnemy, ISupportCounter, IDamageable,
 
         public override void OnEnter()
         {
+            timer = new Timer(owner.escapeTime);
             timer.Reset();
             owner.locomotion.Speed = owner.escapeSpeed;
         }
