@@ -215,7 +215,7 @@ public class ContinousAttackSkill : BaseCharacterSkill
         // again at once; each such use spends one.
         if (runnintTimeSkillCount > 0)
         {
-            currentUseTimes = 0;
+            CurrentUseTimes = 0;
             CurrentTimer = coolDownTime;
             if (CurrentTimer >= CoolDownTime && !SkillCoolDown)
             {
