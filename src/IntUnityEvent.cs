@@ -5,5 +5,6 @@ using UnityEngine.Events;
 /// A concrete non-generic subclass so an int event can be serialized and edited in the Unity
 /// inspector.
 /// </summary>
+[System.Serializable]
 public class IntUnityEvent : UnityEvent<int> {
 }
