@@ -680,6 +680,7 @@ public class Crate : MonoBehaviour, IDamageable, IRecyclableInstance, IMultipleE
 		CameraEffectManager.GetInstance().StartEffect("ShakeCameraEffect", null);
 
 		var size = Physics.OverlapSphereNonAlloc(transform.position, damageRadius, MemoryCached, bombTargetMask);
+		var damaged = new HashSet<IDamageable>();
 		for (var i = 0; i < size; i++)
 		{
 			var col = MemoryCached[i];
@@ -687,7 +688,7 @@ public class Crate : MonoBehaviour, IDamageable, IRecyclableInstance, IMultipleE
 			// Looks for IDamageable on the attached rigidbody first, so a body made of several
 			// colliders is found through any one of them.
 			IDamageable damageable = col.attachedRigidbody ? col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
-			if (damageable == null || damageable == this)
+			if (damageable == null || damageable == this || !damaged.Add(damageable))
 			{
 				continue;
 			}

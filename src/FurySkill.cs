@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 //凌虚步
@@ -70,13 +71,14 @@ public class FurySkill : BaseCharacterSkill
         // The opening burst damages everything in radius and drops coins even at colliders with no
         // damage target.
         Collider[] hits = Physics.OverlapSphere(transform.position, damageRadius, layerMask);
+        var damaged = new HashSet<IDamageable>();
         foreach (Collider col in hits)
         {
             // Prefers the rigidbody's component so compound colliders resolve to their owner.
             IDamageable damageable = col.attachedRigidbody ?
                 col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
            
-            if (damageable != null)
+            if (damageable != null && damaged.Add(damageable))
             {
                 damageable.Damage(args);
             }
@@ -118,12 +120,13 @@ public class FurySkill : BaseCharacterSkill
         effectArgs.additionalEffect = AdditionalEffect.None;
 
         Collider[] hits = Physics.OverlapSphere(transform.position, damageRadius, layerMask);
+        var damaged = new HashSet<IDamageable>();
         foreach (Collider col in hits)
         {
             IDamageable damageable = col.attachedRigidbody ?
                 col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
            
-            if (damageable != null)
+            if (damageable != null && damaged.Add(damageable))
             {
                 damageable.Damage(effectArgs);
             }

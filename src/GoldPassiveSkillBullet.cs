@@ -1,4 +1,5 @@
 using Gameplay;
+using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 
@@ -189,12 +190,13 @@ public class GoldPassiveSkillBullet : MonoBehaviour, IDynamicGroupElement
         if (enableExplosion)
         {
             Collider[] cols = Physics.OverlapSphere(transform.position, explosionRadius, targetMask);
+            var damaged = new HashSet<IDamageable>();
             foreach (var col in cols)
             {
                 IDamageable damagable = col.attachedRigidbody ? col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
                 // Colliders without IDamageable are skipped and the remaining colliders are still
                 // processed.
-                if (damagable == null)
+                if (damagable == null || !damaged.Add(damagable))
                     continue;
 
                 damagable.Damage(damageArgs);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -49,10 +50,11 @@ public class RocketTubeBullet : MonoBehaviour
                 return;
 
             var colliders = Physics.OverlapSphere(transform.position, damageRadius, layerMask);
+            var damaged = new HashSet<IDamageable>();
             foreach (var collider in colliders)
             {
                 IDamageable damagable = collider.attachedRigidbody ? collider.attachedRigidbody.GetComponent<IDamageable>() : collider.GetComponent<IDamageable>();
-                if (damagable != null)
+                if (damagable != null && damaged.Add(damagable))
                 {
                     damagable.Damage(args);
                 }

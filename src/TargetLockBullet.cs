@@ -1,4 +1,5 @@
 using Gameplay;
+using System.Collections.Generic;
 using UnityEngine;
 using Utils;
 
@@ -80,12 +81,13 @@ public class TargetLockBullet : MonoBehaviour, IDynamicGroupElement
         if (enableExplosion)
         {
             Collider[] cols = Physics.OverlapSphere(transform.position, explosionRadius, targetMask);
+            var damaged = new HashSet<IDamageable>();
             foreach (var col in cols)
             {
                 IDamageable damagable = col.attachedRigidbody ? col.attachedRigidbody.GetComponent<IDamageable>() : col.GetComponent<IDamageable>();
                 // This skips only the collider without IDamageable,
                 // so remaining colliders and the Kill below still run.
-                if (damagable == null)
+                if (damagable == null || !damaged.Add(damagable))
                     continue;
 
                 damagable.Damage(damageArgs);
