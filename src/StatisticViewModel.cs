@@ -388,8 +388,7 @@ public class StatisticViewModel : BindableMonoBehaviour {
 	}
 	public float ViewCoinScale {
 		get {
-			// coinScale is stored as a whole percentage, for example 1.5 is stored as 150, which
-			// shows as 149. Any value below 1 shows as 0.
+			// coinScale holds the whole multiplier, so 1 shows as 0. Any value below 1 shows as 0.
 			return Mathf.Clamp((coinScale - 1), 0, float.MaxValue);
 		}
 	}
@@ -695,10 +694,10 @@ public class StatisticViewModel : BindableMonoBehaviour {
 			data = gameDataManager.statisticData;
 			IsStoryMode = (data.levelModel == GameLevelModeType.StoryMode);
 			IsSuccess = data.isSuccess;
-			// The cast drops the fraction, for example 1.8 becomes 1, which ViewScoreScale then
-			// shows as 0.
+			// The casts drop the fraction, for example 1.8 becomes 1, which ViewScoreScale and
+			// ViewCoinScale then show as 0.
 			ScoreScale = (int)gameDataManager.statisticData.scoreScale;
-			CoinScale = (int)(gameDataManager.statisticData.coinScale * 100);
+			CoinScale = (int)gameDataManager.statisticData.coinScale;
 			// Starts the progress bar at a small non-zero fill before any targets animate.
 			Progress = 0.03f;
 			IsFullStar = data.starLevel == 3 ? true : false;
