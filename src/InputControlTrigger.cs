@@ -29,7 +29,8 @@ public class InputControlTrigger : MonoBehaviour
         if (flag)
         {
             var characterSkill = PlayerController.Instance.skillManager.CharacterSkill;
-            characterSkill.CancelSkill();
+            if (characterSkill)
+                characterSkill.CancelSkill();
             ItemEffectManager.Instance.CancelEffect();
         }
     }
