@@ -11,6 +11,8 @@ public class EndlessModelViewModel : BindableMonoBehaviour
 {
     private const string EndlessModelViewModelString = "EndlessModelViewModel";
     private bool canStartEndless;
+    private bool addedPlayerInfoSource;
+    private bool addedBagManagerSource;
     private GameShopPowerUpItemModel propItemModel;
     private ObservableList<GameShopPowerUpItemModel> consumePropList;
     /// <summary>
@@ -41,7 +43,9 @@ public class EndlessModelViewModel : BindableMonoBehaviour
         LadderGroupCommand = new RelayCommand(EnterRankPanel);
 		RelayCommand = new RelayCommand (OpenRelayAction);
         BindUtility.AddSource(this, EndlessModelViewModelString);
+		addedPlayerInfoSource = BindingManager.Instance != null && BindingManager.Instance.GetSource("PlayerInfo") == null;
 		BindUtility.AddSource (PlayerCharacter.Instance, "PlayerInfo");
+		addedBagManagerSource = BindingManager.Instance != null && BindingManager.Instance.GetSource("GameBagManager") == null;
 		BindUtility.AddSource (BagManager.Instance, "GameBagManager");
         var screenManger = ScreenManagerEx.Instance;
         if(screenManger != null)
@@ -77,8 +81,11 @@ public class EndlessModelViewModel : BindableMonoBehaviour
             ScreenManagerEx.Instance.UnregisterStateEvent("EndlessPanel", EnterEndlessModelPanel, ExitEndlessModelPanel);
         }
         BindUtility.RemoveSource(this);
-		BindUtility.RemoveSource(PlayerCharacter.Instance);
-		BindUtility.RemoveSource (BagManager.Instance);
+		// The shared sources are removed only if this view model added them.
+		if (addedPlayerInfoSource)
+			BindUtility.RemoveSource(PlayerCharacter.Instance);
+		if (addedBagManagerSource)
+			BindUtility.RemoveSource (BagManager.Instance);
     }
 
     private void EnterEndlessModelPanel()

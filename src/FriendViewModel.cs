@@ -22,6 +22,7 @@ public class FriendViewModel : BindableMonoBehaviour
         get { return invateUserID; }
         set { SetProperty(ref invateUserID, value); }
     }
+    private bool addedGameStateSource;
     private bool enableMyFriendTab;
     private bool enableAcceptFriendTab;
     private bool enableInvateFriendTab;
@@ -143,10 +144,13 @@ public class FriendViewModel : BindableMonoBehaviour
         if (bm != null)
         {
             bm.AddSource(this, BindingName);
-            // The shared GameStateManager source is added only once, but OnDestroy removes it
-            // without checking, which can affect other panels bound to it.
+            // The shared GameStateManager source is added only once, and OnDestroy removes it
+            // only if this panel added it.
             if (bm.GetSource("GameStateManager") == null)
+            {
                 bm.AddSource(GameStateManager.Instance, "GameStateManager");
+                addedGameStateSource = true;
+            }
         }
 
         if (ScreenManagerEx.Instance != null)
@@ -167,7 +171,7 @@ public class FriendViewModel : BindableMonoBehaviour
         if (bm != null)
         {
             bm.RemoveSource(this);
-            if (GameStateManager.Instance != null)
+            if (addedGameStateSource && GameStateManager.Instance != null)
                 bm.RemoveSource(GameStateManager.Instance);
         }
 

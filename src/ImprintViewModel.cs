@@ -20,6 +20,7 @@ public class ImprintViewModel : BindableMonoBehaviour
 
     #region 私有字段
     private bool canPlayTabAudio = false;
+    private bool addedBagManagerSource;
     #endregion
 
     #region 绑定字段
@@ -89,6 +90,7 @@ public class ImprintViewModel : BindableMonoBehaviour
 
         // Commands are created in LoadData before registration, so bindings see them set.
         BindUtility.AddSource(this, ImprintViewModel.bindName);
+        addedBagManagerSource = BindingManager.Instance != null && BindingManager.Instance.GetSource("GameBagManager") == null;
         BindUtility.AddSource(BagManager.Instance, "GameBagManager");
     }
 
@@ -102,8 +104,9 @@ public class ImprintViewModel : BindableMonoBehaviour
             bagMgr.RemoveFragmentEventInvoke(pickItem.FragmentID);
         }
         // Uses BagManager.Instance without a null check, unlike the loop above that already
-        // depends on it.
-        BindUtility.RemoveSource(BagManager.Instance);
+        // depends on it. The shared source is removed only if this view model added it.
+        if (addedBagManagerSource)
+            BindUtility.RemoveSource(BagManager.Instance);
         BindUtility.RemoveSource(this);
     }
     #endregion

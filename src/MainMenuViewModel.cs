@@ -33,6 +33,8 @@ public class MainMenuViewModel : BindableMonoBehaviour
     public OpenPageType openPage;
 
     private bool enableIndicateFinger;
+    private bool addedPlayerInfoSource;
+    private bool addedBagManagerSource;
 
     private int clickChallengeButton;
 
@@ -269,7 +271,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
         openPage = OpenPageType.None;
         RegisterCommand();
         BindUtility.AddSource(this, bindName);
+        addedPlayerInfoSource = BindingManager.Instance != null && BindingManager.Instance.GetSource("PlayerInfo") == null;
         BindUtility.AddSource(PlayerCharacter.Instance, "PlayerInfo");
+        addedBagManagerSource = BindingManager.Instance != null && BindingManager.Instance.GetSource("GameBagManager") == null;
         BindUtility.AddSource(BagManager.Instance, "GameBagManager");
 
         ScreenStates.RegisterStateEvent("MainMenuPanel", EnterPanel, ExitPanel);
@@ -297,8 +301,11 @@ public class MainMenuViewModel : BindableMonoBehaviour
             ServiceProviderManager.Instance.ShowGameExit -= OnShowGameExit;
         }
         BindUtility.RemoveSource(this);
-        BindUtility.RemoveSource(PlayerCharacter.Instance);
-        BindUtility.RemoveSource(BagManager.Instance);
+        // The shared sources are removed only if this view model added them.
+        if (addedPlayerInfoSource)
+            BindUtility.RemoveSource(PlayerCharacter.Instance);
+        if (addedBagManagerSource)
+            BindUtility.RemoveSource(BagManager.Instance);
 
         ScreenStates.UnregisterStateEvent("MainMenuPanel", EnterPanel, ExitPanel);
 

@@ -12,6 +12,7 @@ using Gravity.DataBinding;
 /// </summary>
 public class VIPViewModel : BindableMonoBehaviour
 {
+    private bool addedGameStateSource;
     public enum VipTabState
     {
         Vip0,
@@ -356,6 +357,7 @@ public class VIPViewModel : BindableMonoBehaviour
         VipETabCommand = new RelayCommand( ClickVipEAction );
         VipFTabCommand = new RelayCommand( ClickVipFAction );
         BindUtility.AddSource( this, GameVIPViewModelString );
+        addedGameStateSource = BindingManager.Instance != null && BindingManager.Instance.GetSource("GameStateManager") == null;
         BindUtility.AddSource( GameStateManager.Instance, "GameStateManager" );
 
         ScreenStates.RegisterStateEvent( "VIPPanel", EnterVIPPanel, ExitVIPPanel );
@@ -389,7 +391,9 @@ public class VIPViewModel : BindableMonoBehaviour
         }
         ScreenStates.UnregisterStateEvent( "VIPPanel", EnterVIPPanel, ExitVIPPanel );
         BindUtility.RemoveSource( this );
-        BindUtility.RemoveSource( GameStateManager.Instance );
+        // The shared source is removed only if this view model added it.
+        if ( addedGameStateSource )
+            BindUtility.RemoveSource( GameStateManager.Instance );
     }
     #endregion MonoBehaviour Function
 
