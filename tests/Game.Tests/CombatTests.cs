@@ -176,6 +176,22 @@ public class CombatTests : CombatTest
     }
 
     [Fact]
+    public void ABowRoundWithoutKillsGivesNoRewardAfterOneWithKills()
+    {
+        EnterLevel((chunk, lanes) => { LevelScenes.AddFpsTrigger(chunk, lanes[1], 15f); LevelScenes.AddFpsTrigger(chunk, lanes[1], 70f); });
+        var fps = FPSModeController.Instance;
+        for (int i = 0; i < 90 && !fps.EnableFpsMode; i++) RunFrames(1);
+        for (int k = 0; k < fps.FirstTarget; k++) fps.OnKillEnemy();
+        for (int i = 0; i < 300 && fps.EnableFpsMode; i++) RunFrames(1);
+        Assert.Single(fps.RewardModelList);
+
+        for (int i = 0; i < 600 && !fps.EnableFpsMode; i++) RunFrames(1);
+        for (int i = 0; i < 300 && fps.EnableFpsMode; i++) RunFrames(1);
+        Assert.False(fps.EnableFpsMode);
+        Assert.Empty(fps.RewardModelList);
+    }
+
+    [Fact]
     public void BowRoundTapShootsAnArrowThatHitsTheTargetAndATapWhileReloadingShowsTheToast()
     {
         EnterLevel((chunk, lanes) => LevelScenes.AddFpsTrigger(chunk, lanes[1], 15f));

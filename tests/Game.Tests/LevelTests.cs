@@ -164,6 +164,8 @@ public class LevelTests : EngineTest
         RunUntil(() => !box.activeSelf, 60);
 
         RunUntil(() => box.activeSelf, 60);
+        // The first board's card is not kept.
+        Assert.Single(board.RewardItemList);
         board.AnswerItems.First(a => a.ItemAnswer == Answer.B).SelectedCommand.Execute();
         RunUntil(() => board.AnswerSuccess, 60);
         var claimed = PutQuestionResult.NoQuestion;

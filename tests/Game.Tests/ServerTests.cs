@@ -228,6 +228,21 @@ public class ServerTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void ReplayedStoryLevelCountsItsBestStarsOnceAndItsFirstClearRewardOnce()
+    {
+        PlayStoryLevel(1);
+        Run(s => s.StartStoryLevel(1));
+        var oneStar = new StoryLevelEndMessage() { isClearLevel = true };
+        oneStar.valueDictionary[KPIType.KillEnemy] = 5;
+        Run(s => s.EndStoryLevel(oneStar));
+        var again = PlayStoryLevel(1);
+
+        Assert.Equal(3, State.LevelChapterStates[1].LevelChapterStarNumber);
+        Assert.DoesNotContain(again.FixedRewards, x => x.ItemID == "DiamondOne");
+        Assert.Equal(5, Player.Diamond);
+    }
+
+    [Fact]
     public void EndlessLevelCostsThirtyHeartsAndKeepsTheBestScore()
     {
         var results = new List<LevelResult>();
@@ -264,6 +279,19 @@ public class ServerTests : EngineTest, IDisposable
         Assert.All(State.DailyMissions.Values, x => Assert.Equal(MissionState.Claimed, x.State));
         Assert.Equal(5 * 20, Player.ActivityValue);
         Assert.All(State.ActivityMissions.Values, x => Assert.Equal(MissionState.Completed, x.State));
+    }
+
+    [Fact]
+    public void ClaimingAllAchievementsPaysTheLastLevelsReward()
+    {
+        RewardReplyMessage reply = null;
+        Client.ReplyClaimAllAchievementMissionEvent += (result, message) => reply = message;
+        PlayStoryLevel(1);
+        Run(s => s.ClaimAllAchievementMission());
+        for (int i = 0; i < 4; i++) PlayStoryLevel(1);
+        Run(s => s.ClaimAllAchievementMission());
+
+        Assert.Contains(reply.Rewards, x => x.ItemID == "DiamondOne" && x.Amount == 5);
     }
 
     [Fact]
