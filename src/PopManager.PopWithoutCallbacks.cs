@@ -1,4 +1,4 @@
-// PopManager (part 2): the pop-up of a bundle with nothing to run on entering or leaving it.
+// More of PopManager: the pop-up of a bundle with nothing to run on entering or leaving it.
 using Gravity.DravoRo;
 
 public partial class PopManager
