@@ -1,4 +1,4 @@
-// Stale copies of protocol enums, moved out of ProgrammingRoadZero.cs: the live copies stand in MissionState.cs.
+// Stale copies of protocol enums, moved out of ResultForMailAndMission.cs: the live copies stand in MissionState.cs.
 // This file stays out of the build (see README).
 namespace Gravity.DravoRo
 {
