@@ -1,4 +1,4 @@
-// The bosses' attacks (issue 12): what each boss's attack patterns use, on its placeholder (Combat.WaterBoss,
+// The bosses' attacks: what each boss's attack patterns use, on its placeholder (Combat.WaterBoss,
 // Samurai, Barbarian) and on the boss zone's attack config: the bullets, spears, waves, summons and hit
 // boxes they throw, the points they leave from and the hints they show, as blank placeholders with the
 // parts their code reaches. A boss attacks once its cool down has passed, which the placeholder fight

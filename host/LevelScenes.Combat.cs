@@ -1,4 +1,4 @@
-// The combat parts of the level scenes (issue 12): the managers that enemies, bosses, skills and the bow
+// The combat parts of the level scenes: the managers that enemies, bosses, skills and the bow
 // mode need in a level, placeholders for the prefabs they use (the repository has none), and the points
 // the placeholder chunk gains: an enemy spawn point, a boss zone and a bow-mode trigger.
 using System;

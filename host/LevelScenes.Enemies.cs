@@ -1,4 +1,4 @@
-// The level's other enemy kinds (issue 12): placeholders for the prefabs of the spawner's enemy types whose
+// The level's other enemy kinds: placeholders for the prefabs of the spawner's enemy types whose
 // class the code makes clear, beside the ground, counter, boss and bow-round enemies of AddCombat, and the
 // bullets they shoot. AttackEnemy's attack types give the jump, shoot, escape and dash enemies (its
 // InitTaskType tells the dash enemy from the other dashing kinds: the blue one), FlyingEnemy the flying one.

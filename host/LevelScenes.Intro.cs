@@ -1,4 +1,4 @@
-// The level's intro cut-scenes and tutorial zones (issue 12): the camera-animator intro and the portal intro
+// The level's intro cut-scenes and tutorial zones: the camera-animator intro and the portal intro
 // that a level scene may hold, played as the level starts, and the zones of a tutorial level. Their art is
 // absent: cameras, animators and points are blank objects.
 using FluffyUnderware.Curvy;

@@ -1,4 +1,4 @@
-// The obstacles of the level scenes (issue 12): the player's parts that meet them, which its prefab holds (the
+// The obstacles of the level scenes: the player's parts that meet them, which its prefab holds (the
 // front sensor an obstacle blocks, the hit boxes its slide and boost strike with), and the points the
 // placeholder chunk gains: an obstacle, a breakable or bomb crate, obstacles knocked away alone or as a group,
 // and obstacles or eggs that hop lanes, placeholders of the prefabs the level's design brings in through

@@ -1,4 +1,4 @@
-// The power-up parts of the level scenes (issue 12): placeholders of the item effects that the power-ups
+// The power-up parts of the level scenes: placeholders of the item effects that the power-ups
 // a player takes into a level add by name: the boost (a player state, with the magnet it brings) and the
 // shield that takes one hit; and the pickups on a lane that give such an effect.
 using FluffyUnderware.Curvy;

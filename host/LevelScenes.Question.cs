@@ -1,4 +1,4 @@
-// The questionnaire in a level (issue 18): the point of the track where a level's design would ask it. The
+// The questionnaire in a level: the point of the track where a level's design would ask it. The
 // player reaching it stops, and the level's board (PutQuestionViewModel) asks its question; leaving the
 // board lets the run go on.
 using FluffyUnderware.Curvy;

@@ -1,4 +1,4 @@
-// The skill and boost parts of the level scenes (issue 12): the points the placeholder chunk gains for
+// The skill and boost parts of the level scenes: the points the placeholder chunk gains for
 // them, a speed pad (BoostGround) that speeds the player up while it runs over it; the weapon skill that
 // kills charge and a single tap takes, with the item effect it adds.
 using FluffyUnderware.Curvy;

@@ -1,4 +1,4 @@
-// The bosses' attacks (issue 12), in the boss levels as shipped, the bosses attacking half a second after
+// The bosses' attacks, in the boss levels as shipped, the bosses attacking half a second after
 // the last attack: an attack hurts the player on its lane, and the barbarian rolling in to hack opens the
 // player's counter, whose taps hit it.
 using System;

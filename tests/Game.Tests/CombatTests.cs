@@ -1,4 +1,4 @@
-// Combat in a story level (issue 12), through the level's own parts and the player's input: the auto
+// Combat in a story level, through the level's own parts and the player's input: the auto
 // attack on an enemy ahead, every placed enemy appearing, a counter answered as its hint shows, a pet
 // following the run, the pet's power-up on coins, a boss fight from its zone to its death, the shipped
 // boss's attack, and a bow round from its trigger and back, its taps shooting.

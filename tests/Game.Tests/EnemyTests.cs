@@ -1,4 +1,4 @@
-// The level's other enemy kinds (issue 12), brought in by the spawn points the level puts on its lanes: a shoot
+// The level's other enemy kinds, brought in by the spawn points the level puts on its lanes: a shoot
 // enemy's bullet, a dash enemy's rush and a flying enemy stepping into the player's lane.
 using UnityEngine;
 using Xunit;

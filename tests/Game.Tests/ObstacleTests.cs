@@ -1,4 +1,4 @@
-// Obstacles and breakables in a level (issue 12), met through the player's input: an obstacle the level's
+// Obstacles and breakables in a level, met through the player's input: an obstacle the level's
 // GameElementController brings in hurts the player run into, not jumped over or slid under; a crate slid into
 // breaks for its score, one run into hurts and breaks; a wall of the chunk run into hurts, breaks for its score
 // and lifts the lane lock it held; a bomb crate shot blows up, knocking away the obstacles beside it; an

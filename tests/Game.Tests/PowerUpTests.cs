@@ -1,4 +1,4 @@
-// The power-ups a player buys and takes into a level (issue 12), through the game's own screens: the boost
+// The power-ups a player buys and takes into a level, through the game's own screens: the boost
 // bought and taken on the endless screen, which the run uses as it begins; the shield bought in the bag and
 // used from its button in a story run, which takes the first hit; and an effect pickup on the lane.
 using System.Linq;

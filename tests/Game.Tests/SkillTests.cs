@@ -1,4 +1,4 @@
-// The player's skills and boost in a story level (issue 12), through the level's own parts: the character
+// The player's skills and boost in a story level, through the level's own parts: the character
 // skill taken from its HUD button, whose attack sweeps the lanes ahead and then recharges, and a speed pad
 // whose boost speeds the player up and breaks the enemy in its way; the weapon skill that kills charge and a
 // single tap takes.
