@@ -623,9 +623,9 @@ public class GamePropManager : BindableMonoBehaviour {
         // add stages for tutorial and task
         bool isTutorialLevel = (GameData.Instance && GameData.Instance.tutorialMode);
         LevelManager levelManager = LevelManager.Instance;
-        bool isTaskLevel = levelManager && !(levelManager.levelType == LevelType.TaskLevel);
+        bool isNotTaskLevel = levelManager && !(levelManager.levelType == LevelType.TaskLevel);
 
-        if (isTutorialLevel || isTaskLevel) {
+        if (isTutorialLevel || isNotTaskLevel) {
             ManualPropList.Clear();
             foreach (var item in BagManager.Instance.PowerUpItemList) {
                 if (item.IsSelected) {
@@ -638,7 +638,7 @@ public class GamePropManager : BindableMonoBehaviour {
             BeginPropPanelEnable = false;
             counterEnabled = false;
 
-            if (isTaskLevel) {
+            if (isNotTaskLevel) {
                 // After delayUsePropTime unscaled seconds, Update uses every prop in the bag's
                 // ConsumePropList.
                 delayUsePropTimer = new Timer(delayUsePropTime, false);
