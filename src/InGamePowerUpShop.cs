@@ -44,7 +44,7 @@ public class InGamePowerUpShop : BindableMonoBehaviour
             }
         }
         ClientService.Instance.ReplyViewAdEvent += new System.Action<ViewAdResult, ViewAdReplyMessage>(this.Instance_ReplyViewAdEvent);
-        BindUtility.AddSource((object)this, "InGamePowerUpShop");
+        BindUtility.AddSource(this, "InGamePowerUpShop");
         // Half the time the hint hand points at the shield, otherwise at index 0.
         if ((double)Random.Range(0.0f, 1f) < 0.5)
             this.currentIndex = this.shieldIndex;
@@ -61,7 +61,7 @@ public class InGamePowerUpShop : BindableMonoBehaviour
     private void OnDestroy()
     {
         ClientService.Instance.ReplyViewAdEvent -= new System.Action<ViewAdResult, ViewAdReplyMessage>(this.Instance_ReplyViewAdEvent);
-        BindUtility.RemoveSource((object)this);
+        BindUtility.RemoveSource(this);
     }
 
     /// <summary>
@@ -77,26 +77,26 @@ public class InGamePowerUpShop : BindableMonoBehaviour
         else
         {
             InstanceManager instance = InstanceManager.Instance;
-            if ((Object)instance == (Object)null)
+            if (instance == null)
             {
                 this.ExitPackagePanel();
             }
             else
             {
-                if ((Object)instance.collectReward == (Object)null)
+                if (instance.collectReward == null)
                 {
                     this.ExitPackagePanel();
                 }
                 else
                 {
-                    if ((Object)PopManager.Instance == (Object)null)
+                    if (PopManager.Instance == null)
                     {
                         this.ExitPackagePanel();
                     }
                     else
                     {
                         BaseBundleViewModel baseBundleViewModel = PopManager.Instance.GetBaseBundleViewModel(flag);
-                        if ((Object)baseBundleViewModel == (Object)null)
+                        if (baseBundleViewModel == null)
                             this.ExitPackagePanel();
                         else
                             instance.collectReward.CollectRewardItems((System.Collections.Generic.IList<RewardItemModel>)baseBundleViewModel.RewardItemList, new System.Action(this.ExitPackagePanel));

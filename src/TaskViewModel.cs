@@ -191,7 +191,7 @@ public class TaskViewModel : BindableMonoBehaviour
 
     private void OnDisable()
     {
-        TaskViewModel.instance = (TaskViewModel)null;
+        TaskViewModel.instance = null;
     }
 
     private void Start()
@@ -215,22 +215,22 @@ public class TaskViewModel : BindableMonoBehaviour
             this.InitStoryModeTask();
         // Set before the view model is registered, so the first binding already sees a value.
         this.TotalProgress = 0.01f;
-        BindingManager.Instance.AddSource((object)this, this.ViewModelBindName);
+        BindingManager.Instance.AddSource(this, this.ViewModelBindName);
     }
 
     private void OnDestroy()
     {
         BindingManager instance = BindingManager.Instance;
         if (instance != null)
-            instance.RemoveSource((object)this);
+            instance.RemoveSource(this);
         if (!this.ignoreTask && this.thirdTaskModel != null)
             this.thirdTaskModel.PropertyChanged -= new Action<object, string>(this.ThirdTaskModelPropertyChanged);
         if (!this.ignoreTask && this.firstTaskModel != null)
             this.firstTaskModel.PropertyChanged -= new Action<object, string>(this.LadderTaskModelPropertyChanged);
         this.currentTaskModelContainer.Clear();
-        this.firstTaskModel = (GameTaskModel)null;
-        this.secondTaskModel = (GameTaskModel)null;
-        this.thirdTaskModel = (GameTaskModel)null;
+        this.firstTaskModel = null;
+        this.secondTaskModel = null;
+        this.thirdTaskModel = null;
     }
 
     /// <summary>

@@ -46,7 +46,7 @@ namespace Gravity
         public static PropertyInfo FindProperty(Type type, string propertyName)
         {
             var names = propertyName.Split('.');
-            var pi = (PropertyInfo)null;
+            PropertyInfo pi = null;
             foreach(var item in names)
             {
                 pi = type.GetProperty(item);
@@ -107,8 +107,8 @@ namespace Gravity
 
             var names = propertyName.Split('.');
             var type = obj.GetType();
-            var currentObj = obj as object;
-            var parentObj = (object)null;
+            var currentObj = obj;
+            object parentObj = null;
             PropertyInfo pi = null;
             foreach(var item in names)
             {
