@@ -16,7 +16,7 @@ public class BeamSkill : BaseCharacterSkill
 	}
 
 	/// <summary>
-	/// Each hit effect is shared by three consecutive line renderers; see the num3 % 3 checks
+	/// Each hit effect is shared by three consecutive line renderers; see the rendererIndex % 3 checks
 	/// below.
 	/// </summary>
 	private const int LineRenderCount = 3;
@@ -136,23 +136,23 @@ public class BeamSkill : BaseCharacterSkill
 			if (this.inverse)
 			{
 				Quaternion localRotation = Quaternion.Slerp(this.rotationSlerp[1], this.rotationSlerp[0], t);
-				int num = 0;
-				foreach (GameObject gameObject in this.currentRoot)
+				int index = 0;
+				foreach (GameObject root in this.currentRoot)
 				{
-					gameObject.transform.localRotation = localRotation;
-					this.currentHitFx[num].transform.localRotation = localRotation;
-					num++;
+					root.transform.localRotation = localRotation;
+					this.currentHitFx[index].transform.localRotation = localRotation;
+					index++;
 				}
 			}
 			else
 			{
-				Quaternion localRotation2 = Quaternion.Slerp(this.rotationSlerp[0], this.rotationSlerp[1], t);
-				int num2 = 0;
-				foreach (GameObject gameObject2 in this.currentRoot)
+				Quaternion localRotation = Quaternion.Slerp(this.rotationSlerp[0], this.rotationSlerp[1], t);
+				int index = 0;
+				foreach (GameObject root in this.currentRoot)
 				{
-					gameObject2.transform.localRotation = localRotation2;
-					this.currentHitFx[num2].transform.localRotation = localRotation2;
-					num2++;
+					root.transform.localRotation = localRotation;
+					this.currentHitFx[index].transform.localRotation = localRotation;
+					index++;
 				}
 			}
 			// At the end of each sweep the state is set again, which resets the timer, and the
@@ -167,32 +167,32 @@ public class BeamSkill : BaseCharacterSkill
 		Vector3 forward = this.currentRoot[0].transform.forward;
 		if (this.State != BeamSkill.BeamSkillState.None)
 		{
-			foreach (GameObject gameObject3 in this.currentRoot)
+			foreach (GameObject root in this.currentRoot)
 			{
-				gameObject3.SetActive(true);
+				root.SetActive(true);
 			}
 			RaycastHit raycastHit;
 			if (Physics.SphereCast(this.shootPoint.position, 1f, forward, out raycastHit, this.currentDistance, this.layerMask))
 			{
-				Vector3 vector = Vector3.zero;
-				int num3 = 0;
+				Vector3 hitPosition = Vector3.zero;
+				int rendererIndex = 0;
 				foreach (LineRenderer lineRenderer in this.currentRenders)
 				{
-					Vector3 b = Vector3.zero;
-					b.z = raycastHit.distance;
-					lineRenderer.SetPosition(1, b);
-					vector = lineRenderer.transform.localPosition + b;
-					vector = lineRenderer.transform.TransformPoint(vector);
+					Vector3 end = Vector3.zero;
+					end.z = raycastHit.distance;
+					lineRenderer.SetPosition(1, end);
+					hitPosition = lineRenderer.transform.localPosition + end;
+					hitPosition = lineRenderer.transform.TransformPoint(hitPosition);
 					// Renderers 0, 3 and 6 place hit effects 0, 1 and 2, so currentHitFx needs
 					// about a third as many entries as currentRenders.
-					if (num3 % 3 == 0)
+					if (rendererIndex % 3 == 0)
 					{
-						this.currentHitFx[num3 / 3].transform.position = vector;
+						this.currentHitFx[rendererIndex / 3].transform.position = hitPosition;
 					}
-					num3++;
+					rendererIndex++;
 				}
-				Collider[] array3 = Physics.OverlapSphere(raycastHit.point, this.attackRadius);
-				foreach (Collider collider in array3)
+				Collider[] hits = Physics.OverlapSphere(raycastHit.point, this.attackRadius);
+				foreach (Collider collider in hits)
 				{
 					// The damageable is looked up on the attached rigidbody when there is one,
 					// otherwise on the collider itself.
@@ -213,28 +213,28 @@ public class BeamSkill : BaseCharacterSkill
 			}
 			else
 			{
-				Vector3 vector2 = Vector3.zero;
-				int num4 = 0;
-				foreach (LineRenderer lineRenderer2 in this.currentRenders)
+				Vector3 endPosition = Vector3.zero;
+				int rendererIndex = 0;
+				foreach (LineRenderer lineRenderer in this.currentRenders)
 				{
-					Vector3 b2 = Vector3.zero;
-					b2.z = this.currentDistance;
-					lineRenderer2.SetPosition(1, b2);
-					vector2 = lineRenderer2.transform.localPosition + b2;
-					vector2 = lineRenderer2.transform.TransformPoint(vector2);
-					if (num4 % 3 == 0)
+					Vector3 end = Vector3.zero;
+					end.z = this.currentDistance;
+					lineRenderer.SetPosition(1, end);
+					endPosition = lineRenderer.transform.localPosition + end;
+					endPosition = lineRenderer.transform.TransformPoint(endPosition);
+					if (rendererIndex % 3 == 0)
 					{
-						this.currentHitFx[num4 / 3].transform.position = vector2;
+						this.currentHitFx[rendererIndex / 3].transform.position = endPosition;
 					}
-					num4++;
+					rendererIndex++;
 				}
 			}
 		}
 		else
 		{
-			foreach (GameObject gameObject4 in this.currentRoot)
+			foreach (GameObject root in this.currentRoot)
 			{
-				gameObject4.SetActive(false);
+				root.SetActive(false);
 			}
 		}
 	}
@@ -287,28 +287,28 @@ public class BeamSkill : BaseCharacterSkill
 		}
 		else
 		{
-			foreach (GameObject gameObject in this.petModels)
+			foreach (GameObject petModel in this.petModels)
 			{
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.SetActive(true);
+				petModel.transform.localPosition = Vector3.zero;
+				petModel.SetActive(true);
 			}
 		}
 	}
 
 	private void SwitchRenders()
 	{
-		bool flag = true;
-		float num = 0f;
+		bool withoutMagnet = true;
+		float magnetDuration = 0f;
 		if (GameData.Instance != null)
 		{
 			// Having the magnet ability selects the changed renderer set and also adds a magnet
 			// effect for its duration.
-			flag = !GameData.Instance.DataSource.CheckHasAbility(ModifyDataType.SkillMagnetDuration, ref num);
+			withoutMagnet = !GameData.Instance.DataSource.CheckHasAbility(ModifyDataType.SkillMagnetDuration, ref magnetDuration);
 		}
-		this.currentRenders = ((!flag) ? this.changedTarget : this.rayRenders);
-		this.currentRoot = ((!flag) ? this.changedRoot : this.renderRoot);
-		this.currentHitFx = ((!flag) ? this.changedHitFx : this.hitFx);
-		this.currentEyeFx = ((!flag) ? this.changedEyeFx : this.eyeFx);
+		this.currentRenders = ((!withoutMagnet) ? this.changedTarget : this.rayRenders);
+		this.currentRoot = ((!withoutMagnet) ? this.changedRoot : this.renderRoot);
+		this.currentHitFx = ((!withoutMagnet) ? this.changedHitFx : this.hitFx);
+		this.currentEyeFx = ((!withoutMagnet) ? this.changedEyeFx : this.eyeFx);
 		foreach (ParticleSystem particleSystem in this.currentHitFx)
 		{
 			particleSystem.gameObject.SetActive(true);
@@ -318,19 +318,19 @@ public class BeamSkill : BaseCharacterSkill
 		this.currentEyeFx.Play();
 		foreach (LineRenderer lineRenderer in this.rayRenders)
 		{
-			lineRenderer.gameObject.SetActive(flag);
+			lineRenderer.gameObject.SetActive(withoutMagnet);
 		}
-		foreach (LineRenderer lineRenderer2 in this.changedTarget)
+		foreach (LineRenderer lineRenderer in this.changedTarget)
 		{
-			lineRenderer2.gameObject.SetActive(!flag);
+			lineRenderer.gameObject.SetActive(!withoutMagnet);
 		}
-		if (!flag)
+		if (!withoutMagnet)
 		{
 			BaseEffect baseEffect = ItemEffectManager.Instance.AddEffect("MagnetEffect", EffectDisplayType.Collected, false);
 			IParaModifiable paraModifiable = baseEffect;
 			if (paraModifiable != null)
 			{
-				paraModifiable.ModifyDuration(num);
+				paraModifiable.ModifyDuration(magnetDuration);
 			}
 		}
 	}
@@ -342,25 +342,25 @@ public class BeamSkill : BaseCharacterSkill
 			return;
 		}
 		this.petMoveTimer += Time.deltaTime;
-		foreach (GameObject gameObject in this.petModels)
+		foreach (GameObject petModel in this.petModels)
 		{
-			BeamSkillEmitter component = gameObject.GetComponent<BeamSkillEmitter>();
+			BeamSkillEmitter emitter = petModel.GetComponent<BeamSkillEmitter>();
 			float t = Mathf.Clamp01(this.petMoveTimer / this.petEscapeDuration);
 			// Each pet starts moving up and turns sideways toward its own side over
 			// petEscapeDuration.
-			this.moveDirection = Vector3.Lerp(Vector3.up, (!component.isLeft) ? Vector3.right : (-Vector3.right), t);
+			this.moveDirection = Vector3.Lerp(Vector3.up, (!emitter.isLeft) ? Vector3.right : (-Vector3.right), t);
 			Vector3 b = this.moveDirection * this.petEscapeSpeed * Time.deltaTime;
-			component.transform.position += b;
+			emitter.transform.position += b;
 		}
 		if (this.petMoveTimer > this.petEscapeDuration)
 		{
 			this.petMoveTimer = 0f;
 			this.enablePetMove = false;
-			foreach (GameObject gameObject2 in this.petModels)
+			foreach (GameObject petModel in this.petModels)
 			{
-				BeamSkillEmitter component2 = gameObject2.GetComponent<BeamSkillEmitter>();
-				component2.gameObject.SetActive(false);
-				component2.trailRender.SetActive(false);
+				BeamSkillEmitter emitter = petModel.GetComponent<BeamSkillEmitter>();
+				emitter.gameObject.SetActive(false);
+				emitter.trailRender.SetActive(false);
 			}
 		}
 	}
@@ -371,9 +371,9 @@ public class BeamSkill : BaseCharacterSkill
 		{
 			return;
 		}
-		foreach (GameObject gameObject in this.petModels)
+		foreach (GameObject petModel in this.petModels)
 		{
-			gameObject.SetActive(false);
+			petModel.SetActive(false);
 		}
 	}
 
@@ -387,18 +387,18 @@ public class BeamSkill : BaseCharacterSkill
 		{
 			return false;
 		}
-		foreach (GameObject gameObject in this.petModels)
+		foreach (GameObject petModel in this.petModels)
 		{
-			if (!gameObject.activeInHierarchy)
+			if (!petModel.activeInHierarchy)
 			{
 				return false;
 			}
 		}
-		foreach (GameObject gameObject2 in this.petModels)
+		foreach (GameObject petModel in this.petModels)
 		{
-			BeamSkillEmitter component = gameObject2.GetComponent<BeamSkillEmitter>();
+			BeamSkillEmitter emitter = petModel.GetComponent<BeamSkillEmitter>();
 			this.petMoveTimer = 0f;
-			component.trailRender.SetActive(true);
+			emitter.trailRender.SetActive(true);
 			this.moveDirection = Vector3.up;
 			this.enablePetMove = true;
 		}
