@@ -16,8 +16,8 @@ public class BeamSkill : BaseCharacterSkill
 	}
 
 	/// <summary>
-	/// Each hit effect is shared by three consecutive line renderers; see the rendererIndex % 3 checks
-	/// below.
+	/// Each hit effect is shared by three consecutive line renderers; see the
+	/// rendererIndex % LineRenderCount checks below.
 	/// </summary>
 	private const int LineRenderCount = 3;
 
@@ -185,9 +185,9 @@ public class BeamSkill : BaseCharacterSkill
 					hitPosition = lineRenderer.transform.TransformPoint(hitPosition);
 					// Renderers 0, 3 and 6 place hit effects 0, 1 and 2, so currentHitFx needs
 					// about a third as many entries as currentRenders.
-					if (rendererIndex % 3 == 0)
+					if (rendererIndex % LineRenderCount == 0)
 					{
-						this.currentHitFx[rendererIndex / 3].transform.position = hitPosition;
+						this.currentHitFx[rendererIndex / LineRenderCount].transform.position = hitPosition;
 					}
 					rendererIndex++;
 				}
@@ -222,9 +222,9 @@ public class BeamSkill : BaseCharacterSkill
 					lineRenderer.SetPosition(1, end);
 					endPosition = lineRenderer.transform.localPosition + end;
 					endPosition = lineRenderer.transform.TransformPoint(endPosition);
-					if (rendererIndex % 3 == 0)
+					if (rendererIndex % LineRenderCount == 0)
 					{
-						this.currentHitFx[rendererIndex / 3].transform.position = endPosition;
+						this.currentHitFx[rendererIndex / LineRenderCount].transform.position = endPosition;
 					}
 					rendererIndex++;
 				}
