@@ -86,10 +86,10 @@ public class BoostGround : MonoBehaviour,IRecyclableInstance, IDynamicGroupEleme
         effectFail = false;
         // The speed-up is only started when this pad is faster than the player's baked speed; exit
         // uses the same test so Start and End stay paired.
-        bool flag = maxSpeed > playerController.MoveSpeedBake;
-        if (flag)
+        bool padIsFaster = maxSpeed > playerController.MoveSpeedBake;
+        if (padIsFaster)
         {
-            PlayerController.Instance.StartSpeedUp(maxSpeed,bossBattleAcceleration, flag, GenericAttackType.AccelerationAttack);
+            PlayerController.Instance.StartSpeedUp(maxSpeed,bossBattleAcceleration, padIsFaster, GenericAttackType.AccelerationAttack);
             UpdateDataToTask();
         }
 
@@ -113,8 +113,8 @@ public class BoostGround : MonoBehaviour,IRecyclableInstance, IDynamicGroupEleme
             return;
 
         PlayerController playerController = PlayerController.Instance;
-        bool flag = maxSpeed > playerController.MoveSpeedBake;
-        if (!flag)
+        bool padIsFaster = maxSpeed > playerController.MoveSpeedBake;
+        if (!padIsFaster)
             return;
 
         PlayerController.Instance.EndSpeedUp();
