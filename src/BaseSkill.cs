@@ -140,12 +140,12 @@ public abstract class BaseSkill : BindableMonoBehaviour, IParaModifiable
 				// With a zero cooldown the normalized fill is never updated.
 				if (this.CoolDownTime != 0f)
 				{
-					float value2 = Mathf.Clamp01(this.currentTimer / this.CoolDownTime);
+					float normalized = Mathf.Clamp01(this.currentTimer / this.CoolDownTime);
 					// The bound value changes only when it moves by more than 0.001, which avoids
 					// firing a notification every frame.
-					if (!MathUtility.Approximately(value2, this.NormalizedCount, 0.001f))
+					if (!MathUtility.Approximately(normalized, this.NormalizedCount, 0.001f))
 					{
-						this.NormalizedCount = value2;
+						this.NormalizedCount = normalized;
 					}
 				}
 			}
@@ -265,26 +265,26 @@ public abstract class BaseSkill : BindableMonoBehaviour, IParaModifiable
 		{
 			return false;
 		}
-		bool flag = !(PlayerController.Instance.IsDead || !GameInput.Instance.EnableInput || PlayerController.Instance.IsGlideState);
-		if (!flag)
+		bool canTake = !(PlayerController.Instance.IsDead || !GameInput.Instance.EnableInput || PlayerController.Instance.IsGlideState);
+		if (!canTake)
 		{
-			flag = false;
+			canTake = false;
 		}
 		if (!this.tutorialMode && this.IsLocked)
 		{
-			flag = false;
+			canTake = false;
 		}
 		if (this.canUseTimes != 0 && this.CurrentRemainCount <= 0)
 		{
-			flag = false;
+			canTake = false;
 		}
 		if (this.CurrentTimer < this.CoolDownTime)
 		{
-			flag = false;
+			canTake = false;
 		}
-		this.IconName = ((!flag) ? this.disabledSkillIcon : this.enabledSkillIcon);
-		this.EnableSkillFx = flag;
-		return flag;
+		this.IconName = ((!canTake) ? this.disabledSkillIcon : this.enabledSkillIcon);
+		this.EnableSkillFx = canTake;
+		return canTake;
 	}
 
 	protected virtual void OnAwake()
@@ -335,9 +335,9 @@ public abstract class BaseSkill : BindableMonoBehaviour, IParaModifiable
 		{
 			this.disableSkillTags.Add(tag, flag);
 		}
-		foreach (KeyValuePair<string, bool> keyValuePair in this.disableSkillTags)
+		foreach (KeyValuePair<string, bool> tagEntry in this.disableSkillTags)
 		{
-			if (keyValuePair.Value)
+			if (tagEntry.Value)
 			{
 				this.DisableSkill = true;
 				return;
