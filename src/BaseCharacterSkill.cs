@@ -171,12 +171,12 @@ public class BaseCharacterSkill : BaseSkill
 	{
 		if (!base.TutorialMode)
 		{
-			PlayerController instance = PlayerController.Instance;
-			if (instance == null)
+			PlayerController player = PlayerController.Instance;
+			if (player == null)
 			{
 				return;
 			}
-			if (instance.IsDead || instance.IsSkillLocked)
+			if (player.IsDead || player.IsSkillLocked)
 			{
 				return;
 			}
@@ -190,32 +190,32 @@ public class BaseCharacterSkill : BaseSkill
 
 	public override bool SkillCanTake()
 	{
-		PlayerController instance = PlayerController.Instance;
-		bool flag = !instance.IsDead && GameInput.Instance.EnableInput && !instance.IsSkillLocked && (instance.CanUseSkill || this.tutorialMode);
+		PlayerController player = PlayerController.Instance;
+		bool canTake = !player.IsDead && GameInput.Instance.EnableInput && !player.IsSkillLocked && (player.CanUseSkill || this.tutorialMode);
 		// Character skills can never be taken on boss levels, whatever their cooldown.
 		if (LevelManager.Instance && LevelManager.Instance.levelType == LevelType.BossLevel)
 		{
-			flag = false;
+			canTake = false;
 		}
-		if (!flag)
+		if (!canTake)
 		{
-			flag = false;
+			canTake = false;
 		}
 		if (!this.tutorialMode && this.IsLocked)
 		{
-			flag = false;
+			canTake = false;
 		}
 		if (this.canUseTimes != 0 && this.CurrentRemainCount <= 0)
 		{
-			flag = false;
+			canTake = false;
 		}
 		if (this.CurrentTimer < this.CoolDownTime)
 		{
-			flag = false;
+			canTake = false;
 		}
-		this.IconName = ((!flag) ? this.disabledSkillIcon : this.enabledSkillIcon);
-		this.EnableSkillFx = flag;
-		return flag;
+		this.IconName = ((!canTake) ? this.disabledSkillIcon : this.enabledSkillIcon);
+		this.EnableSkillFx = canTake;
+		return canTake;
 	}
 
 	public override void OnUpdate()
@@ -231,8 +231,8 @@ public class BaseCharacterSkill : BaseSkill
 		{
 			// Prepare runs on unscaled time, so it has to stop explicitly while the level is
 			// paused.
-			bool flag = LevelStateMachine.GetInstance() && LevelStateMachine.GetInstance().IsPaused;
-			if (flag)
+			bool isPaused = LevelStateMachine.GetInstance() && LevelStateMachine.GetInstance().IsPaused;
+			if (isPaused)
 			{
 				break;
 			}
@@ -240,11 +240,11 @@ public class BaseCharacterSkill : BaseSkill
 			if (this.timer < 0f)
 			{
 				this.SkillStateProperty = BaseCharacterSkill.SkillState.TakingState;
-				float num = 0f;
-				this.CheckExtraDuration(ref num);
+				float extraDuration = 0f;
+				this.CheckExtraDuration(ref extraDuration);
 				// The displayed countdown covers the active phase plus any extra phase, for
 				// example 5 s active plus 3 s extra shows 8 s.
-				this.CharacterSkillCountDown = this.skillDuration + num;
+				this.CharacterSkillCountDown = this.skillDuration + extraDuration;
 				this.EnableSkillDurationCount = true;
 			}
 			this.PrepareStateAction();
@@ -257,11 +257,11 @@ public class BaseCharacterSkill : BaseSkill
 				// Passing through SkillEndState fires OnCharacterSkillEnd before the extra phase
 				// or cooldown starts.
 				this.SkillStateProperty = BaseCharacterSkill.SkillState.SkillEndState;
-				float num2 = 0f;
-				if (this.CheckExtraDuration(ref num2))
+				float extraDuration = 0f;
+				if (this.CheckExtraDuration(ref extraDuration))
 				{
 					this.SkillStateProperty = BaseCharacterSkill.SkillState.ExtraTimeState;
-					this.timer = num2;
+					this.timer = extraDuration;
 				}
 				else
 				{
