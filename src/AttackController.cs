@@ -160,17 +160,17 @@ public class AttackController : MonoBehaviour, IBulletContainer
 
     private float ReSampleAnimationSpeed(float speed)
     {
-        var tmp1 = attackAnimationSpeedRange.x;
+        var animationMin = attackAnimationSpeedRange.x;
 
         //be divided num
-        var tmp2 = attackSpeedRange.y - attackSpeedRange.x;
+        var speedSpan = attackSpeedRange.y - attackSpeedRange.x;
 
-        var tmp3 = attackAnimationSpeedRange.y - attackAnimationSpeedRange.x;
+        var animationSpan = attackAnimationSpeedRange.y - attackAnimationSpeedRange.x;
 
         // Linear map from attackSpeedRange onto attackAnimationSpeedRange, not clamped. With speed
         // range (1,2), animation range (1,1.5) and speed 1.5 the result is 1.25. Equal x and y in
         // attackSpeedRange divide by zero.
-        return tmp1 + (speed - attackSpeedRange.x) * tmp3 / tmp2;
+        return animationMin + (speed - attackSpeedRange.x) * animationSpan / speedSpan;
     }
     #endregion
     #region Target enter and Exit
@@ -297,8 +297,8 @@ public class AttackController : MonoBehaviour, IBulletContainer
 
         // The single-slot static buffer keeps only one hit, element 0. It is shared by every
         // instance of this class.
-        int num = Physics.CapsuleCastNonAlloc(point1, point2, radius, transform.forward, MemoryCache, maxDetectDistance, eyeSightBlockLayer);
-        if (0 == num)
+        int hitCount = Physics.CapsuleCastNonAlloc(point1, point2, radius, transform.forward, MemoryCache, maxDetectDistance, eyeSightBlockLayer);
+        if (0 == hitCount)
         {
 
         }
@@ -746,9 +746,9 @@ public class AttackController : MonoBehaviour, IBulletContainer
         }
         else
         {
-            Queue<GameObject> obj = new Queue<GameObject>();
-            obj.Enqueue(instance);
-            freeBulletContainer.Add(prefab, obj);
+            Queue<GameObject> freeQueue = new Queue<GameObject>();
+            freeQueue.Enqueue(instance);
+            freeBulletContainer.Add(prefab, freeQueue);
         }
     }
 
