@@ -45,12 +45,12 @@ public class OpaqueShadow : MonoBehaviour
 	{
         // The shadow is hidden when no hit within maxDistance; otherwise it is snapped to the hit
         // point plus offset.
-        bool flag = Physics.Raycast(transform.position, Vector3.down, out hitInfo, maxDistance, layerMask);
-		if (flag)
+        bool hasHit = Physics.Raycast(transform.position, Vector3.down, out hitInfo, maxDistance, layerMask);
+		if (hasHit)
 		{
-			Vector3 vector = this.transform.position + Vector3.down * this.hitInfo.distance;
-			vector += this.offset;
-			this.shadow.transform.position = vector;
+			Vector3 shadowPosition = this.transform.position + Vector3.down * this.hitInfo.distance;
+			shadowPosition += this.offset;
+			this.shadow.transform.position = shadowPosition;
 			// Shrinks with height. For example, maxDistance 10 and a hit at 4 give t 0.4, which is
 			// 40% of the way from maxScale to minScale.
 			float t = Mathf.Clamp01(this.hitInfo.distance / this.maxDistance);
