@@ -7,20 +7,20 @@ public class SkydomeRenderer : MonoBehaviour
 	private void OnEnable()
 	{
 		this.camera = base.GetComponent<Camera>();
-		bool flag = false;
+		bool isMissingAsset = false;
 		if (this.skydomeMesh == null)
 		{
 			Debug.LogWarning("No mesh", this);
-			flag = true;
+			isMissingAsset = true;
 		}
 		if (this.skydomeMaterial == null)
 		{
 			Debug.LogWarning("No material", this);
-			flag = true;
+			isMissingAsset = true;
 		}
 		// Disables itself when the mesh or material is missing, so OnPreCull never draws with
 		// nulls.
-		if (flag)
+		if (isMissingAsset)
 		{
 			base.enabled = false;
 		}
