@@ -24,39 +24,39 @@ public class PrefabLightmapData : MonoBehaviour
 		{
 			return;
 		}
-		LightmapData[] array = LightmapSettings.lightmaps;
+		LightmapData[] globalLightmaps = LightmapSettings.lightmaps;
 		// Created lazily, so LightmapSettings.lightmaps is only reassigned when some local texture
 		// is missing. With 3 global maps and 2 missing, those two land at 3 and 4.
-		List<LightmapData> list = null;
+		List<LightmapData> mergedLightmaps = null;
 		Dictionary<int, int> lightmapIndexMapping = new Dictionary<int, int>();
 		for (int i = 0; i < this.localLightmaps.Length; i++)
 		{
 			LightmapData localLightmapData;
 			Texture2D localLightMap = this.localLightmaps[i];
-			int num = Array.FindIndex<LightmapData>(array, (LightmapData x) => x.lightmapColor == localLightMap);
-			if (num == -1)
+			int globalIndex = Array.FindIndex<LightmapData>(globalLightmaps, (LightmapData x) => x.lightmapColor == localLightMap);
+			if (globalIndex == -1)
 			{
 				localLightmapData = new LightmapData
 				{
 					lightmapColor = localLightMap
 				};
-				if (list == null)
+				if (mergedLightmaps == null)
 				{
-					list = new List<LightmapData>();
-					list.AddRange(array);
+					mergedLightmaps = new List<LightmapData>();
+					mergedLightmaps.AddRange(globalLightmaps);
 				}
-				list.Add(localLightmapData);
+				mergedLightmaps.Add(localLightmapData);
 				// Maps each local lightmap index to its slot in the global array.
-				lightmapIndexMapping.Add(i, list.Count - 1);
+				lightmapIndexMapping.Add(i, mergedLightmaps.Count - 1);
 			}
 			else
 			{
-				lightmapIndexMapping.Add(i, num);
+				lightmapIndexMapping.Add(i, globalIndex);
 			}
 		}
-		if (list != null)
+		if (mergedLightmaps != null)
 		{
-			LightmapSettings.lightmaps = list.ToArray();
+			LightmapSettings.lightmaps = mergedLightmaps.ToArray();
 		}
 		for (int j = 0; j < this.rendererInfos.Length; j++)
 		{
