@@ -274,8 +274,8 @@ namespace Gravity.DravoRo
                 UnlockNextChapter(levelData);
 
                 objectiveManager.PostEvent(KPIType.LevelStarCount, starNumberNow);
-                int num = GetLevelThreeStarNumber();
-                objectiveManager.PostEvent(KPIType.DoneThreeStarCount, num);
+                int threeStarLevelCount = GetLevelThreeStarNumber();
+                objectiveManager.PostEvent(KPIType.DoneThreeStarCount, threeStarLevelCount);
                 objectiveManager.PostEvent(KPIType.DoneStoryLevelCount, 1);
                 objectiveManager.PostEvent(KPIType.DoneSomeOneStoryLevel, startedStoryLevelID);
 
