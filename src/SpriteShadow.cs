@@ -10,26 +10,26 @@ public class SpriteShadow : MonoBehaviour
 	private void UpdateShadow()
 	{
 		// The shadow is hidden when nothing is hit within maxDistance.
-		bool flag = Physics.Raycast(base.transform.position, Vector3.down, out this.hitInfo, this.maxDistance, this.layerMask);
-		if (flag)
+		bool hasHit = Physics.Raycast(base.transform.position, Vector3.down, out this.hitInfo, this.maxDistance, this.layerMask);
+		if (hasHit)
 		{
-			Vector3 vector = base.transform.position + Vector3.down * this.hitInfo.distance;
-			vector += this.offset;
-			this.shadow.transform.position = vector;
+			Vector3 shadowPosition = base.transform.position + Vector3.down * this.hitInfo.distance;
+			shadowPosition += this.offset;
+			this.shadow.transform.position = shadowPosition;
 			// For example, maxDistance 10 and a hit at 2.5 give t 0.25, a quarter of the way from
 			// colorNear to colorFar.
 			float t = Mathf.Clamp01(this.hitInfo.distance / this.maxDistance);
 			if (this.alphaOnly)
 			{
 				// Keeps the sprite's own RGB and fades only alpha.
-				Color color = this.shadow.color;
-				color.a = Mathf.Lerp(this.colorNear.a, this.colorFar.a, t);
-				this.shadow.color = color;
+				Color shadowColor = this.shadow.color;
+				shadowColor.a = Mathf.Lerp(this.colorNear.a, this.colorFar.a, t);
+				this.shadow.color = shadowColor;
 			}
 			else
 			{
-				Color color2 = Color.Lerp(this.colorNear, this.colorFar, t);
-				this.shadow.color = color2;
+				Color shadowColor = Color.Lerp(this.colorNear, this.colorFar, t);
+				this.shadow.color = shadowColor;
 			}
 			if (!this.shadow.gameObject.activeSelf)
 			{
