@@ -34,22 +34,22 @@ public class SliceFillImage : Image
     private void GenerateSimpleSprite(VertexHelper vh, bool lPreserveAspect)
     {
         Vector4 drawingDimensions = GetDrawingDimensions(lPreserveAspect);
-        Vector4 vector;
+        Vector4 outerUV;
         if (overrideSprite != null)
         {
-            vector = DataUtility.GetOuterUV(overrideSprite);
+            outerUV = DataUtility.GetOuterUV(overrideSprite);
         }
         else
         {
-            vector = Vector4.zero;
+            outerUV = Vector4.zero;
         }
 
         Color color = this.color;
         vh.Clear();
-        vh.AddVert(new Vector3(drawingDimensions.x, drawingDimensions.y), color, new Vector2(vector.x, vector.y));
-        vh.AddVert(new Vector3(drawingDimensions.x, drawingDimensions.w), color, new Vector2(vector.x, vector.w));
-        vh.AddVert(new Vector3(drawingDimensions.z, drawingDimensions.w), color, new Vector2(vector.z, vector.w));
-        vh.AddVert(new Vector3(drawingDimensions.z, drawingDimensions.y), color, new Vector2(vector.z, vector.y));
+        vh.AddVert(new Vector3(drawingDimensions.x, drawingDimensions.y), color, new Vector2(outerUV.x, outerUV.y));
+        vh.AddVert(new Vector3(drawingDimensions.x, drawingDimensions.w), color, new Vector2(outerUV.x, outerUV.w));
+        vh.AddVert(new Vector3(drawingDimensions.z, drawingDimensions.w), color, new Vector2(outerUV.z, outerUV.w));
+        vh.AddVert(new Vector3(drawingDimensions.z, drawingDimensions.y), color, new Vector2(outerUV.z, outerUV.y));
         vh.AddTriangle(0, 1, 2);
         vh.AddTriangle(2, 3, 0);
     }
@@ -60,34 +60,34 @@ public class SliceFillImage : Image
     /// </summary>
     private Vector4 GetDrawingDimensions(bool shouldPreserveAspect)
     {
-        Vector4 vector = (overrideSprite == null) ? Vector4.zero : DataUtility.GetPadding(overrideSprite);
-        Vector2 vector2 = (overrideSprite == null) ? Vector2.zero : new Vector2(overrideSprite.rect.width, overrideSprite.rect.height);
+        Vector4 padding = (overrideSprite == null) ? Vector4.zero : DataUtility.GetPadding(overrideSprite);
+        Vector2 spriteSize = (overrideSprite == null) ? Vector2.zero : new Vector2(overrideSprite.rect.width, overrideSprite.rect.height);
         Rect pixelAdjustedRect = GetPixelAdjustedRect();
-        int num = Mathf.RoundToInt(vector2.x);
-        int num2 = Mathf.RoundToInt(vector2.y);
-        Vector4 vector4 = new Vector4(vector.x / num, vector.y / num2, (num - vector.z) / num, (num2 - vector.w) / num2);
+        int spriteWidth = Mathf.RoundToInt(spriteSize.x);
+        int spriteHeight = Mathf.RoundToInt(spriteSize.y);
+        Vector4 dimensions = new Vector4(padding.x / spriteWidth, padding.y / spriteHeight, (spriteWidth - padding.z) / spriteWidth, (spriteHeight - padding.w) / spriteHeight);
         // This shrinks one axis to match the sprite ratio and moves it by the pivot. A 200x100
         // sprite in a 100x100 rect gets height 50, and with pivot y 0.5 it shifts up by 25.
-        if (shouldPreserveAspect && vector2.sqrMagnitude > 0f)
+        if (shouldPreserveAspect && spriteSize.sqrMagnitude > 0f)
         {
-            float num3 = vector2.x / vector2.y;
-            float num4 = pixelAdjustedRect.width / pixelAdjustedRect.height;
-            if (num3 > num4)
+            float spriteAspect = spriteSize.x / spriteSize.y;
+            float rectAspect = pixelAdjustedRect.width / pixelAdjustedRect.height;
+            if (spriteAspect > rectAspect)
             {
                 float height = pixelAdjustedRect.height;
-                pixelAdjustedRect.height = pixelAdjustedRect.width * (1f / num3);
+                pixelAdjustedRect.height = pixelAdjustedRect.width * (1f / spriteAspect);
                 pixelAdjustedRect.y += (height - pixelAdjustedRect.height) * rectTransform.pivot.y;
             }
             else
             {
                 float width = pixelAdjustedRect.width;
-                pixelAdjustedRect.width = pixelAdjustedRect.height * num3;
+                pixelAdjustedRect.width = pixelAdjustedRect.height * spriteAspect;
                 pixelAdjustedRect.x += (width - pixelAdjustedRect.width) * rectTransform.pivot.x;
             }
         }
 
-        vector4 = new Vector4(pixelAdjustedRect.x + pixelAdjustedRect.width * vector4.x, pixelAdjustedRect.y + pixelAdjustedRect.height * vector4.y, pixelAdjustedRect.x + pixelAdjustedRect.width * vector4.z, pixelAdjustedRect.y + pixelAdjustedRect.height * vector4.w);
-        return vector4;
+        dimensions = new Vector4(pixelAdjustedRect.x + pixelAdjustedRect.width * dimensions.x, pixelAdjustedRect.y + pixelAdjustedRect.height * dimensions.y, pixelAdjustedRect.x + pixelAdjustedRect.width * dimensions.z, pixelAdjustedRect.y + pixelAdjustedRect.height * dimensions.w);
+        return dimensions;
     }
     
     /// <summary>
@@ -99,12 +99,12 @@ public class SliceFillImage : Image
     {
         for (int i = 0; i <= 1; i++)
         {
-            float num = border[i] + border[i + 2];
-            if (rect.size[i] < num && num != 0f)
+            float borderSum = border[i] + border[i + 2];
+            if (rect.size[i] < borderSum && borderSum != 0f)
             {
-                float num2 = rect.size[i] / num;
-                border[i] *= num2;
-                border[i + 2] *= num2;
+                float scale = rect.size[i] / borderSum;
+                border[i] *= scale;
+                border[i + 2] *= scale;
             }
         }
 
@@ -159,10 +159,10 @@ public class SliceFillImage : Image
         s_VertScratch[1].y = adjustedBorders.y;
         s_VertScratch[2].x = rect.width - adjustedBorders.z;
         s_VertScratch[2].y = rect.height - adjustedBorders.w;
-        for (int num = 0; num < 4; num++)
+        for (int index = 0; index < 4; index++)
         {
-            s_VertScratch[num].x += rect.x;
-            s_VertScratch[num].y += rect.y;
+            s_VertScratch[index].x += rect.x;
+            s_VertScratch[index].y += rect.y;
         }
 
         s_UVScratch[0] = new Vector2(outer.x, outer.y);
@@ -172,10 +172,10 @@ public class SliceFillImage : Image
 
         float width = rect.width;
         float height = rect.height;
-        float x = s_VertScratch[0].x;
-        float x2 = s_VertScratch[3].x;
-        float y = s_VertScratch[0].y;
-        float y2 = s_VertScratch[3].y;
+        float xMin = s_VertScratch[0].x;
+        float xMax = s_VertScratch[3].x;
+        float yMin = s_VertScratch[0].y;
+        float yMax = s_VertScratch[3].y;
         for (int i = 0; i < 3; i++)
         {
             int i2 = i + 1;
@@ -188,56 +188,56 @@ public class SliceFillImage : Image
 
                 int j2 = j + 1;
                 // Fill fractions are measured against the full rect width from the padded left
-                // edge. With width 100 and fill 0.5, columns starting past x + 50 are skipped, and
-                // right edges beyond it are moved to x + 50.
+                // edge. With width 100 and fill 0.5, columns starting past xMin + 50 are skipped, and
+                // right edges beyond it are moved to xMin + 50.
                 if (this.fillOrigin == 0 && this.fillMethod == FillMethod.Horizontal)
                 {
-                    if (((s_VertScratch[i].x - x) / width) > this.fillAmount)
+                    if (((s_VertScratch[i].x - xMin) / width) > this.fillAmount)
                     {
                         continue;
                     }
 
-                    if (((s_VertScratch[i2].x - x) / width) > this.fillAmount)
+                    if (((s_VertScratch[i2].x - xMin) / width) > this.fillAmount)
                     {
                         // The clipped edge is written back into the scratch array, so later cells
                         // in the same column use it too.
-                        s_VertScratch[i2].x = (this.fillAmount) * width + x;
+                        s_VertScratch[i2].x = (this.fillAmount) * width + xMin;
                     }
                 }
                 else if (this.fillMethod == FillMethod.Horizontal)
                 {
-                    if (((x2 - s_VertScratch[i2].x) / width) > this.fillAmount)
+                    if (((xMax - s_VertScratch[i2].x) / width) > this.fillAmount)
                     {
                         continue;
                     }
 
-                    if (((x2 - s_VertScratch[i].x) / width) > this.fillAmount)
+                    if (((xMax - s_VertScratch[i].x) / width) > this.fillAmount)
                     {
-                        s_VertScratch[i].x = x2 - (this.fillAmount) * width;
+                        s_VertScratch[i].x = xMax - (this.fillAmount) * width;
                     }
                 }
                 else if (this.fillOrigin == 0 && this.fillMethod == FillMethod.Vertical)
                 {
-                    if (((s_VertScratch[j].y - y) / height) > this.fillAmount)
+                    if (((s_VertScratch[j].y - yMin) / height) > this.fillAmount)
                     {
                         continue;
                     }
 
-                    if (((s_VertScratch[j2].y - y) / height) > this.fillAmount)
+                    if (((s_VertScratch[j2].y - yMin) / height) > this.fillAmount)
                     {
-                        s_VertScratch[j2].y = (this.fillAmount) * height + y;
+                        s_VertScratch[j2].y = (this.fillAmount) * height + yMin;
                     }
                 }
                 else if (this.fillMethod == FillMethod.Vertical)
                 {
-                    if (((y2 - s_VertScratch[j2].y) / height) > this.fillAmount)
+                    if (((yMax - s_VertScratch[j2].y) / height) > this.fillAmount)
                     {
                         continue;
                     }
 
-                    if (((y2 - s_VertScratch[j].y) / height) > this.fillAmount)
+                    if (((yMax - s_VertScratch[j].y) / height) > this.fillAmount)
                     {
-                        s_VertScratch[j].y = y2 - (this.fillAmount) * height;
+                        s_VertScratch[j].y = yMax - (this.fillAmount) * height;
                     }
                 }
 
