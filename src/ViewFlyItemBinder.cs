@@ -164,47 +164,47 @@ public class ViewFlyItemBinder : MonoBehaviour
             {
                 // Random.Range with ints excludes the max, so spawnNumberMax itself is never
                 // chosen; a result of 0 is raised to 1 so at least one icon flies.
-                int num = UnityEngine.Random.Range(this.spawnNumberMin, this.spawnNumberMax);
-                if (num == 0)
+                int spawnCount = UnityEngine.Random.Range(this.spawnNumberMin, this.spawnNumberMax);
+                if (spawnCount == 0)
                 {
-                    num = 1;
+                    spawnCount = 1;
                 }
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < spawnCount; i++)
                 {
-                    GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.prefab);
+                    GameObject flyItemObject = UnityEngine.Object.Instantiate<GameObject>(this.prefab);
                     Transform parent = itemFlyManager.flyItemParent;
                     if (uiElement)
                     {
-                        gameObject.transform.SetParent(parent);
-                        gameObject.transform.SetAsLastSibling();
-                        gameObject.transform.localScale = Vector3.one;
+                        flyItemObject.transform.SetParent(parent);
+                        flyItemObject.transform.SetAsLastSibling();
+                        flyItemObject.transform.localScale = Vector3.one;
                     }
-                    ViewFlyItem component = gameObject.GetComponent<ViewFlyItem>();
+                    ViewFlyItem flyItem = flyItemObject.GetComponent<ViewFlyItem>();
                     // Each item waits holdSpan longer than the one before it, making them leave in
                     // a staggered stream.
-                    component.delayTime = this.holdSpan * i;
-                    component.indexOffset = i;
-                    gameObject.transform.position = base.transform.position + UnityEngine.Random.insideUnitSphere * this.positionRange;
-                    Vector3 position = gameObject.transform.position;
+                    flyItem.delayTime = this.holdSpan * i;
+                    flyItem.indexOffset = i;
+                    flyItemObject.transform.position = base.transform.position + UnityEngine.Random.insideUnitSphere * this.positionRange;
+                    Vector3 position = flyItemObject.transform.position;
                     Vector3 targetPosition = itemFlyManager.GetTargetPosition(this.targetType);
-                    float num2 = (targetPosition - gameObject.transform.position).magnitude;
+                    float distance = (targetPosition - flyItemObject.transform.position).magnitude;
                     // Flight time grows with distance at moveSpeed units per second, capped by
                     // maxFlyDuration, e.g. 400 units at speed 10 is 40 seconds, so usually the
                     // cap.
-                    component.duration = Mathf.Clamp(num2 / moveSpeed, 0, ItemFlyManager.Instance.maxFlyDuration);
+                    flyItem.duration = Mathf.Clamp(distance / moveSpeed, 0, ItemFlyManager.Instance.maxFlyDuration);
                     if (this.reverseMove)
                     {
                         // With reverseMove the item flies from the target back to this object.
-                        gameObject.transform.position = targetPosition;
-                        Transform transform = base.transform;
-                        component.StartFlyingFromUI2UI(targetPosition + this.offset, transform.position + this.offset, delegate
+                        flyItemObject.transform.position = targetPosition;
+                        Transform selfTransform = base.transform;
+                        flyItem.StartFlyingFromUI2UI(targetPosition + this.offset, selfTransform.position + this.offset, delegate
                         {
                             this.PlayAnimation(target);
                         }, true);
                     }
                     else
                     {
-                        component.StartFlyingFromUI2UI(position + this.offset, targetPosition + this.offset, delegate
+                        flyItem.StartFlyingFromUI2UI(position + this.offset, targetPosition + this.offset, delegate
                         {
                             // The landing callback runs once per spawned item, so effects and the
                             // command fire for each icon.
@@ -213,7 +213,7 @@ public class ViewFlyItemBinder : MonoBehaviour
                     }
                     if (!string.IsNullOrEmpty(this.iconNamePath))
                     {
-                        component.SetIcon(this.IconName);
+                        flyItem.SetIcon(this.IconName);
                     }
                 }
             }
