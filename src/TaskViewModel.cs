@@ -196,16 +196,16 @@ public class TaskViewModel : BindableMonoBehaviour
 
     private void Start()
     {
-        GameDataSet kpiConfigDictionary1 = GameDataSet.Instance;
+        GameDataSet gameDataSet = GameDataSet.Instance;
         this.taskModelDictionary = new Dictionary<KPIType, GameTaskModel>();
         this.currentTaskModelContainer = new Dictionary<KPIType, List<GameTaskModel>>();
-        if (this.enableDebug && kpiConfigDictionary1.kpiConfigDictionary != null)
+        if (this.enableDebug && gameDataSet.kpiConfigDictionary != null)
         {
-            foreach (KeyValuePair<KPIType, KPIConfig> keyValuePair in kpiConfigDictionary1.kpiConfigDictionary)
+            foreach (KeyValuePair<KPIType, KPIConfig> kpiEntry in gameDataSet.kpiConfigDictionary)
             {
-                GameTaskModel gameTaskModel = new GameTaskModel(keyValuePair.Value, 1f);
-                this.taskModelDictionary.Add(keyValuePair.Key, gameTaskModel);
-                gameTaskModel.dataType = keyValuePair.Key;
+                GameTaskModel gameTaskModel = new GameTaskModel(kpiEntry.Value, 1f);
+                this.taskModelDictionary.Add(kpiEntry.Key, gameTaskModel);
+                gameTaskModel.dataType = kpiEntry.Key;
                 this.taskModelList.Add(gameTaskModel);
             }
         }
@@ -220,9 +220,9 @@ public class TaskViewModel : BindableMonoBehaviour
 
     private void OnDestroy()
     {
-        BindingManager instance = BindingManager.Instance;
-        if (instance != null)
-            instance.RemoveSource(this);
+        BindingManager bindingManager = BindingManager.Instance;
+        if (bindingManager != null)
+            bindingManager.RemoveSource(this);
         if (!this.ignoreTask && this.thirdTaskModel != null)
             this.thirdTaskModel.PropertyChanged -= new Action<object, string>(this.ThirdTaskModelPropertyChanged);
         if (!this.ignoreTask && this.firstTaskModel != null)
@@ -251,35 +251,35 @@ public class TaskViewModel : BindableMonoBehaviour
 
     private void InitStoryModeTask()
     {
-        Dictionary<KPIType, KPIConfig> kpiConfigDictionary1 = GameDataSet.Instance.kpiConfigDictionary;
+        Dictionary<KPIType, KPIConfig> kpiConfigs = GameDataSet.Instance.kpiConfigDictionary;
         if ((bool)((UnityEngine.Object)GameData.Instance) && GameData.Instance.UseExternalData)
         {
-            GameStateManager instance = GameStateManager.Instance;
+            GameStateManager gameStateManager = GameStateManager.Instance;
             GameDataManager inGameStatistic = GameDataManager.GetInstance();
             // The three goals share one KPI type and differ only in TargetValueA, B and C. They
             // work as three thresholds on the same counter.
-            if (instance != null && instance.SelectedLevelNode != null && inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
+            if (gameStateManager != null && gameStateManager.SelectedLevelNode != null && inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
             {
-                int targetValueA = instance.SelectedLevelNode.NestLevelData.TargetValueA;
-                int targetValueB = instance.SelectedLevelNode.NestLevelData.TargetValueB;
-                int targetValueC = instance.SelectedLevelNode.NestLevelData.TargetValueC;
-                LevelData nestLevelData = instance.SelectedLevelNode.NestLevelData;
-                this.firstTaskModel = new GameTaskModel(kpiConfigDictionary1[instance.SelectedLevelNode.NestKPIConfig.Type], (float)instance.SelectedLevelNode.NestLevelData.TargetValueA);
-                this.firstTaskModel.dataType = instance.SelectedLevelNode.NestKPIConfig.Type;
+                int targetValueA = gameStateManager.SelectedLevelNode.NestLevelData.TargetValueA;
+                int targetValueB = gameStateManager.SelectedLevelNode.NestLevelData.TargetValueB;
+                int targetValueC = gameStateManager.SelectedLevelNode.NestLevelData.TargetValueC;
+                LevelData nestLevelData = gameStateManager.SelectedLevelNode.NestLevelData;
+                this.firstTaskModel = new GameTaskModel(kpiConfigs[gameStateManager.SelectedLevelNode.NestKPIConfig.Type], (float)gameStateManager.SelectedLevelNode.NestLevelData.TargetValueA);
+                this.firstTaskModel.dataType = gameStateManager.SelectedLevelNode.NestKPIConfig.Type;
                 this.firstTaskModel.UpdateDescIconName(nestLevelData.TaskTypeDescription, nestLevelData.TaskTypeIconName);
                 this.firstTaskModel.UpdateTargetValue(targetValueA);
-                this.secondTaskModel = new GameTaskModel(kpiConfigDictionary1[instance.SelectedLevelNode.NestKPIConfig.Type], (float)instance.SelectedLevelNode.NestLevelData.TargetValueB);
-                this.secondTaskModel.dataType = instance.SelectedLevelNode.NestKPIConfig.Type;
+                this.secondTaskModel = new GameTaskModel(kpiConfigs[gameStateManager.SelectedLevelNode.NestKPIConfig.Type], (float)gameStateManager.SelectedLevelNode.NestLevelData.TargetValueB);
+                this.secondTaskModel.dataType = gameStateManager.SelectedLevelNode.NestKPIConfig.Type;
                 this.secondTaskModel.UpdateDescIconName(nestLevelData.TaskTypeDescription, nestLevelData.TaskTypeIconName);
                 this.secondTaskModel.UpdateTargetValue(targetValueB);
-                this.thirdTaskModel = new GameTaskModel(kpiConfigDictionary1[instance.SelectedLevelNode.NestKPIConfig.Type], (float)instance.SelectedLevelNode.NestLevelData.TargetValueC);
-                this.thirdTaskModel.dataType = instance.SelectedLevelNode.NestKPIConfig.Type;
+                this.thirdTaskModel = new GameTaskModel(kpiConfigs[gameStateManager.SelectedLevelNode.NestKPIConfig.Type], (float)gameStateManager.SelectedLevelNode.NestLevelData.TargetValueC);
+                this.thirdTaskModel.dataType = gameStateManager.SelectedLevelNode.NestKPIConfig.Type;
                 this.thirdTaskModel.UpdateDescIconName(nestLevelData.TaskTypeDescription, nestLevelData.TaskTypeIconName);
                 this.thirdTaskModel.UpdateTargetValue(targetValueC);
                 // Fixed rewards are attached to the first goal only.
-                if (instance.SelectedLevelNode.NestLevelData.FixedRewards != null)
+                if (gameStateManager.SelectedLevelNode.NestLevelData.FixedRewards != null)
                 {
-                    foreach (Reward fixedReward in instance.SelectedLevelNode.NestLevelData.FixedRewards)
+                    foreach (Reward fixedReward in gameStateManager.SelectedLevelNode.NestLevelData.FixedRewards)
                         this.firstTaskModel.RewardsList.Add(new RewardItemModel(fixedReward));
                 }
                 // Only the third goal is observed. The models are added first, second, third, and
@@ -313,12 +313,12 @@ public class TaskViewModel : BindableMonoBehaviour
                 return;
             GameDataSet.Instance.Init();
             GameDataSet.Instance.Init();
-            kpiConfigDictionary1 = GameDataSet.Instance.kpiConfigDictionary;
-            this.firstTaskModel = new GameTaskModel(kpiConfigDictionary1[this.taskID[0]], this.taskValue[0]);
+            kpiConfigs = GameDataSet.Instance.kpiConfigDictionary;
+            this.firstTaskModel = new GameTaskModel(kpiConfigs[this.taskID[0]], this.taskValue[0]);
             this.firstTaskModel.dataType = this.taskID[0];
-            this.secondTaskModel = new GameTaskModel(kpiConfigDictionary1[this.taskID[1]], this.taskValue[1]);
+            this.secondTaskModel = new GameTaskModel(kpiConfigs[this.taskID[1]], this.taskValue[1]);
             this.secondTaskModel.dataType = this.taskID[1];
-            this.thirdTaskModel = new GameTaskModel(kpiConfigDictionary1[this.taskID[2]], this.taskValue[2]);
+            this.thirdTaskModel = new GameTaskModel(kpiConfigs[this.taskID[2]], this.taskValue[2]);
             this.thirdTaskModel.dataType = this.taskID[2];
             this.thirdTaskModel.PropertyChanged += new Action<object, string>(this.ThirdTaskModelPropertyChanged);
             this.AddModelToDictionary(this.firstTaskModel);
@@ -451,14 +451,14 @@ public class TaskViewModel : BindableMonoBehaviour
         if ((bool)((UnityEngine.Object)inGameStatistic) && inGameStatistic.statisticData.levelModel == GameLevelModeType.StoryMode)
         {
             // Stars equal the number of goals done, from 0 to 3.
-            int num = 0;
+            int starCount = 0;
             if (this.firstTaskModel.IsDone)
-                ++num;
+                ++starCount;
             if (this.secondTaskModel.IsDone)
-                ++num;
+                ++starCount;
             if (this.thirdTaskModel.IsDone)
-                ++num;
-            inGameStatistic.statisticData.starLevel = num;
+                ++starCount;
+            inGameStatistic.statisticData.starLevel = starCount;
             inGameStatistic.statisticData.progress = this.totalProgress;
         }
         if (this.firstTaskModel != null)
@@ -514,11 +514,11 @@ public class TaskViewModel : BindableMonoBehaviour
     private static void OutputTypeField()
     {
         StringBuilder stringBuilder = new StringBuilder();
-        int num = 0;
+        int index = 0;
         foreach (string name in Enum.GetNames(typeof(KPIType)))
         {
-            stringBuilder.AppendLine(string.Format("{0}={1},", (object)name, (object)num));
-            ++num;
+            stringBuilder.AppendLine(string.Format("{0}={1},", (object)name, (object)index));
+            ++index;
         }
         Console.Write(stringBuilder.ToString());
     }
