@@ -466,8 +466,8 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
         // Only MaxLevel or Upgrade is chosen here. Buy is never set on entry, because the equipped
         // weapon is taken to be owned.
         this.CommandState = (this.SelectItem.IsMaxLevel ? RoleViewModel.SelectCommandState.MaxLevel : RoleViewModel.SelectCommandState.Upgrade);
-        ClientService instance = ClientService.Instance;
-        instance.ReplyBuyItemEvent += new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
+        ClientService clientService = ClientService.Instance;
+        clientService.ReplyBuyItemEvent += new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
         this.RegisterClientService();
         this.NotifyAllPropertiesChanged();
         // Deferred by three frames via DelayFrameExecute.
@@ -479,8 +479,8 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
         // Resets the weapon rotation before selectItem is cleared. ResetRoleRotation then puts the
         // role model back after the user's left or right turns.
         CharacterCustomManager.GetInstance().RestCurrentWeaponRotation();
-        ClientService instance = ClientService.Instance;
-        instance.ReplyBuyItemEvent -= new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
+        ClientService clientService = ClientService.Instance;
+        clientService.ReplyBuyItemEvent -= new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
         this.UnRegisterClientService();
         this.selectItem.IsSelect = false;
         this.selectItem = null;
@@ -532,12 +532,12 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
     private void LeftSelectedHandler()
     {
         // Index is compared against neighbours in weaponItemList, so Index is assumed to be the
-        // item's position there. With no selection, value 0 looks for Index -1, which finds
+        // item's position there. With no selection, currentIndex 0 looks for Index -1, which finds
         // nothing.
-        int value = (selectItem != null) ? selectItem.Index : 0;
+        int currentIndex = (selectItem != null) ? selectItem.Index : 0;
         foreach (WeaponItemModel weaponItemModel in weaponItemList)
         {
-            if (value - 1 == weaponItemModel.Index)
+            if (currentIndex - 1 == weaponItemModel.Index)
             {
                 weaponItemModel.SelectCommand.Execute();
                 break;
@@ -559,10 +559,10 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
     {
         // With no selection, -1 makes the search pick the item at Index 0, which is why
         // CanRightSelected returns true when nothing is selected.
-        int value = (selectItem != null) ? selectItem.Index : -1;
+        int currentIndex = (selectItem != null) ? selectItem.Index : -1;
         foreach (WeaponItemModel weaponItemModel in weaponItemList)
         {
-            if (value + 1 == weaponItemModel.Index)
+            if (currentIndex + 1 == weaponItemModel.Index)
             {
                 weaponItemModel.SelectCommand.Execute();
                 break;
@@ -619,22 +619,22 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
             this.CommandState = RoleViewModel.SelectCommandState.Upgrade;
         }
         this.ClickEquipAction(this.selectItem);
-        CharacterCustomManager instance = CharacterCustomManager.GetInstance();
+        CharacterCustomManager characterCustomManager = CharacterCustomManager.GetInstance();
         // Two-handed weapons use the SR and SL slots and clear DR. One-handed weapons do the
         // reverse, so both slot sets are never filled at once.
         if (this.selectItem.NestWeaponItemData.IsDoubleHand)
         {
-            instance.RemoveModel(CharacterElementType.WeaponDR);
-            instance.ChangeModel(CharacterElementType.WeaponSR, this.selectItem.AssetName);
-            instance.ChangeModel(CharacterElementType.WeaponSL, this.selectItem.AssetName);
+            characterCustomManager.RemoveModel(CharacterElementType.WeaponDR);
+            characterCustomManager.ChangeModel(CharacterElementType.WeaponSR, this.selectItem.AssetName);
+            characterCustomManager.ChangeModel(CharacterElementType.WeaponSL, this.selectItem.AssetName);
         }
         else
         {
-            instance.RemoveModel(CharacterElementType.WeaponSR);
-            instance.RemoveModel(CharacterElementType.WeaponSL);
-            instance.ChangeModel(CharacterElementType.WeaponDR, this.selectItem.AssetName);
+            characterCustomManager.RemoveModel(CharacterElementType.WeaponSR);
+            characterCustomManager.RemoveModel(CharacterElementType.WeaponSL);
+            characterCustomManager.ChangeModel(CharacterElementType.WeaponDR, this.selectItem.AssetName);
         }
-        instance.ChangeAnimation(this.selectItem.NestWeaponItemData.IsDoubleHand);
+        characterCustomManager.ChangeAnimation(this.selectItem.NestWeaponItemData.IsDoubleHand);
         this.UpdateProperty();
     }
 
@@ -707,23 +707,23 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
 
     private void RegisterClientService()
     {
-        ClientService instance = ClientService.Instance;
-        if (instance != null)
+        ClientService clientService = ClientService.Instance;
+        if (clientService != null)
         {
-            instance.ReplySelectWeaponEvent += new System.Action<SelectionResult>(this.clientService_ReplySelectWeaponEvent);
-            instance.ReplyUpgradeItemLevelEvent += new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemLevelEvent);
-            instance.ReplyUpgradeItemStarLevelEvent += new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemStarLevelEvent);
+            clientService.ReplySelectWeaponEvent += new System.Action<SelectionResult>(this.clientService_ReplySelectWeaponEvent);
+            clientService.ReplyUpgradeItemLevelEvent += new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemLevelEvent);
+            clientService.ReplyUpgradeItemStarLevelEvent += new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemStarLevelEvent);
         }
     }
 
     private void UnRegisterClientService()
     {
-        ClientService instance = ClientService.Instance;
-        if (instance != null)
+        ClientService clientService = ClientService.Instance;
+        if (clientService != null)
         {
-            instance.ReplySelectWeaponEvent -= new System.Action<SelectionResult>(this.clientService_ReplySelectWeaponEvent);
-            instance.ReplyUpgradeItemLevelEvent -= new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemLevelEvent);
-            instance.ReplyUpgradeItemStarLevelEvent -= new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemStarLevelEvent);
+            clientService.ReplySelectWeaponEvent -= new System.Action<SelectionResult>(this.clientService_ReplySelectWeaponEvent);
+            clientService.ReplyUpgradeItemLevelEvent -= new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemLevelEvent);
+            clientService.ReplyUpgradeItemStarLevelEvent -= new System.Action<InventoryResult>(this.clientService_ReplyUpgradeItemStarLevelEvent);
         }
     }
 
@@ -904,8 +904,8 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
     {
         WeaponItemModel weaponItemModel = lhs as WeaponItemModel;
         WeaponItemModel other = rhs as WeaponItemModel;
-        int value = weaponItemModel.CompareTo(other);
-        return value;
+        int comparison = weaponItemModel.CompareTo(other);
+        return comparison;
     }
 
     private void RefreshView()
@@ -955,7 +955,7 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
     /// </summary>
     private void OnFragmentCountChange(int count, WeaponItemModel itemModel)
     {
-        bool flag = true;
+        bool hasEnoughFragments = true;
         foreach (WeaponFragment weaponFragment in itemModel.EvolveCostFragments.Costs)
         {
             int fragmentItemCount = this.bgm.GetFragmentItemCount(weaponFragment.ItemID);
@@ -963,23 +963,23 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
             // short cost ends the check.
             if (fragmentItemCount < weaponFragment.Price)
             {
-                flag = false;
+                hasEnoughFragments = false;
                 break;
             }
         }
-        if (flag)
+        if (hasEnoughFragments)
         {
             RedPointUtility.AddItem(BaseNodeType.EvolutionItem, itemModel);
         }
         else {
             RedPointUtility.RemoveItem(BaseNodeType.EvolutionItem, itemModel);
         }
-        // Set to true whatever the value of flag, so the red point list alone decides visibility.
+        // Set to true whatever the value of hasEnoughFragments, so the red point list alone decides visibility.
         itemModel.ShowRedPoint = true;
-        InstanceManager instance = InstanceManager.Instance;
-        if (instance != null && this.selectItem != null && this.selectItem == itemModel)
+        InstanceManager instanceManager = InstanceManager.Instance;
+        if (instanceManager != null && this.selectItem != null && this.selectItem == itemModel)
         {
-            this.ShowEvolveRedPoint = flag;
+            this.ShowEvolveRedPoint = hasEnoughFragments;
         }
     }
 
@@ -996,8 +996,8 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
             this.selectItem.IsSelect = true;
         }
         this.CommandState = (this.SelectItem.IsMaxLevel ? RoleViewModel.SelectCommandState.MaxLevel : RoleViewModel.SelectCommandState.Upgrade);
-        ClientService instance = ClientService.Instance;
-        instance.ReplyBuyItemEvent += new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
+        ClientService clientService = ClientService.Instance;
+        clientService.ReplyBuyItemEvent += new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
         this.RegisterClientService();
         this.NotifyAllPropertiesChanged();
     }
@@ -1007,8 +1007,8 @@ public class WeaponViewModel : Gravity.DataBinding.BindableMonoBehaviour, IViewT
     /// </summary>
     public void Release()
     {
-        ClientService instance = ClientService.Instance;
-        instance.ReplyBuyItemEvent -= new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
+        ClientService clientService = ClientService.Instance;
+        clientService.ReplyBuyItemEvent -= new System.Action<InventoryResult>(this.clientService_ReplyBuyItemEvent);
         this.UnRegisterClientService();
         this.selectItem.IsSelect = false;
         this.selectItem = null;
