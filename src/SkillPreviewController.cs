@@ -645,8 +645,8 @@ public class SkillPreviewController : BindableMonoBehaviour,IBulletContainer
     private GameObject CreatePrefabInstance(GameObject prefab)
     {
         GameObject instance = Instantiate(prefab);
-        Renderer[] array=instance.GetComponentsInChildren<Renderer>();
-        foreach (Renderer renderer in array)
+        Renderer[] renderers=instance.GetComponentsInChildren<Renderer>();
+        foreach (Renderer renderer in renderers)
         {
             renderer.gameObject.layer = layer;
         }
@@ -900,9 +900,9 @@ public class SkillPreviewController : BindableMonoBehaviour,IBulletContainer
             // pool.
             foreach (KeyValuePair<GameObject, Queue<GameObject>> pair in freeBulletContainer)
             {
-                foreach (GameObject gameObject in pair.Value)
+                foreach (GameObject pooledBullet in pair.Value)
                 {
-                    Destroy(gameObject);
+                    Destroy(pooledBullet);
                 }
                 pair.Value.Clear();
             }
