@@ -1524,12 +1524,12 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
             }
             else if(timer.IsEnd)
             {
-                var p = owner.jumpConfig.curve.keys;
+                var jumpCurveKeys = owner.jumpConfig.curve.keys;
                 // The jump curve's last key in-tangent is the slope of height against normalized
                 // time. Multiplying it by the jump height carries that slope into the fall as
                 // verticalSpeed, so the descent continues smoothly instead of snapping to
                 // gravitySpeed. With height 2 and an in-tangent of -3, verticalSpeed becomes -6.
-                owner.verticalSpeed = p[p.Length - 1].inTangent * owner.jumpConfig.height;
+                owner.verticalSpeed = jumpCurveKeys[jumpCurveKeys.Length - 1].inTangent * owner.jumpConfig.height;
                 owner.HandleJumpEnd();
             }
         }
@@ -1769,11 +1769,11 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
 
             if (timer.IsEnd)
             {
-                var p = owner.jumpConfig.curve.keys;
+                var jumpCurveKeys = owner.jumpConfig.curve.keys;
                 // This uses the last in-tangent of the jump curve, not the air-attack curve,
                 // scaled by the air-attack scaleY. The fall speed that follows an air attack
                 // therefore depends on the shape of jumpConfig.curve.
-                owner.verticalSpeed = p[p.Length - 1].inTangent * airConfig.scaleY;
+                owner.verticalSpeed = jumpCurveKeys[jumpCurveKeys.Length - 1].inTangent * airConfig.scaleY;
                 owner.HandleJumpEnd();
             }
         }
@@ -4222,7 +4222,7 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
         }
 
 
-        CollisionFlags flag = characterController.Move(movement);
+        CollisionFlags collisionFlags = characterController.Move(movement);
         transform.localRotation = locomotion.LocalRotation;
         CalculateDistance();
     }
@@ -4283,10 +4283,10 @@ public partial class PlayerController : MonoBehaviour, IDamageable, ICameraTarge
     {
         if (inGaint || IsDead || isBossBattleAcceleration)
             return;
-        var t = availableTargets.CheckHasTargetToAttack(InputDirectionType.Jump);
+        var hasTarget = availableTargets.CheckHasTargetToAttack(InputDirectionType.Jump);
         // A jump input with an attackable target starts an air attack, or chains a combo if
         // already in the air-attack fall. A second jump input while preparing is ignored.
-        if (t && !hsm.In(typeof(PreAirComboState).Name, typeof(PreAirAttackState).Name))
+        if (hasTarget && !hsm.In(typeof(PreAirComboState).Name, typeof(PreAirAttackState).Name))
         {
             AcceptInput();
             if (hsm.In(typeof(AirAttackFallState).Name))
