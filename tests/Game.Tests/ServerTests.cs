@@ -328,7 +328,10 @@ public class ServerTests : EngineTest, IDisposable
         Run(s => s.ClaimDailyReward());
 
         Assert.Equal(DailyRewardResult.TypeBSuccess, replies.Single().Item1);
-        Assert.Contains(replies.Single().Item2.Rewards.Single().ItemID, new[] { "DiamondOne", "Fragment_Pet_2" });
+        var reward = replies.Single().Item2.Rewards.Single();
+        Assert.Contains(reward.ItemID, new[] { "DiamondOne", "Fragment_Pet_2" });
+        // The drawn reward is also given.
+        Assert.Equal(reward.Amount, reward.ItemID == "DiamondOne" ? Player.Diamond : Inventory.FragmentItems["Fragment_Pet_2"].Count);
     }
 
     [Fact]

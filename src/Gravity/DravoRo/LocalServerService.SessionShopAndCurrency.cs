@@ -591,6 +591,7 @@ namespace Gravity.DravoRo
                 GachaboxEntry entry = gachabox.DrawItem(r, false);
                 ItemReferenceData itemRef = new ItemReferenceData(entry.ItemType, entry.ItemID);
                 rewards.Add(new Reward(itemRef, entry.Amount));
+                AddItem(entry.ItemType, entry.ItemID, entry.Amount);
 
                 isTypeBSpecial = true;
             }
