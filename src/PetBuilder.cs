@@ -42,22 +42,19 @@ public class PetBuilder : MonoBehaviour
 
         GameObject prefab = request.GetAsset<GameObject>();
 
-        // The path is recorded before the swap, but if a model already exists DoChangeModel
-        // destroys it and clears the path again.
-        petAssetPath = assetPath;
+        // The path is recorded after the swap, which clears it while removing the old model.
         DoChangeModel(prefab);
+        petAssetPath = assetPath;
     }
 
     void DoChangeModel(GameObject prefab)
     {
-        // With an existing model this call only removes it and returns without instantiating the
-        // new prefab.
+        // An existing model is removed before the new prefab is instantiated.
         if(modelNode != null)
         {
             Destroy(modelNode);
             modelNode = null;
             petAssetPath = string.Empty;
-            return;
         }
 
 
