@@ -137,13 +137,10 @@ public class Enemy : MonoBehaviour, IEnemy
 
             owner.characterController.Move(targetV);
 
-            // Score is also added in Damage when hp reaches zero, so one kill passes through two
-            // score updates.
+            // The kill's score was added in Damage when hp reached zero.
             if (timer.IsEnd)
             {
                 owner.Kill();
-                //加分
-                GameData.Instance.Score += GameData.CalculateFloatScore(owner.score);
             }
         }
     }
