@@ -31,8 +31,8 @@ public class GameDataManager : MonoBehaviour
 
     private static GameDataManager instance;
     /// <summary>
-    /// Creates a new object only when none is found, and only that path calls Init; a manager
-    /// already in the scene is not initialised here.
+    /// Creates a new object only when none is found; the manager found or created is initialised
+    /// once, when it first becomes the instance.
     /// </summary>
     public static GameDataManager GetInstance()
     {
@@ -43,8 +43,8 @@ public class GameDataManager : MonoBehaviour
             {
                 GameObject go = new GameObject(typeof(GameDataManager).Name);
                 instance = go.AddComponent<GameDataManager>();
-                instance.Init();
             }
+            instance.Init();
         }
 
         return instance;
