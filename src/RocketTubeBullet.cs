@@ -57,11 +57,10 @@ public class RocketTubeBullet : MonoBehaviour
                 if (damagable != null && damaged.Add(damagable))
                 {
                     damagable.Damage(args);
+                    // DamagedEnemy is raised once for each IDamageable hurt.
+                    if (DamagedEnemy != null)
+                        DamagedEnemy(damagable);
                 }
-                // DamagedEnemy is raised for every collider in range, including ones with no
-                // IDamageable, in which case it receives null.
-                if (DamagedEnemy != null)
-                    DamagedEnemy(damagable);
             }
         }
     }
@@ -99,11 +98,12 @@ public class RocketTubeBullet : MonoBehaviour
     private void UpdateTransform()
     {
         var dt = transform.forward * currentSpeed * Time.deltaTime;
-        // gravitySpeed changes the speed along forward, not the vertical velocity, so with the
-        // default -11 the rocket slows down and can eventually reverse.
+        // gravitySpeed changes the speed along forward by its share of the fall, so with the
+        // default -11 a rocket fired up slows down and can eventually reverse, and one fired down
+        // speeds up.
         if (useGravitySpeed)
         { 
-            currentSpeed += gravitySpeed * Time.deltaTime;
+            currentSpeed += gravitySpeed * transform.forward.y * Time.deltaTime;
         }
         transform.position += dt;
     }
