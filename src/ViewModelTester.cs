@@ -207,6 +207,13 @@ public class ViewModelTester : BindableMonoBehaviour
       collectionModelContainer.Reset();
       ContainerPropertyList = null;
       PropertyList.Clear();
+
+      // The item rows of the old model's list go too, as a model without lists builds none.
+      foreach (var item in CollectionModelList)
+      {
+        if (item.owner != null) item.owner.PropertyChanged -= item.OnPropertyChange;
+      }
+      CollectionModelList.Clear();
     }
 
     var viewModel = instanceList[CurrentSelectedInstance];
@@ -396,7 +403,7 @@ public class ViewModelTester : BindableMonoBehaviour
 
     foreach (var item in CollectionModelList)
     {
-      item.owner.PropertyChanged -= item.OnPropertyChange;
+      if (item.owner != null) item.owner.PropertyChanged -= item.OnPropertyChange;
     }
     CollectionModelList.Clear();
     var item_type = collection[index].GetType();
@@ -415,7 +422,8 @@ public class ViewModelTester : BindableMonoBehaviour
         propertyModel.IsCommandItem = true;
         propertyModel.owner = collection[index] as INotifyPropertyChanged;
         propertyModel.ownerProperty = property;
-        propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
+        // Items that raise no change notifications are shown without updates.
+        if (propertyModel.owner != null) propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
         CollectionModelList.Add(propertyModel);
       }
       else if (returnType.ReturnType == typeof(IList))
@@ -432,7 +440,8 @@ public class ViewModelTester : BindableMonoBehaviour
         propertyModel.IsCommandItem = false;
         propertyModel.owner = collection[index] as INotifyPropertyChanged;
         propertyModel.ownerProperty = property;
-        propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
+        // Items that raise no change notifications are shown without updates.
+        if (propertyModel.owner != null) propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
         CollectionModelList.Add(propertyModel);
       }
     }

@@ -33,5 +33,11 @@ public class ToolTests : EngineTest
         tester.CurrentSelectedInstance = tester.InstanceNameList.IndexOf(typeof(MainMenuViewModel).ToString());
         tester.PropertyList.First(x => x.PropertyName == "SettingCommand").Command.Execute();
         Assert.True(Object.FindObjectOfType<GameSettingViewModel>().gameObject.activeSelf);
+
+        // A screen with a list shows its first item's rows; one with none shows no item rows.
+        tester.CurrentSelectedInstance = tester.InstanceNameList.IndexOf(typeof(SignInViewModel).ToString());
+        Assert.NotEmpty(tester.CollectionModelList);
+        tester.CurrentSelectedInstance = tester.InstanceNameList.IndexOf(typeof(MainMenuViewModel).ToString());
+        Assert.Empty(tester.CollectionModelList);
     }
 }
