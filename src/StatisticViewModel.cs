@@ -747,11 +747,6 @@ public class StatisticViewModel : BindableMonoBehaviour {
 	}
 
 	private void PopPackage() {
-		// isSuccess is set by LoadData, which must run first.
-		if (!isSuccess) {
-			AdvertisementViewModel.ViewAd(AdCategory.ClearLevelFailed);
-		}
-
 		// Without a PopManager the tutorial lock and mask are left as they are.
 		if (PopManager.Instance == null) {
 			return;
