@@ -278,7 +278,8 @@ static partial class LevelScenes
             a.owner = player;
             a.targetSensor = Sensor<SensorController>(go, "TargetSensor");
             a.attackFrequency = 1f;
-            a.attackSpeedScale = 1f;
+            // The equipped weapon's attack speed (1 to 2 in the weapon data) gives the whole scale.
+            a.attackSpeedScale = 0f;
             a.attackSpeedRange = new Vector2(1f, 2f);
             a.attackAnimationSpeedRange = new Vector2(1f, 2f);
             a.points = new[] { Vector3.zero, Vector3.up };

@@ -136,10 +136,6 @@ public class AttackController : MonoBehaviour, IBulletContainer
     #region Start
     void Start()
     {
-        // The period shrinks as attackSpeedScale grows, e.g. frequency 1.0 at scale 2 fires every
-        // 0.5. It uses the scale from before the external data bonus below is added, so the fire
-        // period and the animation speed can use different scales.
-        timer = new Timer(attackFrequency / attackSpeedScale, false);
         missileTimer = new Timer(targetLockFrequency, false);
         freeBulletContainer = new Dictionary<GameObject, Queue<GameObject>>();
         validTargetList = new List<BulletIndicator>();
@@ -151,6 +147,9 @@ public class AttackController : MonoBehaviour, IBulletContainer
             GameDataSourceModel dataSource = GameData.Instance.DataSource;
             attackSpeedScale += dataSource.GetFloatParameter(Gravity.DravoRo.ModifyDataType.AttackSpeed);
         }
+        // The period shrinks as attackSpeedScale, with the external data bonus, grows, e.g.
+        // frequency 1.0 at scale 2 fires every 0.5.
+        timer = new Timer(attackFrequency / attackSpeedScale, false);
 
         // With duration 0.8 and frequency 1.0 this is 0.4, the speed that fits the clip into half
         // a fire period. It is then scaled by the remapped attack speed.
