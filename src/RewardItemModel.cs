@@ -415,9 +415,10 @@ public class RewardItemModel : BaseItemModel
         levelDesc = other.levelDesc;
         collectCount = other.collectCount;
         canUseDetailCommand = other.canUseDetailCommand;
-        // Assigning the field bypasses the Count setter, which is why collectCount is copied
-        // explicitly on the line above.
+        // Assigning the field bypasses the Count setter, which is why collectCount above and
+        // isShowCount below are copied explicitly.
         count = other.count;
+        isShowCount = other.isShowCount;
         frameName = other.frameName;
         isExtra = other.isExtra;
         // The command is built fresh so the click action opens the popup for this card, not for
@@ -547,11 +548,11 @@ public class RewardItemModel : BaseItemModel
             case ItemType.PowerUpItem:
                 {
                     PowerUpItemData data = gameDataSet.GetPowerUpItemData(itemID);
-                    // A missing entry is only logged; the next line still dereferences data and
-                    // throws.
+                    // A missing entry is logged and leaves the card unfilled.
                     if (data == null)
                     {
                         Debug.LogError("PowerUpItemData is null. PowerUpItemData = " + itemID);
+                        break;
                     }
                     IconName = data.IconName;
                     iconBGName = string.Empty;
