@@ -79,7 +79,6 @@ public class PowerUpItemCreator: BindableMonoBehaviour
             canTakeSkill = false;
             conditionNumber = 0;
             owner.ConditionRatio = 1.0f;
-            // isPet is false, so CreateEffect does apply the effect.
             owner.CreateEffect(creatorType, duration, iconName, false);
             GameGUIInstance.Instance.PlayPetSkillEffectFx();
         }
@@ -278,7 +277,6 @@ public class PowerUpItemCreator: BindableMonoBehaviour
         {
             // Restarts at once so the pet effect repeats on a fixed cycle.
             config.timer.Reset();
-            // With isPet true, CreateEffect returns before doing anything.
             CreateEffect(config.creatorType, config.duration, config.iconName, true);
         }
     }
@@ -320,9 +318,6 @@ public class PowerUpItemCreator: BindableMonoBehaviour
     /// </summary>
     void CreateEffect(CreateTargetType type, float duration, string iconName, bool isPet)
     {
-        // Pet-triggered calls end here.
-        if (isPet) return;
-
         ItemEffectManager m = ItemEffectManager.Instance;
         BaseEffect effect = null;
         switch (type)
