@@ -200,7 +200,8 @@ public static class CurvySplineHelper
     {
         float distance = CurvySplineHelper.GetTFByPosition(position, seg.Spline);
         // TF pinned at 1 means the position projects past the end, so the distance is measured
-        // from the segment to the end plus into the next spline.
+        // from the segment to the end plus into the next spline, negative as the safe point lies
+        // behind.
         if (MathUtility.Approximately(distance, 1))
         {
             CurvySpline neighbourSpline = CurvySplineHelper.GetNextSpline(seg.Spline);
@@ -211,7 +212,7 @@ public static class CurvySplineHelper
             {
                 Debug.LogError("Can't find correct spline , the distance calculated error");
             }
-            return d1 + d2;
+            return -(d1 + d2);
         }
 
         if (MathUtility.Approximately(distance, 0))
@@ -296,9 +297,8 @@ public static class CurvySplineHelper
                 else
                     distance += direction < 0 ? -currentSpline.Length : currentSpline.Length;
                 currentSpline = nextSpline;
-                // The index resets to 0 even when moving backwards, so a backward walk checks the
-                // previous spline from its first control point.
-                curTFSegIndex = 0;
+                // A backward walk checks the previous spline from its last control point.
+                curTFSegIndex = direction < 0 ? currentSpline.ControlPointCount - 1 : 0;
             }
             curSeg = currentSpline.ControlPoints[curTFSegIndex];
             safeSegment = curSeg.GetComponent<SafeSegment>();
