@@ -211,7 +211,10 @@ public class ViewModelTester : BindableMonoBehaviour
       // The item rows of the old model's list go too, as a model without lists builds none.
       foreach (var item in CollectionModelList)
       {
-        if (item.owner != null) item.owner.PropertyChanged -= item.OnPropertyChange;
+        if (item.owner != null)
+        {
+          item.owner.PropertyChanged -= item.OnPropertyChange;
+        }
       }
       CollectionModelList.Clear();
     }
@@ -403,7 +406,10 @@ public class ViewModelTester : BindableMonoBehaviour
 
     foreach (var item in CollectionModelList)
     {
-      if (item.owner != null) item.owner.PropertyChanged -= item.OnPropertyChange;
+      if (item.owner != null)
+      {
+        item.owner.PropertyChanged -= item.OnPropertyChange;
+      }
     }
     CollectionModelList.Clear();
     var item_type = collection[index].GetType();
@@ -423,7 +429,10 @@ public class ViewModelTester : BindableMonoBehaviour
         propertyModel.owner = collection[index] as INotifyPropertyChanged;
         propertyModel.ownerProperty = property;
         // Items that raise no change notifications are shown without updates.
-        if (propertyModel.owner != null) propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
+        if (propertyModel.owner != null)
+        {
+          propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
+        }
         CollectionModelList.Add(propertyModel);
       }
       else if (returnType.ReturnType == typeof(IList))
@@ -441,7 +450,10 @@ public class ViewModelTester : BindableMonoBehaviour
         propertyModel.owner = collection[index] as INotifyPropertyChanged;
         propertyModel.ownerProperty = property;
         // Items that raise no change notifications are shown without updates.
-        if (propertyModel.owner != null) propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
+        if (propertyModel.owner != null)
+        {
+          propertyModel.owner.PropertyChanged += propertyModel.OnPropertyChange;
+        }
         CollectionModelList.Add(propertyModel);
       }
     }
